@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Data;
+namespace TALTETRA
+{
+    /// <summary>
+    /// Lookup service for practitioner statuses. It reads single rows and lists, and passes writes
+    /// through to the data layer.
+    /// </summary>
+    public class PractitionerStatusBL : IPractitionerStatusBL
+    {
+        private readonly IPractitionerStatusDAL dal;
+        public PractitionerStatusBL(IPractitionerStatusDAL _dal)
+        {
+            dal = _dal;
+        }
+        /// <summary>
+        /// When no row matches, this returns a new instance with StatusId 0 and an empty
+        /// StatusName.
+        /// </summary>
+        public async Task<PractitionerStatus> GetById(int positionId)
+        {
+            using (IDataReader rw = await dal.Get(positionId))
+            {
+                return rw.Read() ? GetRow(rw) : new PractitionerStatus();
+            }
+        }
+        /// <summary>
+        /// Returns an empty list when no rows match.
+        /// </summary>
+        public async Task<List<PractitionerStatus>> GetByStatus(bool active)
+        {
+            List<PractitionerStatus> dataList = new List<PractitionerStatus>();
+
+            using (IDataReader rw = await dal.Get(active))
+            {
+                while (rw.Read())
+                {
+                    dataList.Add(GetRow(rw));
+                }
+                return dataList;
+            }
+        }
+        /// <summary>
+        /// True when at least one row was affected. Zero affected rows gives false, not an
+        /// exception.
+        /// </summary>
+        public async Task<bool> Save(PractitionerStatus obj)
+        {
+            return await dal.Insert(obj) > 0;
+        }
+        public async Task<bool> Update(PractitionerStatus obj)
+        {
+            return await dal.Set(obj) > 0;
+        }
+        /// <summary>
+        /// Succeeds under the same rule of at least one affected row.
+        /// </summary>
+        public async Task<bool> UpdateStatus(PractitionerStatus obj)
+        {
+            return await dal.SetStatus(obj) > 0;
+        }
+        /// <summary>
+        /// Only the id and name are filled, so Active stays false and CreatedBy stays empty.
+        /// </summary>
+        private static PractitionerStatus GetRow(IDataRecord rw)
+        {
+            PractitionerStatus obj = new PractitionerStatus()
+            {
+                StatusId = (int)rw["StatusId"],
+                StatusName = (string)rw["StatusName"],
+            };
+            return obj;
+        }
+    }
+}

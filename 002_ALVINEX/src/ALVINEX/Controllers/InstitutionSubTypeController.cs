@@ -1,0 +1,184 @@
+using TALTETRA;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Logging;
+
+namespace ALVINEX.Controllers
+{
+    /// <summary>
+    /// Every action requires an authenticated user, and SetAudit reads that user's session to fill
+    /// the who-changed-it fields.
+    /// </summary>
+    [Authorize]
+    public class InstitutionSubTypeController : Controller
+    {
+        private readonly IInstitutionSubTypeBL _subtype;
+        private readonly TALTETRA.Security.ILoginSessionBL _user;
+        private readonly IHttpContextAccessor _httpContext;
+        private readonly ILogger<InstitutionSubTypeController> _logger;
+        public InstitutionSubTypeController(IInstitutionSubTypeBL subtype,TALTETRA.Security.ILoginSessionBL user, IHttpContextAccessor httpContext, ILogger<InstitutionSubTypeController> logger)
+        {
+            _subtype = subtype;
+            _logger = logger;
+            _user = user;
+            _httpContext = httpContext;
+        }
+
+        /// <summary>
+        /// Only active subtypes are listed; a subtype deactivated through Delete drops off this
+        /// list.
+        /// </summary>
+        [HttpGet]
+        public async Task<IActionResult> SubTypeList()
+        {
+            var output = await _subtype.GetByStatus(true);
+            return View(output);
+           
+        }
+        [HttpGet]
+        public IActionResult Add()
+        {
+            return View("add", new InstitutionSubType());
+        }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public async Task<IActionResult> Add(InstitutionSubType input)
+        {
+            try
+            {
+                var result = await _subtype.Save(SetAudit(input));
+                // An empty-message model error is added even on success. The redirect discards
+                // ModelState, so only the failure path ever shows the message.
+                ModelState.AddModelError("", result ? string.Empty : SystemMessages.Message.AddAlreadyExist);
+                if (!result)
+                    return View(input);
+                else
+                    return RedirectToAction("subtypelist", "institutionsubtype");
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
+                return View(input);
+            }
+        }
+        [HttpGet]
+        public async Task<IActionResult> Edit(string id)
+        {
+            try
+            {
+                // A non-numeric or missing id throws here and is handled by the catch, which
+                // redirects back to the list.
+                var objid = int.Parse(id);
+                var output = await _subtype.GetById(objid);
+                // An id with no record comes back as an object with an id of zero or less, not as
+                // null, so it is sent back to the list.
+                if (output.InstitutionSubTypeId <= 0)
+                    return RedirectToAction("subtypelist", "institutionsubtype");
+                else
+                    return View(output);
+            }
+            catch (Exception ex)
+            {
+
+                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
+                // ModelState does not survive a redirect, so the error added above is never shown
+                // to the user.
+                return RedirectToAction("subtypelist", "institutionsubtype");
+            }
+        }
+
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public async Task<IActionResult> Edit(InstitutionSubType input)
+        {
+            try
+            {
+                var result = await _subtype.Update(SetAudit(input));
+                ModelState.AddModelError("", result ? string.Empty : SystemMessages.Message.UpdateAlreadyExist);
+                if (!result)
+                    return View("edit", input);
+                else
+                    return RedirectToAction("subtypelist", "institutionsubtype");
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
+                // This returns the add view, not the edit view, so an exception during update
+                // re-renders the input in the add form.
+                return View("add", input);
+            }
+        }
+
+        [HttpGet]
+        public async Task<IActionResult> Delete(string id)
+        {
+            try
+            {
+                var objid = int.Parse(id);
+                var output = await _subtype.GetById(objid);
+                return View(output);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
+                return RedirectToAction("subtypelist", "institutionsubtype");
+            }
+        }
+        /// <summary>
+        /// Delete never removes the row. It marks the subtype inactive and saves that through
+        /// UpdateStatus.
+        /// </summary>
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public async Task<IActionResult> Delete(InstitutionSubType input)
+        {
+            try
+            {
+                // Active must be set before SetAudit and UpdateStatus so that the inactive flag is
+                // what gets persisted.
+                input.Active = false;
+                InstitutionSubType output = SetAudit(input);
+                var result = await _subtype.UpdateStatus(output);
+                if (!result)
+                {
+                    return View(input);
+
+                }
+                else
+                    return RedirectToAction("subtypelist", "institutionsubtype");
+
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
+                return View(input);
+            }
+        }
+        /// <summary>
+        /// Both CreatedBy and UpdatedBy are overwritten with the current user on every add, edit
+        /// and delete. Whether CreatedBy survives an update depends on the business layer.
+        /// </summary>
+        private InstitutionSubType SetAudit(InstitutionSubType input)
+        {
+            input.CreatedBy = LoggedInUser.EmailAddress;
+            input.UpdatedBy = LoggedInUser.EmailAddress;
+            return input;
+        }
+        /// <summary>
+        /// This resolves the session again on each access, so SetAudit looks the user up twice.
+        /// </summary>
+        private TALTETRA.Security.LoginSession LoggedInUser
+        {
+            get
+            {
+                return _user.GetUser(_httpContext.HttpContext);
+            }
+        }
+    }
+}
