@@ -1,6 +1,5 @@
 using Data.Access;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.ApplicationBlocks.Data;
 using TALTETRA.Config;
 using System.Text.Json;
 

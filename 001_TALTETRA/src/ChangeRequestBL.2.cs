@@ -10,7 +10,7 @@ using AutoMapper;
 
 namespace TALTETRA
 {
-    public class ChangeRequestBL : IChangeRequestBL
+    public partial class ChangeRequestBL : IChangeRequestBL
     {
         private readonly IChangeRequestDAL dal;
         private readonly IPractitionerBL practitionerBL;

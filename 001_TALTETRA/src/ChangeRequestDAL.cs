@@ -1,7 +1,6 @@
 using System.Data;
 using Data.Access;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.ApplicationBlocks.Data;
 using TALTETRA.Config;
 
 namespace TALTETRA;

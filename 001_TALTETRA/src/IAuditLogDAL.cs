@@ -1,4 +1,3 @@
-using Microsoft.ApplicationBlocks.Data;
 using System.Data;
 
 namespace TALTETRA

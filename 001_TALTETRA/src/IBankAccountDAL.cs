@@ -1,6 +1,5 @@
 using Microsoft.Data.SqlClient;
 using System.Data;
-using Microsoft.ApplicationBlocks.Data;
 
 namespace TALTETRA;
 

@@ -1,5 +1,4 @@
 using Microsoft.Data.SqlClient;
-using Microsoft.ApplicationBlocks.Data;
 using System.Data;
 
 namespace TALTETRA

@@ -1,5 +1,4 @@
 using System.Data;
-using Microsoft.ApplicationBlocks.Data;
 using Microsoft.Data.SqlClient;
 
 namespace TALTETRA

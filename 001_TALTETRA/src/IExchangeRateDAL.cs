@@ -1,6 +1,5 @@
 using System.Data;
 using TALTETRA.Dto;
-using Microsoft.ApplicationBlocks.Data;
 using Microsoft.Data.SqlClient;
 
 namespace TALTETRA

@@ -1,4 +1,3 @@
-using Microsoft.ApplicationBlocks.Data;
 using Microsoft.Data.SqlClient;
 using System.Data;
 

@@ -13,5 +13,5 @@ public interface IInstitutionEmailBL
     /// <summary>
     /// Spans all institutions and yields DTOs rather than ContactEmail items.
     /// </summary>
-    Task<List<InstitutionEmailDto>> GetAllContactEmails();
+    Task<List<ContactEmailInputDto>> GetAllContactEmails();
 }

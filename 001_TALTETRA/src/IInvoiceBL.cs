@@ -13,12 +13,12 @@ public interface IInvoiceBL
     /// The tuple gives the page of items, the total count and the count after searching, for grid
     /// paging.
     /// </summary>
-    Task<(List<Invoice> Items, int TotalCount, int FilteredCount)> GetAllInvoices(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder);
+    Task<(List<Invoice> invoices, int totalRecords, int filteredRecords)> GetAllInvoices(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder);
     /// <summary>
     /// Same paging as GetAllInvoices, limited to one practitioner. The practitioner id comes last,
     /// after the sort arguments.
     /// </summary>
-    Task<(List<Invoice> Items, int TotalCount, int FilteredCount)> GetAllPractitionerInvoices(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder, long practitionerId);
+    Task<(List<Invoice> invoices, int totalRecords, int filteredRecords)> GetAllPractitionerInvoices(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder, long practitionerId);
     Task<Invoice> GetInvoice(long invoiceId);
     /// <summary>
     /// Unpaged list for one practitioner, unlike GetAllPractitionerInvoices.

@@ -42,7 +42,7 @@ namespace TALTETRA
         /// The tuple returns one page of rows together with the overall and post-search counts that
         /// the procedure repeats on each row.
         /// </summary>
-        public async Task<(List<Institution> DataList, int TotalCount, int FilteredCount)> GetByStatusOptimized(bool active, int pageNumber, int pageSize, string? searchTerm, string? sortColumn, string? sortOrder)
+        public async Task<(List<Institution> Items, int TotalCount, int FilteredCount)> GetByStatusOptimized(bool active, int pageNumber, int pageSize, string? searchTerm, string? sortColumn, string? sortOrder)
         {
             var dataList = new List<Institution>();
             var totalCount = 0;
@@ -69,7 +69,7 @@ namespace TALTETRA
         /// <summary>
         /// Same as GetByStatusOptimized with the extra status filter passed through.
         /// </summary>
-        public async Task<(List<Institution> DataList, int TotalCount, int FilteredCount)> GetByFilteredStatusOptimized(bool active, int pageNumber, int pageSize, string? searchTerm, string? sortColumn, string? sortOrder, string status)
+        public async Task<(List<Institution> Items, int TotalCount, int FilteredCount)> GetByFilteredStatusOptimized(bool active, int pageNumber, int pageSize, string? searchTerm, string? sortColumn, string? sortOrder, string status)
         {
             var dataList = new List<Institution>();
             var totalCount = 0;

@@ -29,8 +29,8 @@ public class InstitutionEmailBL : IInstitutionEmailBL {
 	/// <summary>
 	/// Loads the e-mail links of every institution in one pass.
 	/// </summary>
-	public async Task<List<InstitutionEmailDto>> GetAllContactEmails() {
-		List<InstitutionEmailDto> dataList = new List<InstitutionEmailDto>();
+	public async Task<List<ContactEmailInputDto>> GetAllContactEmails() {
+		List<ContactEmailInputDto> dataList = new List<ContactEmailInputDto>();
 
 		using (IDataReader reader = await dal.GetAll()) {
 			while (reader.Read()) {
@@ -51,8 +51,8 @@ public class InstitutionEmailBL : IInstitutionEmailBL {
 	/// UpdatedBy stays null when NULL, while CreatedBy becomes an empty string, so a null UpdatedBy
 	/// marks a row never updated.
 	/// </summary>
-	private InstitutionEmailDto GetRow(IDataRecord reader) {
-		InstitutionEmailDto rc = new InstitutionEmailDto {
+	private ContactEmailInputDto GetRow(IDataRecord reader) {
+		ContactEmailInputDto rc = new ContactEmailInputDto {
 			EmailId = reader["EmailId"] != DBNull.Value ? (Guid)reader["EmailId"] : Guid.Empty,
 			InstitutionId = reader["InstitutionId"] != DBNull.Value ? (int)reader["InstitutionId"] : 0,
 			EmailTypeId = reader["EmailTypeId"] != DBNull.Value ? (int)reader["EmailTypeId"] : 0,

@@ -1,5 +1,4 @@
 using TALTETRA.DataAccessLayer;
-using Microsoft.ApplicationBlocks.Data;
 using System;
 using System.Collections.Generic;
 using System.Data;

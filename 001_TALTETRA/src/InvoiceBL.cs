@@ -82,7 +82,7 @@ namespace TALTETRA
         /// TotalCount and FilteredCount are repeated on every row of the page, so they are read
         /// from the row data. An empty page returns 0 for both.
         /// </summary>
-        public async Task<(List<Invoice> DataList, int TotalCount, int FilteredCount)> GetAllInvoices(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder)
+        public async Task<(List<Invoice> invoices, int totalRecords, int filteredRecords)> GetAllInvoices(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder)
         {
             var dataList = new List<Invoice>();
             int totalCount = 0, filteredCount = 0;
@@ -106,7 +106,7 @@ namespace TALTETRA
         /// <summary>
         /// Same counting rules as GetAllInvoices, limited to one practitioner.
         /// </summary>
-        public async Task<(List<Invoice> DataList, int TotalCount, int FilteredCount)> GetAllPractitionerInvoices(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder, long practitionerId)
+        public async Task<(List<Invoice> invoices, int totalRecords, int filteredRecords)> GetAllPractitionerInvoices(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder, long practitionerId)
         {
             var dataList = new List<Invoice>();
             int totalCount = 0, filteredCount = 0;

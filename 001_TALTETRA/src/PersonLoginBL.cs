@@ -1,6 +1,5 @@
 using TALTETRA.Config;
 using TALTETRA.DataAccessLayer;
-using Microsoft.ApplicationBlocks.Data;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Primitives;
 using Solrivel.Encryption;

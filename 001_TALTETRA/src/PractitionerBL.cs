@@ -91,7 +91,7 @@ namespace TALTETRA
         /// Counts are read from the first row only, since every row carries the same totals. With
         /// no rows both counts stay 0.
         /// </summary>
-        public async Task<(List<Practitioner> practitioners, int totalCount, int filteredCount)> GetAllPractitioners(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder)
+        public async Task<(List<Practitioner> Items, int TotalCount, int FilteredCount)> GetAllPractitioners(int pageNumber, int pageSize, string searchTerm, string sortColumn, string sortOrder)
         {
             var dataList = new List<Practitioner>();
             int totalCount = 0;

@@ -1,6 +1,5 @@
 using Data.Access;
 using TALTETRA.Config;
-using Microsoft.ApplicationBlocks.Data;
 using System.Data;
 
 

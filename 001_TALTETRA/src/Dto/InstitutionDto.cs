@@ -32,7 +32,7 @@ namespace TALTETRA.Dto
         /// <summary>
         /// The nested objects may be null, and any consumer must handle that case.
         /// </summary>
-        public AddressDto Address { get; set; }
+        public AddressInputDto Address { get; set; }
         public ContactEmailInputDto Email { get; set; }
         public ContactPhoneInputDto Phone { get; set; }
 

@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using Data.Access;
+using TALTETRA.DataAccessLayer;
 using TALTETRA.Notify.Interfaces;
 using TALTETRA.Notify.Logic;
 using TALTETRA.Survey.Dal;

@@ -1,0 +1,23 @@
+using TALTETRA.Config;
+using Data.Access;
+
+namespace TALTETRA
+{
+    public class EmailTypeDAL : IEmailTypeDAL
+    {
+        private readonly IDbHelper dal;
+        private readonly IAppConfig config;
+
+        public EmailTypeDAL(IDbHelper _dal, IAppConfig _config)
+        {
+            dal = _dal;
+            config = _config;
+        }
+
+        public async Task<IDataReader> Get(bool active)
+        {
+            return (await dal.ExecuteReader(config.TALTETRAConnectionString,
+                "Proc_EmailType_GetByStatus", active));
+        }
+    }
+}

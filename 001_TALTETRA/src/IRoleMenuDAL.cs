@@ -1,0 +1,10 @@
+namespace TALTETRA;
+
+public interface IRoleMenuDAL
+{
+    Task<IDataReader> GetAll(int roleId);
+    Task<IDataReader> FetchAll(int roleId);
+    Task<int> Remove(Guid roleMenuId);
+    Task<int> Insert(RoleMenu obj);
+    Task<int> InsertBulk(int roleId, string dataXml, string createdBy);
+}

@@ -1,0 +1,12 @@
+using TALTETRA.Survey.Entities;
+
+namespace TALTETRA.Survey.Interfaces;
+
+public interface ISurveyDal
+{
+    Task<IDataReader> GetAll();
+    Task<object> Insert(SurveyResponse obj);
+    Task<IDataReader> GetSurveyResponseById(int id);
+    Task<IDataReader> CheckSurveyAvailability(Certificate obj);
+    Task<int> Set(SurveyResponse obj);
+}

@@ -1,0 +1,10 @@
+namespace TALTETRA.Survey.Models;
+
+public enum CommunicationChannel
+{
+    Email,
+    Phone,
+    WhatsApp,
+    SocialMedia,
+    Letter
+}
