@@ -26,6 +26,7 @@ namespace TALTETRA.Config
         int CategoryId { get; }
         PaymentChannel? PaymentType { get; }
         PayNowIntegration? PayNowIntegration { get; }
+        PaymentStatus? PaymentState { get; }
         SecuritySetting? Security { get; }
         SoftwareLicence? SoftwareLicence { get; }
         string? TALTETRAConnectionString { get; }

@@ -17,6 +17,7 @@ namespace TALTETRA.Dto
         public decimal? GPSLongitude { get; set; }
         public decimal? GPSLatitude { get; set; }
         public int InstitutionId { get; set; }
+        public int PersonId { get; set; }
         public int OrganisationId { get; set; }
         public bool Active { get; set; }
     }

@@ -8,7 +8,6 @@ using MailCommunication;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Solrivel.Extensions;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats;
 

@@ -1,8 +1,6 @@
 using TALTETRA;
 using TALTETRA.Common;
-using TALTETRA.Common.Enums;
 using TALTETRA.Models;
-using TALTETRA.Models.EducationModels;
 using TALTETRA.Security;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

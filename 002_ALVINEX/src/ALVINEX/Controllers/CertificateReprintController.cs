@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using TALTETRA;
 using TALTETRA.Common;
-using TALTETRA.Common.Enums;
 using TALTETRA.Models;
 using TALTETRA.Security;
 using Microsoft.AspNetCore.Authorization;

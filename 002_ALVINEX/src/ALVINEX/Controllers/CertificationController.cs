@@ -1,7 +1,6 @@
 using TALTETRA;
 using TALTETRA.Common;
 using TALTETRA.Config;
-using TALTETRA.Notify.Constants;
 using TALTETRA.Security;
 using GemBox.Document;
 using GemBox.Pdf;

@@ -6,9 +6,7 @@ using System.Text.Json;
 using TALTETRA;
 using TALTETRA.Security;
 using System.Data;
-using ALVINEX.Extensions;
 using ClosedXML.Excel;
-using ALVINEX.Helpers;
 namespace ALVINEX.Controllers;
 [Authorize]
 public class DocumentTypeController : Controller

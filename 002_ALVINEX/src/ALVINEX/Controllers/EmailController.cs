@@ -6,9 +6,7 @@ using System.Text.Json;
 using TALTETRA;
 using TALTETRA.Security;
 using System.Data;
-using ALVINEX.Extensions;
 using ClosedXML.Excel;
-using ALVINEX.Helpers;
 using AutoMapper;
 using TALTETRA.Dto;
 using TALTETRA.Common;
@@ -212,7 +210,7 @@ namespace ALVINEX.Controllers;
         {
             try
             {
-                PractitionerEmailChangeInputDto email = JsonSerializer.Deserialize<PractitionerEmailChangeInputDto>(input);
+                PractitionerEmailChangeInput email = JsonSerializer.Deserialize<PractitionerEmailChangeInput>(input);
 
                 if (email == null)
                     return Json(new { Success = false, Message = "Invalid email data."});

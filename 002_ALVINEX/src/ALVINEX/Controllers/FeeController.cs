@@ -1,9 +1,7 @@
 using TALTETRA;
 using TALTETRA.Security;
-using alvinex.Controllers;
 using ALVINEX;
 using ALVINEX.Controllers;
-using ALVINEX.Models.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;

@@ -1,7 +1,5 @@
 using TALTETRA;
 using TALTETRA.Security;
-using alvinex.Controllers;
-using ALVINEX.Models.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 

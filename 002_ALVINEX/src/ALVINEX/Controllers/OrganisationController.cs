@@ -9,7 +9,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.Extensions.Logging;
-using static TALTETRA.SystemMessages;
+using SystemMessages;
 namespace ALVINEX.Controllers;
 
 [Authorize]

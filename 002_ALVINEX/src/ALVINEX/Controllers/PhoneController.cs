@@ -9,7 +9,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using static TALTETRA.SystemMessages;
+using SystemMessages;
 namespace ALVINEX.Controllers;
 
 [Authorize]

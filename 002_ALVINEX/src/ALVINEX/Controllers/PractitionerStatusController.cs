@@ -2,7 +2,6 @@ using AutoMapper;
 using TALTETRA;
 using TALTETRA.Security;
 using ALVINEX.Models;
-using ALVINEX.ViewModels;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

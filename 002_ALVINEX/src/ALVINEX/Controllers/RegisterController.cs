@@ -2,7 +2,6 @@ using TALTETRA;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using TALTETRA.Misc;
 using TALTETRA.Security;
 using TALTETRA.Config;
 using SystemMessages;

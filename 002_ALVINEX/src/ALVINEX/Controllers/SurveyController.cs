@@ -2,7 +2,6 @@ using AutoMapper;
 using TALTETRA;
 using TALTETRA.Common;
 using TALTETRA.Config;
-using TALTETRA.Impl;
 using TALTETRA.Security;
 using TALTETRA.Survey.Interfaces;
 using TALTETRA.Survey.Models;

@@ -1,7 +1,6 @@
 using AutoMapper;
 using TALTETRA;
 using TALTETRA.Common;
-using TALTETRA.Impl;
 using TALTETRA.Models;
 using TALTETRA.Security;
 using Microsoft.AspNetCore.Authorization;

@@ -4,12 +4,9 @@ using ClosedXML;
 using ClosedXML.Excel;
 using TALTETRA;
 using TALTETRA.Common;
-using TALTETRA.Common.Enum;
-using TALTETRA.Common.SessionManager;
 using TALTETRA.Config;
 using TALTETRA.Notify.Interfaces;
 using TALTETRA.Security;
-using TALTETRA.ShortCourse;
 using TALTETRA.Upload;
 using TALTETRA.Upload.Dto;
 using TALTETRA.Upload.Models;
@@ -18,7 +15,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.Net.Http.Headers;
 using Newtonsoft.Json;
-using SystemMessages = TALTETRA.Common.SystemMessage;
 
 namespace ALVINEX.Controllers
 {
@@ -278,7 +274,7 @@ namespace ALVINEX.Controllers
             catch (Exception error)
             {
                 _logger.LogError(3000, error, "CityController");
-                ViewBag.ErrorMessage = SystemMessage.Message.ErrorMessage;
+                ViewBag.ErrorMessage = SystemMessages.Message.ErrorMessage;
                 await SetViewBags();
                 return View(input);
             }
@@ -533,7 +529,7 @@ namespace ALVINEX.Controllers
                     await _staffNotify.SendStaffNotification(11, mailId, mailData);
                     await _staffNotify.SendStaffNotification(17,mailId,mailData);
                     
-                    ModelState.AddModelError("", SystemMessage.Message.SaveSuccessful);
+                    ModelState.AddModelError("", SystemMessages.Message.SaveSuccessful);
 
                     await SetViewBags(input.DocumentTypeId, input.CategoryId);
 
@@ -545,7 +541,7 @@ namespace ALVINEX.Controllers
             catch (Exception error)
             {
                 _logger.LogError(3000, error, "UploadController");
-                ModelState.AddModelError("", SystemMessage.Message.ErrorMessage);
+                ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
         }

@@ -1,7 +1,6 @@
 using System.Security.Claims;
 using AutoMapper;
 using TALTETRA;
-using alvinex;
 using alvinex.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
