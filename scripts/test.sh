@@ -2,7 +2,7 @@
 # Builds the solution and runs the tests; ends with a line "N passed, N failed".
 set -uo pipefail
 cd "$(dirname "$0")/.."
-[ -f scripts/db-setup.sh ] && { bash scripts/db-setup.sh || exit 1; }
+DB_NAME=alvinex_test bash scripts/db-setup.sh --reset || exit 1
 out=$(mktemp)
 dotnet test ALVINEX.sln --logger "console;verbosity=normal" 2>&1 | tee "$out"
 rc=${PIPESTATUS[0]}

@@ -54,6 +54,7 @@ namespace MailCommunication
                     client.Credentials = new NetworkCredential(setting.UserName, setting.Password);
                 await client.SendMailAsync(message);
                 response.Success = true;
+                response.Message = "The email was sent.";
             }
             catch (Exception ex)
             {
