@@ -2,6 +2,7 @@
 # Builds the solution and runs the tests; ends with a line "N passed, N failed".
 set -uo pipefail
 cd "$(dirname "$0")/.."
+[ -f /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf ] || { apt-get update && apt-get install -y fonts-dejavu-core; }
 DB_NAME=alvinex_test bash scripts/db-setup.sh --reset || exit 1
 out=$(mktemp)
 dotnet test ALVINEX.sln --logger "console;verbosity=normal" 2>&1 | tee "$out"

@@ -26,6 +26,8 @@ CREATE TYPE part2_renewal AS (CouncilCode text, CouncilName text, InstitutionId 
   CurrencySymbol text, CurrencyId integer, DiscountPercentage numeric, DateIssuedUtc timestamp, ExchangeRate numeric, InvoiceNumber text,
   StatusName text, StatusId integer, TotalExcludingVAT numeric, TotalIncludingVAT numeric, VATPercentage numeric, RenewalId bigint,
   InvoiceId bigint, RenewalDate timestamp);
+CREATE TYPE part2_unit AS (UnitId bigint, UnitSubTypeId integer, InstitutionUnitHeadId bigint, UnitSubTypeName text, PersonId bigint,
+  ProfessionId integer, FirstName text, MiddleName text, LastName text, ProfessionName text, UnitName text);
 
 -- helpers
 CREATE FUNCTION part2_inst(p_active boolean, p_status text, p_search text) RETURNS SETOF part2_institution LANGUAGE sql AS $$
@@ -121,8 +123,8 @@ WHERE InstitutionId IN (SELECT InstitutionId FROM PractitionerInstitution WHERE 
 CREATE FUNCTION Proc_Institution_GetAllByFeeId(p_feeid integer, p_active boolean)
 RETURNS TABLE(InstitutionId integer, InstitutionName text, RegistrationNumber text) LANGUAGE sql AS $$
 SELECT i.InstitutionId, i.InstitutionName, coalesce(i.RegistrationNumber, '') FROM Institution i JOIN Fee f ON f.FeeId = p_feeid
-WHERE i.Active = p_active AND (f.InstitutionClassId IS NULL OR f.InstitutionClassId = i.InstitutionClassId)
-  AND (f.InstitutionSubTypeId IS NULL OR f.InstitutionSubTypeId = i.InstitutionSubTypeId) ORDER BY i.InstitutionName $$;
+WHERE i.Active = p_active AND coalesce(f.InstitutionClassId, 0) IN (0, i.InstitutionClassId)
+  AND coalesce(f.InstitutionSubTypeId, 0) IN (0, i.InstitutionSubTypeId) ORDER BY i.InstitutionName $$;
 
 CREATE FUNCTION Proc_Institution_Insert(p_institutiontypeid integer, p_institutionsubtypeid integer, p_designationtypeid integer, p_councilid integer,
   p_institutionname text, p_registrationnumber text, p_registrationdate timestamp, p_institutionnatureid integer, p_institutionclassid integer,
@@ -366,7 +368,7 @@ BEGIN
   IF EXISTS (SELECT 1 FROM PersonEmail pe JOIN ContactEmail e ON e.EmailId = pe.EmailId WHERE lower(e.EmailAddress) = lower(p_emailaddress))
     OR EXISTS (SELECT 1 FROM PersonLogin WHERE lower(UserName) = lower(p_username)) THEN RETURN -1; END IF;
   INSERT INTO Person(FirstName, MiddleName, LastName, DateOfBirth, GenderId, RaceId, TitleId, CreatedBy)
-  VALUES (p_firstname, p_middlename, p_lastname, p_dateofbirth, p_genderid, p_raceid, p_titleid, p_createdby) RETURNING PersonId INTO v;
+  VALUES (coalesce(p_firstname, ''), p_middlename, p_lastname, p_dateofbirth, p_genderid, p_raceid, p_titleid, p_createdby) RETURNING PersonId INTO v;
   INSERT INTO PersonLogin(PersonId, UserName, PasswordSalt, Password, StatusId, RoleId, CreatedBy)
   VALUES (v, p_username, p_passwordsalt, p_password, p_loginstatusid, p_roleid, p_createdby);
   INSERT INTO PersonEmail(EmailId, PersonId) SELECT Proc_ContactEmail_Insert(p_emailtypeid, p_emailaddress, true, p_createdby), v;
@@ -382,7 +384,7 @@ END $$;
 CREATE FUNCTION Proc_Practitioner_Update(p_practitionerid bigint, p_personid bigint, p_genderid integer, p_raceid integer, p_titleid integer,
   p_firstname text, p_middlename text, p_lastname text, p_dateofbirth timestamp, p_professionid integer, p_practicenumber text,
   p_practicestartdate timestamp, p_statusid integer, p_updatedby text) RETURNS integer LANGUAGE sql AS $$
-UPDATE Person SET GenderId = p_genderid, RaceId = p_raceid, TitleId = p_titleid, FirstName = p_firstname, MiddleName = p_middlename,
+UPDATE Person SET GenderId = p_genderid, RaceId = p_raceid, TitleId = p_titleid, FirstName = coalesce(p_firstname, ''), MiddleName = p_middlename,
   LastName = p_lastname, DateOfBirth = p_dateofbirth, UpdatedBy = p_updatedby, DateLastUpdatedUtc = now() WHERE PersonId = p_personid;
 WITH u AS (UPDATE Practitioner SET ProfessionId = p_professionid, PracticeNumber = p_practicenumber, PracticeStartDate = p_practicestartdate,
   StatusId = p_statusid, UpdatedBy = p_updatedby, DateLastUpdatedUtc = now() WHERE PractitionerId = p_practitionerid RETURNING 1)
@@ -459,3 +461,42 @@ SELECT c.CommentId, coalesce(c.CommentTypeId, 0), coalesce(t.CommentTypeName, ''
   p.MiddleName, p.LastName, c.DateCreatedUtc
 FROM Comment c LEFT JOIN CommentType t ON t.CommentTypeId = c.CommentTypeId LEFT JOIN Person p ON p.PersonId = c.PersonId
 WHERE c.InstitutionId = p_institutionid ORDER BY c.DateCreatedUtc DESC $$;
+
+-- InstitutionUnit (the head's person: PersonId when > 0, names updated when given; else a new person from the names)
+CREATE FUNCTION part2_head(p_personid bigint, p_firstname text, p_middlename text, p_lastname text, p_by text) RETURNS bigint LANGUAGE plpgsql AS $$
+DECLARE v bigint := CASE WHEN p_personid > 0 THEN p_personid END;
+BEGIN
+  IF coalesce(p_firstname, p_lastname, '') = '' THEN RETURN v; END IF;
+  IF v IS NULL THEN
+    INSERT INTO Person(FirstName, MiddleName, LastName, CreatedBy) VALUES (coalesce(p_firstname, ''), p_middlename, p_lastname, p_by) RETURNING PersonId INTO v;
+  ELSE
+    UPDATE Person SET FirstName = coalesce(p_firstname, ''), MiddleName = p_middlename, LastName = p_lastname, UpdatedBy = p_by, DateLastUpdatedUtc = now()
+    WHERE PersonId = v;
+  END IF;
+  RETURN v;
+END $$;
+CREATE FUNCTION Proc_InstitutionUnit_GetByInstitutionId(p_institutionid integer) RETURNS SETOF part2_unit LANGUAGE sql AS $$
+SELECT u.UnitId, coalesce(u.UnitSubTypeId, 0), coalesce(u.InstitutionUnitHeadId, 0), coalesce(st.UnitSubTypeName, ''), coalesce(h.PersonId, 0),
+  coalesce(h.ProfessionId, 0), p.FirstName, p.MiddleName, p.LastName, f.ProfessionName, coalesce(u.UnitName, '')
+FROM InstitutionUnit u LEFT JOIN UnitSubType st ON st.UnitSubTypeId = u.UnitSubTypeId
+  LEFT JOIN InstitutionUnitHead h ON h.InstitutionUnitHeadId = u.InstitutionUnitHeadId LEFT JOIN Person p ON p.PersonId = h.PersonId
+  LEFT JOIN Profession f ON f.ProfessionId = h.ProfessionId
+WHERE p_institutionid IS NULL OR (u.InstitutionId = p_institutionid AND u.Active) ORDER BY u.UnitName $$;
+CREATE FUNCTION Proc_InstitutionUnit_GetById(p_unitid bigint) RETURNS SETOF part2_unit LANGUAGE sql AS $$
+SELECT * FROM Proc_InstitutionUnit_GetByInstitutionId(NULL) WHERE UnitId = p_unitid $$;
+CREATE FUNCTION Proc_InstitutionUnit_Insert(p_institutionid integer, p_unitsubtypeid integer, p_unitname text, p_personid bigint, p_firstname text,
+  p_middlename text, p_lastname text, p_professionid integer, p_createdby text) RETURNS integer LANGUAGE sql AS $$
+WITH h AS (INSERT INTO InstitutionUnitHead(PersonId, ProfessionId)
+    VALUES (part2_head(p_personid, p_firstname, p_middlename, p_lastname, p_createdby), p_professionid) RETURNING InstitutionUnitHeadId),
+  u AS (INSERT INTO InstitutionUnit(InstitutionId, UnitSubTypeId, InstitutionUnitHeadId, UnitName, CreatedBy)
+    SELECT p_institutionid, p_unitsubtypeid, InstitutionUnitHeadId, p_unitname, p_createdby FROM h RETURNING UnitId)
+SELECT UnitId::integer FROM u $$;
+CREATE FUNCTION Proc_InstitutionUnit_Update(p_unitid bigint, p_unitsubtypeid integer, p_unitname text, p_personid bigint, p_firstname text,
+  p_middlename text, p_lastname text, p_professionid integer, p_updatedby text) RETURNS integer LANGUAGE sql AS $$
+UPDATE InstitutionUnitHead h SET PersonId = coalesce(part2_head(p_personid, p_firstname, p_middlename, p_lastname, p_updatedby), h.PersonId),
+  ProfessionId = coalesce(p_professionid, h.ProfessionId) FROM InstitutionUnit u WHERE u.UnitId = p_unitid AND h.InstitutionUnitHeadId = u.InstitutionUnitHeadId;
+WITH u AS (UPDATE InstitutionUnit SET UnitSubTypeId = p_unitsubtypeid, UnitName = p_unitname, UpdatedBy = p_updatedby WHERE UnitId = p_unitid RETURNING 1)
+SELECT count(*)::integer FROM u $$;
+CREATE FUNCTION Proc_InstitutionUnit_UpdateStatus(p_unitid bigint, p_active boolean, p_updatedby text) RETURNS integer LANGUAGE sql AS $$
+WITH u AS (UPDATE InstitutionUnit SET Active = p_active, UpdatedBy = p_updatedby WHERE UnitId = p_unitid RETURNING 1)
+SELECT count(*)::integer FROM u $$;

@@ -59,7 +59,7 @@ namespace ALVINEX.Controllers
             try
             {
                 PersonLogin user = await _login.GetByUsername(input);
-                if (!string.IsNullOrEmpty(user.Person.Email.EmailAddress))
+                if (!string.IsNullOrEmpty(user.Person?.Email.EmailAddress))
                 {
                     int passwordLength = _config.Security.MinimumPasswordSize;
                     string newPassword = _login.GenerateRandomString(passwordLength);

@@ -68,6 +68,7 @@ namespace ALVINEX.Controllers
             try
             {
                 bool isSaved = await _city.Save(SetAudit(input));
+                if (!isSaved) await SetViewBag(input.CountryId, input.ProvinceId);
                 ModelState.AddModelError("", isSaved ? string.Empty : SystemMessages.Message.AddAlreadyExist);
                 return !isSaved ? View(input) : RedirectToAction("citylist", "city");
             }
@@ -110,6 +111,7 @@ namespace ALVINEX.Controllers
             try
             {
                 bool isUpdated = await _city.Update(SetAudit(input));
+                if (!isUpdated) await SetViewBag(input.CountryId, input.ProvinceId);
                 ModelState.AddModelError("", isUpdated ? string.Empty : SystemMessages.Message.UpdateAlreadyExist);
                 return !isUpdated ? View("edit", input) : RedirectToAction("citylist", "city");
             }

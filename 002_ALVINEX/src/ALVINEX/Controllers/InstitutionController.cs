@@ -169,7 +169,7 @@ public class InstitutionController : Controller
 	{
         return new
         {
-            Action = $"<a href='{Url.Action("edit","institution" , new { institutionid = item.InstitutionId, flag = 0 }) }' " +
+            Action = $"<a href='{Url.Action("edit","institution" , new { id = item.InstitutionId, flag = 0 }) }' " +
                   $"class='btn btn-info btn-xs me-1'><i class='fa fa-edit'></i> Manage</a>" +
                   $"<a href='{Url.Action("documentlist","upload" , new {  institutionId = item.InstitutionId })}' " +
                   $"class='btn btn-secondary btn-xs'><i class='fa fa-box-arrow-up'></i> Documents</a>",
@@ -215,7 +215,7 @@ public class InstitutionController : Controller
 
         var data = result.Item1.Select(item => new
         {
-            Action = $"<a href='{Url.Action("edit","institution" , new { institutionid = item.InstitutionId, flag = 0 }) }' class='btn btn-info btn-xs edit'><i class='fa fa-edit'></i> Manage</a> " +
+            Action = $"<a href='{Url.Action("edit","institution" , new { id = item.InstitutionId, flag = 0 }) }' class='btn btn-info btn-xs edit'><i class='fa fa-edit'></i> Manage</a> " +
                      $"<a href='{Url.Action("documentlist", "upload", new { institutionId = item.InstitutionId })}' class='btn btn-secondary btn-xs edit'><i class='fa fa-box-arrow-up'></i> Documents</a>",
             RegistrationNumber = item.RegistrationNumber,
             InstitutionName = item.InstitutionName,
@@ -279,10 +279,10 @@ public class InstitutionController : Controller
             {
                 RegistrationNumber = item.RegistrationNumber,
                 InstitutionName = item.InstitutionName,
-                Council = item.Council.CouncilName,
+                CouncilName = item.Council.CouncilName,
                 Status = "Pending Inspection",
                 RegistrationDate = string.Format("{0: dd MMM yyyy}", item.RegistrationDate),
-                Action = action
+                Manage = action
             });
         }
 
@@ -536,7 +536,7 @@ public class InstitutionController : Controller
             else
             {
                 TempData["ErrorMessage"] = SystemMessages.Message.UpdateFailed;
-                return RedirectToAction("edit", "institution", new { institutionid = emailInput?.InstitutionId ?? 0, flag = 0 });
+                return RedirectToAction("edit", "institution", new { id = emailInput?.InstitutionId ?? 0, flag = 0 });
             }
         }
         catch (Exception ex)
@@ -544,7 +544,7 @@ public class InstitutionController : Controller
             _logger.LogError(3000, ex, "InstitutionController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             TempData["ErrorMessage"] = SystemMessages.Message.ErrorMessage;
-            return RedirectToAction("edit", "institution", new { institutionid = emailInput?.InstitutionId ?? 0, flag = 0 });
+            return RedirectToAction("edit", "institution", new { id = emailInput?.InstitutionId ?? 0, flag = 0 });
         }
     }
 

@@ -60,6 +60,7 @@ namespace ALVINEX.Controllers
             try
             {
                 bool result = await _province.Save(SetAudit(input));
+                if (!result) await SetViewBag(input.CountryId);
 
                 ModelState.AddModelError("", result ? string.Empty : SystemMessages.Message.AddAlreadyExist);
                 return !result ? View(input) : RedirectToAction("provincelist", "province");
@@ -105,6 +106,7 @@ namespace ALVINEX.Controllers
             try
             {
                 bool result = await _province.Update(SetAudit(input));
+                if (!result) await SetViewBag(input.CountryId);
 
                 ModelState.AddModelError("", result ? string.Empty : SystemMessages.Message.UpdateAlreadyExist);
                 return !result ? View("edit", input) : RedirectToAction("provincelist", "province");

@@ -127,7 +127,7 @@ namespace ALVINEX.Controllers.Admin
             try
             {
                 // Call the optimized method with SQL-level pagination, search, sorting
-                var (data, recordsFiltered, recordsTotal) = await _institution.GetByStatusOptimized(
+                var (data, recordsTotal, recordsFiltered) = await _institution.GetByStatusOptimized(
                     true,
                     request.PageNumber,
                     request.PageSize,
