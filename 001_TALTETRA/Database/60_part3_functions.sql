@@ -183,8 +183,8 @@ CREATE OR REPLACE FUNCTION Proc_Certificate_ResetSurveyPending(p_certificateid i
 WITH u AS (UPDATE Certificate SET SurveyStatus = 'Pending', HasCompletedSurvey = false, DateLastUpdatedUtc = now() WHERE CertificateId = $1 RETURNING 1)
 SELECT count(*)::integer FROM u $$;
 CREATE OR REPLACE FUNCTION Proc_Institution_UpdateStatusOnCertPrinted(p_institutionid bigint, p_createdby text) RETURNS integer LANGUAGE sql AS $$
-WITH u AS (UPDATE Institution SET StatusId = s.StatusId, UpdatedBy = $2, DateLastUpdatedUtc = now() FROM RegistrationStatus s
-  WHERE InstitutionId = $1 AND s.StatusName = 'Registered' RETURNING 1) SELECT count(*)::integer FROM u $$;
+WITH u AS (UPDATE Institution SET StatusId = s.StatusId, RegistrationDate = coalesce(RegistrationDate, now()), UpdatedBy = $2, DateLastUpdatedUtc = now()
+  FROM RegistrationStatus s WHERE InstitutionId = $1 AND lower(s.StatusName) = 'registered' RETURNING 1) SELECT count(*)::integer FROM u $$;
 -- gives the institution's latest certificate a serial number unless it has one (creating the certificate if none), returns its number
 CREATE OR REPLACE FUNCTION Proc_Certificate_SerialNo_Gen(p_institutionid bigint, p_createdby text) RETURNS integer LANGUAGE plpgsql AS $$
 DECLARE v_id integer; v_no integer;

@@ -36,8 +36,8 @@ namespace MailCommunication
                     response.ErrorMessage = $"Mail template {request.MailId} not found";
                     return response;
                 }
-                response.Subject = string.Format(template.Subject, request.Data);
-                response.Content = string.Format(template.Body, request.Data);
+                response.Subject = string.Format(template.Subject, request.Data ?? Array.Empty<object>());
+                response.Content = string.Format(template.Body, request.Data ?? Array.Empty<object>());
 
                 var setting = config.MailSetting;
                 using var message = new MailMessage
