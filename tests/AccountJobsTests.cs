@@ -16,6 +16,16 @@ public class AccountJobsTests(AppFixture app)
 
     public static async Task<string> Text(HttpResponseMessage response) => WebUtility.HtmlDecode(await response.Content.ReadAsStringAsync());
 
+    /// <summary>The hidden inputs of a form page (other than the anti-forgery token), to post back with the visible fields.</summary>
+    public static async Task<Dictionary<string, string>> Hidden(HttpClient client, string url, Dictionary<string, string> fields = null)
+    {
+        var page = await client.GetStringAsync(url);
+        var hidden = Regex.Matches(page, "<input[^>]*type=\"hidden\"[^>]*>").Select(m => m.Value).Where(i => !i.Contains("__RequestVerificationToken"))
+            .ToDictionary(i => Regex.Match(i, "name=\"([^\"]+)\"").Groups[1].Value, i => WebUtility.HtmlDecode(Regex.Match(i, "value=\"([^\"]*)\"").Groups[1].Value));
+        foreach (var field in fields ?? new()) hidden[field.Key] = field.Value;
+        return hidden;
+    }
+
     /// <summary>Adds a staff user through Profile/Add as the administrator; the user name is also the e-mail address.</summary>
     public static async Task<string> AddUser(AppFixture app, int roleId, string lastName = "Tester")
     {
@@ -29,6 +39,9 @@ public class AccountJobsTests(AppFixture app)
         return user;
     }
 
+    /// <summary>The mail sink's output with quoted-printable soft line breaks and "=3D" undone.</summary>
+    private string Mail() => Regex.Replace(app.Mail.Output, "='\\s*b'", "").Replace("=3D", "=");
+
     [Fact]
     public async Task ForgotPasswordMailsANewPasswordThatSignsIn()
     {
@@ -36,7 +49,7 @@ public class AccountJobsTests(AppFixture app)
         var client = app.CreateClient(new() { AllowAutoRedirect = false });
         var response = await AppFixture.PostForm(client, "/Account/ForgotPassword", new() { ["UserName"] = user });
         Assert.Contains("The email was sent.", await Text(response));
-        var password = Regex.Match(app.Mail.Output.Replace("=\n", ""), $"User name: {Regex.Escape(user)}<br/>New password: (\\w+)").Groups[1].Value;
+        var password = Regex.Match(Mail(), $"User name: {Regex.Escape(user)}<br/>New password: (\\w+)").Groups[1].Value;
         Assert.NotEmpty(password);
         await app.SignIn(user, password);
     }
@@ -54,7 +67,7 @@ public class AccountJobsTests(AppFixture app)
     {
         var user = await AddUser(app, 1);
         var client = await app.SignIn(user, Password);
-        var response = await AppFixture.PostForm(client, "/Account/ChangePassword", new() { ["OldPassword"] = Password, ["Password"] = "Changed#2026", ["ConfirmPassword"] = "Changed#2026" });
+        var response = await AppFixture.PostForm(client, "/Account/ChangePassword", await Hidden(client, "/Account/ChangePassword", new() { ["OldPassword"] = Password, ["Password"] = "Changed#2026", ["ConfirmPassword"] = "Changed#2026" }));
         Assert.Contains(SystemMessages.Message.PasswordUpdateSuccesful, await Text(response));
         await app.SignIn(user, "Changed#2026");
     }
@@ -68,15 +81,18 @@ public class AccountJobsTests(AppFixture app)
     {
         var user = await AddUser(app, 1);
         var client = await app.SignIn(user, Password);
-        var response = await AppFixture.PostForm(client, "/Account/ChangePassword", new() { ["OldPassword"] = old, ["Password"] = password, ["ConfirmPassword"] = confirm });
-        var expected = (string)typeof(SystemMessages.Message).GetField(message).GetValue(null);
+        var response = await AppFixture.PostForm(client, "/Account/ChangePassword", await Hidden(client, "/Account/ChangePassword", new() { ["OldPassword"] = old, ["Password"] = password, ["ConfirmPassword"] = confirm }));
+        var expected = (string)typeof(SystemMessages.Message).GetProperty(message).GetValue(null);
         Assert.Contains(string.Format(expected, 8), await Text(response));
         await app.SignIn(user, Password);
     }
 
+    private static readonly string AvatarFolder = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/Data/Avatar");
+
     private static async Task<HttpResponseMessage> PostAvatar(HttpClient client, int width, int height)
     {
         var page = await client.GetStringAsync("/Account/UploadAvatar");
+        Directory.CreateDirectory(AvatarFolder);
         var png = new MemoryStream();
         new Image<Rgba32>(width, height).SaveAsPng(png);
         var file = new ByteArrayContent(png.ToArray());
@@ -93,9 +109,14 @@ public class AccountJobsTests(AppFixture app)
     [Fact]
     public async Task UploadAvatarSavesThePictureAndRefusesAnOversizedOne()
     {
-        var client = await app.SignIn(await AddUser(app, 1), Password);
+        var user = await AddUser(app, 1);
+        var client = await app.SignIn(user, Password);
         Assert.Contains(SystemMessages.Message.UploadPictureSuccessful, await Text(await PostAvatar(client, 20, 20)));
         Assert.Contains("Your image should not be more than", await Text(await PostAvatar(client, 2000, 10)));
+        var avatar = (await app.Service<IPersonLoginBL>().GetByUsername(new PersonLogin { UserName = user })).Person.AvatarImage;
+        var file = Path.Combine(AvatarFolder, Path.GetFileName(avatar));
+        Assert.True(File.Exists(file));
+        File.Delete(file);
     }
 
     [Fact]
@@ -104,9 +125,9 @@ public class AccountJobsTests(AppFixture app)
         var user = await AddUser(app, 1);
         var client = await app.SignIn(user, Password);
         var newEmail = $"n{Unique()}@test.local";
-        var response = await AppFixture.PostForm(client, "/Account/ChangeEmail", new() { ["OldEmail"] = user, ["NewEmail"] = newEmail, ["ConfirmNewPassword"] = newEmail });
+        var response = await AppFixture.PostForm(client, "/Account/ChangeEmail", await Hidden(client, "/Account/ChangeEmail", new() { ["NewEmail"] = newEmail, ["ConfirmNewPassword"] = newEmail }));
         Assert.Contains("A verification link has been sent", await Text(response));
-        var link = Regex.Match(app.Mail.Output.Replace("=\n", "").Replace("=3D", "="), $"to {Regex.Escape(newEmail)}.*?href=\"https?://[^/]+(/practitioner/verify-email-change\\?token=[0-9a-f-]+)\"", RegexOptions.Singleline).Groups[1].Value;
+        var link = Regex.Match(Mail(), $"to {Regex.Escape(newEmail)}.*?href=\"https?://[^/]+(/practitioner/verify-email-change\\?token=[0-9a-f-]+)\"", RegexOptions.Singleline).Groups[1].Value;
         Assert.Contains("successfully updated", await Text(await app.CreateClient().GetAsync(link)));
         await app.SignIn(newEmail, Password);
     }
@@ -116,9 +137,9 @@ public class AccountJobsTests(AppFixture app)
     {
         var user = await AddUser(app, 1);
         var client = await app.SignIn(user, Password);
-        var mismatch = await AppFixture.PostForm(client, "/Account/ChangeEmail", new() { ["OldEmail"] = user, ["NewEmail"] = "a@test.local", ["ConfirmNewPassword"] = "b@test.local" });
+        var mismatch = await AppFixture.PostForm(client, "/Account/ChangeEmail", await Hidden(client, "/Account/ChangeEmail", new() { ["NewEmail"] = "a@test.local", ["ConfirmNewPassword"] = "b@test.local" }));
         Assert.Contains("Email and confirmation email do not match.", await Text(mismatch));
-        var taken = await AppFixture.PostForm(client, "/Account/ChangeEmail", new() { ["OldEmail"] = user, ["NewEmail"] = AppFixture.Admin, ["ConfirmNewPassword"] = AppFixture.Admin });
+        var taken = await AppFixture.PostForm(client, "/Account/ChangeEmail", await Hidden(client, "/Account/ChangeEmail", new() { ["NewEmail"] = AppFixture.Admin, ["ConfirmNewPassword"] = AppFixture.Admin }));
         Assert.Contains("Email address already exists", await Text(taken));
         Assert.Contains("Invalid token provided", await Text(await client.GetAsync($"/practitioner/verify-email-change?token={Guid.NewGuid()}")));
     }
@@ -148,7 +169,7 @@ public class AccountJobsTests(AppFixture app)
         var user = await AddUser(app, 3);
         var admin = await app.SignIn();
         var list = await admin.GetStringAsync("/Profile/UserList");
-        var id = Regex.Match(list, $"/profile/edit/(\\d+)\"[^<]*</a></td>\\s*<td>[^<]*</td>\\s*<td>{Regex.Escape(user)}<", RegexOptions.IgnoreCase).Groups[1].Value;
+        var id = Regex.Match(list, $"/profile/edit/(\\d+)'[^<]*</a></td>\\s*<td>[^<]*</td>\\s*<td>{Regex.Escape(user)}<", RegexOptions.IgnoreCase).Groups[1].Value;
         Assert.NotEmpty(id);
         var renamed = $"Renamed{Unique()}";
         var response = await AppFixture.PostForm(admin, "/Profile/Edit", new() { ["PersonId"] = id, ["FirstName"] = "Test", ["LastName"] = renamed, ["Login.RoleId"] = "1", ["Login.StatusId"] = "1" }, $"/Profile/Edit/{id}");

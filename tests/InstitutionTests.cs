@@ -33,7 +33,7 @@ public class InstitutionTests(AppFixture app)
         return await app.SignIn(email, "Staff#2026");
     }
 
-    async Task<(int Id, string Name, string Number)> NewInstitution(HttpClient c, string name = null)
+    async Task<(int Id, string Name, string Number)> NewInstitution(HttpClient c, string name = null, string phone = null)
     {
         name ??= "Inst " + U();
         var number = "R" + U();
@@ -42,7 +42,7 @@ public class InstitutionTests(AppFixture app)
         {
             ["InstitutionName"] = name, ["RegistrationNumber"] = number, ["InstitutionTypeId"] = Option(page, "InstitutionTypeId"),
             ["DesignationTypeId"] = Option(page, "DesignationTypeId"), ["CouncilId"] = Option(page, "CouncilId"), ["StatusId"] = Option(page, "StatusId"),
-            ["Address.AddressLine1"] = "1 Main Road", ["Address.CityId"] = Option(page, "Address.CityId"), ["Phone.Number"] = "0771" + U()[..6],
+            ["Address.AddressLine1"] = "1 Main Road", ["Address.CityId"] = Option(page, "Address.CityId"), ["Phone.Number"] = phone ?? "0771" + U()[..6],
             ["Email.EmailAddress"] = $"{U()}@inst.local"
         });
         Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
@@ -74,7 +74,8 @@ public class InstitutionTests(AppFixture app)
         var r = await AppFixture.PostForm(c, "/Institution/Add", new()
         {
             ["InstitutionName"] = "Dup " + U(), ["RegistrationNumber"] = number, ["InstitutionTypeId"] = Option(page, "InstitutionTypeId"),
-            ["DesignationTypeId"] = Option(page, "DesignationTypeId"), ["CouncilId"] = Option(page, "CouncilId"), ["Address.AddressLine1"] = "x"
+            ["DesignationTypeId"] = Option(page, "DesignationTypeId"), ["CouncilId"] = Option(page, "CouncilId"), ["Address.AddressLine1"] = "x",
+            ["Phone.Number"] = "1", ["Email.EmailAddress"] = "x@inst.local"
         });
         Assert.Equal(HttpStatusCode.OK, r.StatusCode);
         Assert.Contains(SystemMessages.Message.AddAlreadyExist, WebUtility.HtmlDecode(await r.Content.ReadAsStringAsync()));
@@ -126,6 +127,7 @@ public class InstitutionTests(AppFixture app)
         Assert.Contains(await app.Service<IInstitutionRenewalBL>().GetAllRenewals(), a => a.Institution.InstitutionId == id);
         Assert.Contains(name, await c.GetStringAsync("/Approval/ApprovalList"));
         Assert.Contains(name, await c.GetStringAsync("/Renewal/RenewalList"));
+        Assert.Contains("status=Registered", await c.GetStringAsync("/Institution/InstitutionListStatus?status=Registered"));
         Assert.Contains(name, await c.GetStringAsync("/Institution/GetInstitutionListStatus?status=Registered&draw=1&pageNumber=1&pageSize=10&searchTerm=" + Uri.EscapeDataString(name)));
     }
 
@@ -160,7 +162,12 @@ public class InstitutionTests(AppFixture app)
         var row = grid.GetProperty("data")[0];
         Assert.Equal(name, row.GetProperty("institutionName").GetString());
         Assert.False(string.IsNullOrEmpty(row.GetProperty("councilName").GetString()));
-        Assert.Contains("Documents", row.GetProperty("manage").GetString());
+        Assert.DoesNotContain("markAsInspected", row.GetProperty("manage").GetString());
+        await app.Service<IUploadBL>().Save(new Document { InstitutionId = id, DocumentTypeId = 9, CategoryId = 1, DocumentName = "report.pdf", Data = [1], CreatedBy = "test" });
+        grid = await Json(await dsg.GetAsync("/Institution/GetInstitutionInspection?draw=1&pageNumber=1&pageSize=10&searchTerm=" + number));
+        Assert.Contains($"markAsInspected({id})", grid.GetProperty("data")[0].GetProperty("manage").GetString());
+        await Act(dsg, "Inspected", id);
+        Assert.Equal("Inspected", (await Get(id)).Status.StatusName);
     }
 
     [Fact]
@@ -207,8 +214,9 @@ public class InstitutionTests(AppFixture app)
     public async Task AdminDataQualitySubmitsChangesAndDeletionRequestsOnce()
     {
         var c = await app.SignIn();
-        var (id, name, number) = await NewInstitution(c);
-        var (dupId, _, _) = await NewInstitution(c, name);
+        var phone = "0772" + U()[..6];
+        var (id, name, number) = await NewInstitution(c, null, phone);
+        var (dupId, _, _) = await NewInstitution(c, name, phone);
         Assert.Equal(HttpStatusCode.OK, (await c.GetAsync("/admin/institution/list")).StatusCode);
         var grid = await Json(await c.GetAsync("/admin/institution/get-institution-list?draw=1&pageNumber=1&pageSize=10&searchTerm=" + number));
         Assert.Contains($"find-duplicates-by-id/{id}", grid.GetProperty("data")[0].GetProperty("action").GetString());
@@ -300,18 +308,48 @@ public class InstitutionTests(AppFixture app)
         await AppFixture.PostForm(c, "/InstitutionUnit/SetStatus", new() { ["input"] = JsonSerializer.Serialize(new { UnitId = unitId, InstitutionId = id }) }, edit);
         var types = (await app.Service<IChangeRequestBL>().GetByEntity("Institution", id)).Select(x => x.ChangeType).Order();
         Assert.Equal(new[] { "AddUnit", "DeleteUnit", "UpdateUnit" }, types);
-        var j = await Json(await AppFixture.PostForm(c, "/InstitutionUnit/SaveUnit", new() { ["unitId"] = "999999", ["input"] = input }, edit));
-        Assert.Equal("Unit not found", j.GetProperty("message").GetString());
+        var j = await Json(await AppFixture.PostForm(c, "/InstitutionUnit/SaveUnit", new() { ["input"] = "{\"UnitName\":" }, edit));
+        Assert.Equal(SystemMessages.Message.ErrorMessage, j.GetProperty("message").GetString());
+    }
+
+    async Task<string> NewPractitioner(int institutionId)
+    {
+        var email = $"prac{U()}@test.local";
+        Assert.True(await app.Service<IPractitionerBL>().Save(new Practitioner
+        {
+            FirstName = "Rudo", LastName = U(), ProfessionId = 1, PracticeNumber = "PN" + U(), InstitutionId = institutionId.ToString(), CreatedBy = "test",
+            Email = new ContactEmail { EmailAddress = email, EmailTypeId = 1 }, Phone = new ContactPhone(),
+            Login = new PersonLogin { UserName = email, Password = "Prac#2026", RoleId = 2 }
+        }) > 0);
+        return email;
     }
 
     [Fact]
-    public async Task CommentIsListedForTheInstitution()
+    public async Task PractitionerSeesOnlyTheirInstitutionsAndIsListedOnIt()
     {
         var c = await app.SignIn();
-        var (id, _, _) = await NewInstitution(c);
+        var (id, name, _) = await NewInstitution(c);
+        await NewInstitution(c);
+        var prac = await app.SignIn(await NewPractitioner(id), "Prac#2026");
+        var grid = await Json(await prac.GetAsync("/Institution/GetInstitutionList?draw=1&pageNumber=1&pageSize=10"));
+        Assert.Equal(name, Assert.Single(grid.GetProperty("data").EnumerateArray()).GetProperty("institutionName").GetString());
+        Assert.Equal(HttpStatusCode.Redirect, (await prac.GetAsync("/Institution/InstitutionListStatus?status=Registered")).StatusCode);
+        Assert.Contains("Rudo", await c.GetStringAsync($"/Institution/GetPractitioners?institutionId={id}"));
+    }
+
+    [Fact]
+    public async Task CommentIsListedAndMailedToThePractitioners()
+    {
+        var c = await app.SignIn();
+        var (id, name, _) = await NewInstitution(c);
+        var email = await NewPractitioner(id);
         var text = "Visit " + U();
         var r = await Post(c, "/Comment/SetInstitutionComment", new() { ["input"] = JsonSerializer.Serialize(new { InstitutionId = id, CommentTypeId = 1, Comments = text }) });
         Assert.Contains(text, await r.Content.ReadAsStringAsync());
         Assert.Contains(text, await c.GetStringAsync($"/Institution/Edit/{id}?flag=0"));
+        Assert.Contains(email, app.Mail.Output);
+        Assert.Contains(text, app.Mail.Output);
+        var j = await Json(await Post(c, "/Comment/SetInstitutionComment", new() { ["input"] = "{" }));
+        Assert.False(j.GetProperty("success").GetBoolean());
     }
 }

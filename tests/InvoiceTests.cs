@@ -13,10 +13,6 @@ public class InvoiceTests(AppFixture app)
 {
     private static string Id(string page, string pattern) => Regex.Match(page, pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
 
-    private static Dictionary<string, string> Hidden(string page) => Regex.Matches(page, "<input[^>]*type=\"hidden\"[^>]*>").Select(m => m.Value)
-        .Where(i => !i.Contains("__RequestVerificationToken"))
-        .ToDictionary(i => Regex.Match(i, "name=\"([^\"]+)\"").Groups[1].Value, i => WebUtility.HtmlDecode(Regex.Match(i, "value=\"([^\"]*)\"").Groups[1].Value));
-
     /// <summary>A new institution and an outstanding invoice for it, raised through Invoice/Create with a fee that fits every institution.</summary>
     private async Task<(long InvoiceId, string Institution)> NewInvoice(HttpClient admin)
     {
@@ -52,7 +48,7 @@ public class InvoiceTests(AppFixture app)
         var admin = await app.SignIn();
         var name = $"Org {AccountJobsTests.Unique()}";
         Assert.Equal(HttpStatusCode.Redirect, (await AppFixture.PostForm(admin, "/Organisation/Add", new() { ["OrganisationName"] = name, ["OrganisationCode"] = "BP1", ["EmailAddress"] = "org@test.local" })).StatusCode);
-        var id = Id(await admin.GetStringAsync("/Organisation/OrgList"), $"/organisation/edit/(\\d+)\"(?:(?!</tr>).)*<td>{name}</td>");
+        var id = Id(await admin.GetStringAsync("/Organisation/OrgList"), $"/organisation/edit/(\\d+)'(?:(?!</tr>).)*<td>{name}</td>");
         var edited = await AppFixture.PostForm(admin, "/Organisation/Edit", new() { ["OrganisationId"] = id, ["OrganisationName"] = name + " Ltd", ["TelephoneNumber"] = "0242000000" }, $"/Organisation/Edit/{id}");
         Assert.Equal(HttpStatusCode.Redirect, edited.StatusCode);
         Assert.Contains("0242000000", await admin.GetStringAsync("/Organisation/OrgList"));
@@ -63,8 +59,7 @@ public class InvoiceTests(AppFixture app)
         Assert.Equal(HttpStatusCode.Redirect, added.StatusCode);
         var addressId = Id(await admin.GetStringAsync($"/Organisation/AddressList/{id}"), @"addId=([0-9a-f-]{36})");
         var form = $"/Organisation/EditAddress/{id}?addId={addressId}";
-        var fields = Hidden(await admin.GetStringAsync(form));
-        fields["AddressTypeId"] = "1"; fields["CityId"] = "1"; fields["AddressLine1"] = "9 Side Street"; fields["Active"] = "true";
+        var fields = await AccountJobsTests.Hidden(admin, form, new() { ["AddressTypeId"] = "1", ["CityId"] = "1", ["AddressLine1"] = "9 Side Street", ["Active"] = "true" });
         Assert.Equal(HttpStatusCode.Redirect, (await AppFixture.PostForm(admin, "/Organisation/EditAddress", fields, form)).StatusCode);
         var list = await admin.GetStringAsync($"/Organisation/AddressList/{id}");
         Assert.Contains("9 Side Street", list);
@@ -79,7 +74,7 @@ public class InvoiceTests(AppFixture app)
         var fields = new Dictionary<string, string> { ["OrganisationId"] = "1", ["BankId"] = "1", ["AccountTypeId"] = "1", ["AccountName"] = "Registry", ["AccountNumber"] = number, ["BranchName"] = "Main" };
         Assert.Equal(HttpStatusCode.Redirect, (await AppFixture.PostForm(admin, "/BankAccount/Add", new(fields), "/BankAccount/Add/1")).StatusCode);
         Assert.Contains(SystemMessages.Message.AddAlreadyExist, await AccountJobsTests.Text(await AppFixture.PostForm(admin, "/BankAccount/Add", new(fields), "/BankAccount/Add/1")));
-        var id = Id(await admin.GetStringAsync("/BankAccount/AccountList/1"), $"/bankaccount/edit/(\\d+)\\?orgId=1\"(?:(?!</tr>).)*<td>{number}</td>");
+        var id = Id(await admin.GetStringAsync("/BankAccount/AccountList/1"), $"/bankaccount/edit/(\\d+)\\?orgId=1'(?:(?!</tr>).)*<td>{number}</td>");
         var edit = $"/BankAccount/Edit/{id}?orgId=1";
         var edited = new Dictionary<string, string>(fields) { ["BankAccountId"] = id, ["Active"] = "true", ["BranchName"] = "Branch " + number };
         Assert.Equal(HttpStatusCode.Redirect, (await AppFixture.PostForm(admin, "/BankAccount/Edit", edited, edit)).StatusCode);
@@ -105,7 +100,7 @@ public class InvoiceTests(AppFixture app)
         var admin = await app.SignIn();
         var (invoiceId, _) = await NewInvoice(admin);
         var payPage = $"/Invoice/Pay/{invoiceId}?forex=true";
-        var response = await AppFixture.PostForm(admin, "/Invoice/Pay", Hidden(await admin.GetStringAsync(payPage)), payPage);
+        var response = await AppFixture.PostForm(admin, "/Invoice/Pay", await AccountJobsTests.Hidden(admin, payPage), payPage);
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
         var processed = response.Headers.Location!.PathAndQuery;
         Assert.StartsWith($"/invoice/processed/{invoiceId}?reference=INV", processed);
@@ -129,9 +124,10 @@ public class InvoiceTests(AppFixture app)
         var (invoiceId, _) = await NewInvoice(await app.SignIn());
         var finance = await app.SignIn(await AccountJobsTests.AddUser(app, 3), AccountJobsTests.Password);
         var form = $"/Invoice/UpdateInvoiceStatus/{invoiceId}";
-        var fields = Hidden(await finance.GetStringAsync(form));
-        fields["Payment.PaymentTypeId"] = "1"; fields["Payment.TransactionReferenceNo"] = "EFT-1"; fields["Payment.DatePaidUtc"] = "2026-01-05";
-        fields["PaymentInForex"] = "false"; fields["ExchangeRate"] = ""; fields["TotalIncludingVAT"] = "100";
+        var fields = await AccountJobsTests.Hidden(finance, form, new()
+        {
+            ["Payment.PaymentTypeId"] = "1", ["Payment.TransactionReferenceNo"] = "EFT-1", ["Payment.DatePaidUtc"] = "2026-01-05", ["PaymentInForex"] = "false", ["ExchangeRate"] = "", ["TotalIncludingVAT"] = "100"
+        });
         Assert.Contains("Please provide Exchange Rate for this invoice.", await AccountJobsTests.Text(await AppFixture.PostForm(finance, form, new(fields))));
         fields["PaymentInForex"] = "true"; fields["TotalIncludingVAT"] = "0";
         Assert.Contains("Amount should be greater than ZERO.", await AccountJobsTests.Text(await AppFixture.PostForm(finance, form, new(fields))));

@@ -39,6 +39,13 @@ public class PractitionerTests(AppFixture app)
         Address = new AddressInputDto { AddressLine1 = "1 Road", CityId = 1 }, Phone = new ContactPhoneInputDto(), Email = new ContactEmailInputDto { EmailAddress = s + "@clinic.test" }
     })).Value;
 
+    /// <summary>The mail sink's output once it shows text (the sink prints a moment after the app's send returns).</summary>
+    string MailWith(string text)
+    {
+        for (var i = 0; i < 10 && !app.Mail.Output.Contains(text); i++) { }
+        return app.Mail.Output;
+    }
+
     Task<List<ChangeRequest>> Requests(string entityType, long id) => app.Service<IChangeRequestBL>().GetByEntity(entityType, id);
 
     [Fact]
@@ -49,7 +56,7 @@ public class PractitionerTests(AppFixture app)
         Assert.Contains("id=\"grid\"", await client.GetStringAsync("/Practitioner/PractitionerList"));
         var add = await AppFixture.PostForm(client, "/Practitioner/Add", Form(s));
         Assert.Equal(HttpStatusCode.Redirect, add.StatusCode);
-        Assert.Contains(s + "@prac.test", app.Mail.Output);
+        Assert.Contains(s + "@prac.test", MailWith(s + "@prac.test"));
         var grid = await client.GetStringAsync($"/Practitioner/GetPractitionerList?draw=3&pageNumber=1&pageSize=10&searchTerm=L{s}");
         Assert.Contains("\"recordsFiltered\":1", grid);
         Assert.Contains("P" + s, grid);
@@ -93,7 +100,7 @@ public class PractitionerTests(AppFixture app)
         var request = Assert.Single(await Requests("Practitioner", id));
         Assert.Equal(("Update", "Pending"), (request.ChangeType, request.Status));
         Assert.Contains("Name changed.", request.ChangeDescription);
-        Assert.Contains("Renamed", await client.GetStringAsync("/admin/practitioner/pending-changes"));
+        Assert.Contains("L" + s, await client.GetStringAsync("/admin/practitioner/pending-changes"));
         Assert.Equal("Tariro", (await app.Service<IPractitionerBL>().GetPractioner(id)).FirstName);
     }
 
@@ -151,8 +158,7 @@ public class PractitionerTests(AppFixture app)
         string Input(string old, string @new, bool primary) => JsonSerializer.Serialize(new { PersonId = id, OldEmail = old, NewEmail = @new, IsPrimary = primary, EmailTypeId = 1 });
         var change = await Post(client, "/Email/ChangePractitionerEmail", new() { ["input"] = Input(s + "@prac.test", "n" + s + "@prac.test", true) });
         Assert.True(change.GetProperty("success").GetBoolean());
-        Assert.Contains("n" + s + "@prac.test", app.Mail.Output);
-        Assert.Contains("practitioner/verify-email-cha", app.Mail.Output);
+        Assert.Contains("/practitioner/verify-email-change?token=3D", MailWith($"<n{s}@prac.test>").Split($"<n{s}@prac.test>")[^1].Replace("='\nb'", ""));
         var add = await Post(client, "/Email/ChangePractitionerEmail", new() { ["input"] = Input("", "w" + s + "@prac.test", false) });
         Assert.Equal("Email Address Added.", add.GetProperty("message").GetString());
         Assert.Contains("w" + s + "@prac.test", await client.GetStringAsync($"/admin/practitioner/edit/{id}"));

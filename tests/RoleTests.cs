@@ -10,7 +10,7 @@ public class RoleTests(AppFixture app)
     {
         var response = await AppFixture.PostForm(admin, "/Role/Add", new() { ["RoleName"] = name, ["RoleDescription"] = "Test role", ["ReadWrite"] = "true" });
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
-        return Regex.Match(await admin.GetStringAsync("/Role/RoleList"), $"/role/edit/(\\d+)\"(?:(?!</tr>).)*<td>{name}</td>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+        return Regex.Match(await admin.GetStringAsync("/Role/RoleList"), $"/role/edit/(\\d+)'(?:(?!</tr>).)*<td>{name}</td>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
     }
 
     [Fact]

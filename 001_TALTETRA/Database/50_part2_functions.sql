@@ -366,11 +366,11 @@ CREATE FUNCTION Proc_Practitioner_Insert(p_genderid integer, p_raceid integer, p
 DECLARE v bigint;
 BEGIN
   IF EXISTS (SELECT 1 FROM PersonEmail pe JOIN ContactEmail e ON e.EmailId = pe.EmailId WHERE lower(e.EmailAddress) = lower(p_emailaddress))
-    OR EXISTS (SELECT 1 FROM PersonLogin WHERE lower(UserName) = lower(p_username)) THEN RETURN -1; END IF;
+    OR EXISTS (SELECT 1 FROM PersonLogin WHERE lower(UserName) = lower(coalesce(p_username, p_emailaddress))) THEN RETURN -1; END IF;
   INSERT INTO Person(FirstName, MiddleName, LastName, DateOfBirth, GenderId, RaceId, TitleId, CreatedBy)
   VALUES (coalesce(p_firstname, ''), p_middlename, p_lastname, p_dateofbirth, p_genderid, p_raceid, p_titleid, p_createdby) RETURNING PersonId INTO v;
   INSERT INTO PersonLogin(PersonId, UserName, PasswordSalt, Password, StatusId, RoleId, CreatedBy)
-  VALUES (v, p_username, p_passwordsalt, p_password, p_loginstatusid, p_roleid, p_createdby);
+  VALUES (v, coalesce(p_username, p_emailaddress), p_passwordsalt, p_password, p_loginstatusid, p_roleid, p_createdby);
   INSERT INTO PersonEmail(EmailId, PersonId) SELECT Proc_ContactEmail_Insert(p_emailtypeid, p_emailaddress, true, p_createdby), v;
   IF coalesce(p_number, '') <> '' THEN
     INSERT INTO PersonPhone(PhoneId, PersonId) SELECT Proc_ContactPhone_Insert(p_phonetypeid, p_countryid, p_number, true, p_createdby), v;

@@ -191,9 +191,9 @@ DECLARE v_id integer; v_no integer;
 BEGIN
   SELECT CertificateId, split_part(CertSerialNumber, '/', 1)::integer INTO v_id, v_no FROM Certificate WHERE InstitutionId = p_institutionid ORDER BY CertificateId DESC LIMIT 1;
   IF v_id IS NULL THEN
-    INSERT INTO Certificate(InstitutionId, CreatedBy) VALUES (p_institutionid, p_createdby) RETURNING CertificateId INTO v_id;
+    INSERT INTO Certificate(InstitutionId, CreatedBy) SELECT p_institutionid, p_createdby FROM Institution WHERE InstitutionId = p_institutionid RETURNING CertificateId INTO v_id;
   END IF;
-  IF v_no IS NULL THEN
+  IF v_no IS NULL AND v_id IS NOT NULL THEN
     SELECT coalesce(max(split_part(CertSerialNumber, '/', 1)::integer), 0) + 1 INTO v_no FROM Certificate
       WHERE CertSerialNumber IS NOT NULL AND extract(year FROM CertDateIssued) = extract(year FROM now());
     UPDATE Certificate SET CertSerialNumber = lpad(v_no::text, 5, '0') || '/' || extract(year FROM now()), SerialNo = lpad(v_no::text, 5, '0') || '/' || extract(year FROM now()),

@@ -6,7 +6,7 @@ using TALTETRA.Services;
 
 var builder = WebApplication.CreateBuilder(args);
 
-builder.Services.AddControllersWithViews();
+builder.Services.AddControllersWithViews(o => o.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true);
 builder.Services.AddDataAccessServices().RegisterApplicationServices().AddEncryptionService();
 builder.Services.AddScoped<IMailTemplateBL, MailTemplateBL>();
 builder.Services.AddScoped<IMailService, MailService>();

@@ -228,6 +228,7 @@ public class InvoiceController : Controller
         this.ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
       }
 
+      await SetViewBags();
       return View(input);
     }
 

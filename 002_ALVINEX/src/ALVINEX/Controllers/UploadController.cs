@@ -460,7 +460,7 @@ namespace ALVINEX.Controllers
                 var resultData = await _document.Update(SetAudit(input));
                 if (resultData > 0)
                 {
-                    return RedirectToAction("documentlist", "upload");
+                    return RedirectToAction("documentlist", "upload", new { id = input.InstitutionId });
                 }
                 ModelState.AddModelError("", resultData > 0 ? string.Empty : SystemMessages.Message.UpdateFailed);
                

@@ -121,7 +121,7 @@ namespace ALVINEX.Controllers
             var currentUserId = LoggedInUser.PersonId;
             var recordsFiltered = 0;
             var recordsTotal = 0;
-            (List<UserNotification> data, int recordsFiltered, int recordsTotal) result = await _notificationService.GetByPersonIdPaged(currentUserId, request.PageNumber, request.PageSize, request.SearchTerm, request.SortColumn, request.SortOrder);
+            (List<UserNotification> data, int recordsTotal, int recordsFiltered) result = await _notificationService.GetByPersonIdPaged(currentUserId, request.PageNumber, request.PageSize, request.SearchTerm, request.SortColumn, request.SortOrder);
             // Each row carries the column keys the table expects: action, subject, dateCreated and
             // isRead. The space after the colon is a literal in the format, so a value prints as "
             // 05 Mar 2024 14:07". The stored UTC value is shown without time-zone conversion.

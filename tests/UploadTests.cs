@@ -1,0 +1,84 @@
+using System.Net;
+using System.Net.Http.Headers;
+using System.Text.RegularExpressions;
+using Xunit;
+
+[Collection("app")]
+public class UploadTests(AppFixture app)
+{
+    static readonly byte[] Pdf = "%PDF-1.4 floor plan"u8.ToArray();
+
+    /// <summary>Posts Upload/Add as multipart with the add page's anti-forgery token and, when given, a PDF as FormFile.</summary>
+    static async Task<HttpResponseMessage> Add(HttpClient client, string formUrl, Dictionary<string, string> fields, byte[] file)
+    {
+        var token = Regex.Match(await client.GetStringAsync(formUrl), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        var form = new MultipartFormDataContent { { new StringContent(token), "__RequestVerificationToken" } };
+        foreach (var f in fields) form.Add(new StringContent(f.Value), f.Key);
+        if (file != null) form.Add(new ByteArrayContent(file) { Headers = { ContentType = new MediaTypeHeaderValue("application/pdf") } }, "FormFile", "plan.pdf");
+        return await client.PostAsync("/Upload/Add", form);
+    }
+
+    static bool Submitted(string page, string requirement) => Regex.IsMatch(page, $@"<td>{requirement}</td>\s*<td>Yes</td>\s*<td>Yes</td>");
+
+    [Fact]
+    public async Task UploadListDownloadEditAndDeleteAnInstitutionDocument()
+    {
+        var admin = await app.SignIn();
+        var (id, _, _) = await CertificateTests.NewInstitution();
+        Assert.False(Submitted(await admin.GetStringAsync($"/Upload/DocumentList/{id}"), "Floor Plan"));
+
+        var added = await Add(admin, $"/Upload/Add/{id}?type=Institution", new()
+        {
+            ["InstitutionId"] = id.ToString(), ["ApplicationId"] = "0", ["CategoryId"] = "1", ["DocumentTypeId"] = "4", ["DocumentDescription"] = "Ground floor"
+        }, Pdf);
+        Assert.Equal($"/upload/documentlist/{id}", added.Headers.Location?.OriginalString);
+        var list = await admin.GetStringAsync($"/Upload/DocumentList/{id}");
+        Assert.True(Submitted(list, "Floor Plan"));
+        Assert.False(Submitted(await admin.GetStringAsync($"/Upload/GetComplianceByCategory?categoryId=2&institutionId={id}"), "Floor Plan"));
+        var docId = Regex.Match(list, @"downloadfilefromdatabase/(\d+)").Groups[1].Value;
+        var file = await admin.GetAsync($"/Upload/DownloadFileFromDatabase/{docId}");
+        Assert.Equal("application/pdf", file.Content.Headers.ContentType?.MediaType);
+        Assert.Equal(Pdf, await file.Content.ReadAsByteArrayAsync());
+
+        var edit = await AppFixture.PostForm(admin, "/Upload/Edit", new()
+        {
+            ["DocumentId"] = docId, ["InstitutionId"] = id.ToString(), ["ApplicationId"] = "0", ["CategoryId"] = "1", ["DocumentTypeId"] = "4",
+            ["DocumentName"] = "floor-plan-v2", ["DocumentDescription"] = "Ground and first floor", ["DocumentFileType"] = "application/pdf", ["DocumentFileExtension"] = ".pdf"
+        }, $"/Upload/Edit/{docId}");
+        Assert.Equal($"/upload/documentlist/{id}", edit.Headers.Location?.OriginalString);
+        Assert.Contains("Ground and first floor", await admin.GetStringAsync($"/Upload/DocumentList/{id}"));
+        Assert.Equal(Pdf, await admin.GetByteArrayAsync($"/Upload/DownloadFileFromDatabase/{docId}"));
+
+        var delete = await AppFixture.PostForm(admin, "/Upload/Delete", new() { ["DocumentId"] = docId, ["InstitutionId"] = id.ToString(), ["ApplicationId"] = "0" }, $"/Upload/Delete/{docId}");
+        Assert.Equal($"/upload/documentlist/{id}", delete.Headers.Location?.OriginalString);
+        list = await admin.GetStringAsync($"/Upload/DocumentList/{id}");
+        Assert.DoesNotContain($"downloadfilefromdatabase/{docId}", list);
+        Assert.False(Submitted(list, "Floor Plan"));
+        var audit = await CertificateTests.Sql("SELECT string_agg(Operation, ',' ORDER BY AuditLogId) FROM AuditLog WHERE TableName = 'Document' AND PrimaryKeyValues = $1", id.ToString());
+        Assert.Equal("UPLOAD,DELETE", audit[0]);
+    }
+
+    [Fact]
+    public async Task AnUploadWithoutAFileShowsTheFormAgainAndStoresNothing()
+    {
+        var admin = await app.SignIn();
+        var (id, _, _) = await CertificateTests.NewInstitution();
+        var response = await Add(admin, $"/Upload/Add/{id}?type=Institution", new() { ["InstitutionId"] = id.ToString(), ["CategoryId"] = "1", ["DocumentTypeId"] = "4" }, null);
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Contains("action=\"/upload/add\"", await response.Content.ReadAsStringAsync());
+        Assert.Equal(0L, (await CertificateTests.Sql("SELECT count(*) FROM Document WHERE InstitutionId = $1", id))[0]);
+    }
+
+    [Fact]
+    public async Task ApplicationDocumentsAreListedUnderTheApplication()
+    {
+        var admin = await app.SignIn();
+        var appId = (int)(await CertificateTests.Sql("INSERT INTO Application(CouncilId, InstitutionName, InstitutionNatureId, ApplicationNatureId, StatusId) VALUES (1, 'Applicant clinic', 1, 1, 1) RETURNING ApplicationId"))[0];
+        var added = await Add(admin, $"/Upload/Add/{appId}?type=Application", new()
+        {
+            ["InstitutionId"] = "0", ["ApplicationId"] = appId.ToString(), ["CategoryId"] = "1", ["DocumentTypeId"] = "1", ["DocumentDescription"] = "Signed application"
+        }, Pdf);
+        Assert.Equal($"/upload/applicationdocumentlist/{appId}", added.Headers.Location?.OriginalString);
+        Assert.Contains("Signed application", await admin.GetStringAsync($"/Upload/ApplicationDocumentList/{appId}"));
+    }
+}
