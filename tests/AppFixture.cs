@@ -62,7 +62,11 @@ public class MailSink : IDisposable
         process.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
-        Thread.Sleep(1000);
+        for (int i = 0; i < 50; i++)
+        {
+            try { using var probe = new System.Net.Sockets.TcpClient("127.0.0.1", Port); return; }
+            catch (System.Net.Sockets.SocketException) { Thread.Sleep(200); }
+        }
     }
 
     public string Output { get { Thread.Sleep(500); lock (output) return output.ToString(); } }

@@ -183,7 +183,7 @@ public class PhoneController : Controller
 
         try
         {
-            ContactPhoneInputDto? phone = JsonSerializer.Deserialize<ContactPhoneInputDto>(input.PhoneId);
+            ContactPhoneInputDto? phone = input;
             if (phone != null)
             {
                 if (input.PhoneId != Guid.Empty) //update

@@ -225,7 +225,7 @@ namespace ALVINEX.Controllers
                                     InstitutionId = institution.InstitutionId,
                                     InstitutionName = institution.InstitutionName,
                                     RegistrationNumber = institution.RegistrationNumber,
-                                    PractitionerIds = new List<string> { dbPractitioner.PractitionerId.ToString() },
+                                    PractitionerList = new List<string> { dbPractitioner.PractitionerId.ToString() },
                                     PractitionerDetails = practitionerDetails,
                                     CreatedBy = LoggedInUser.EmailAddress
                                 });
@@ -285,7 +285,7 @@ namespace ALVINEX.Controllers
                     List<string> practitionerNames = new List<string>();
                     List<object> practitionerDetails = new List<object>();
 
-                    // Blank and unknown ids are left out of the names and details. PractitionerIds
+                    // Blank and unknown ids are left out of the names and details. PractitionerList
                     // below still stores the full raw list, so the two lists can differ in length.
                     foreach (string id in practInst.PractitionerList)
                     {
@@ -324,7 +324,7 @@ namespace ALVINEX.Controllers
                         InstitutionId = practInst.InstitutionId,
                         InstitutionName = institution.InstitutionName,
                         RegistrationNumber = institution.RegistrationNumber,
-                        PractitionerIds = practInst.PractitionerList,
+                        PractitionerList = practInst.PractitionerList,
                         PractitionerDetails = practitionerDetails,
                         CreatedBy = LoggedInUser.EmailAddress
                     });
@@ -513,7 +513,7 @@ namespace ALVINEX.Controllers
                     List<string> practitionerNames = new List<string>();
                     List<object> practitionerDetails = new List<object>();
 
-                    // Unresolved ids are dropped from the names and details, but PractitionerIds
+                    // Unresolved ids are dropped from the names and details, but PractitionerList
                     // below keeps the raw list, blanks included.
                     foreach (string id in practInst.PractitionerList)
                     {
@@ -550,7 +550,7 @@ namespace ALVINEX.Controllers
                         InstitutionId = practInst.InstitutionId,
                         InstitutionName = institution.InstitutionName,
                         RegistrationNumber = institution.RegistrationNumber,
-                        PractitionerIds = practInst.PractitionerList,
+                        PractitionerList = practInst.PractitionerList,
                         PractitionerDetails = practitionerDetails,
                         CreatedBy = LoggedInUser.EmailAddress,
                         SetAsInCharge = true
