@@ -56,6 +56,23 @@ public class ChangeRequestTests(AppFixture app)
     }
 
     [Fact]
+    public async Task ApprovingALinkOfPractitionersLinksThem()
+    {
+        var (inst, _, _) = await CertificateTests.NewInstitution();
+        var (_, practitioner, _) = await CertificateTests.NewInstitution();
+        var admin = await app.SignIn();
+        var filed = await admin.PostAsync("/PractitionerInstitution/SavePractioners", new FormUrlEncodedContent(new Dictionary<string, string> { ["input"] = $"{{\"InstitutionId\":{inst},\"PractitionerList\":[\"{practitioner}\"]}}" }));
+        Assert.Contains("true", await filed.Content.ReadAsStringAsync());
+        var requestId = (long)(await CertificateTests.Sql("SELECT max(ChangeRequestId) FROM ChangeRequest WHERE ChangeType = 'LinkPractitioners' AND EntityId = $1", (long)inst))[0];
+
+        var sg = await SecretaryGeneral();
+        Assert.Contains("Practitioners To Link", await sg.GetStringAsync($"/sg/change-request/details/{requestId}"));
+        await Post(sg, $"/sg/change-request/approve/{requestId}", "Linked");
+        Assert.Contains("Change request approved and changes applied successfully.", await sg.GetStringAsync("/sg/change-request"));
+        Assert.NotNull(await CertificateTests.Sql("SELECT 1 FROM PractitionerInstitution WHERE InstitutionId = $1 AND PractitionerId = $2", inst, practitioner));
+    }
+
+    [Fact]
     public async Task RejectingLeavesTheInstitutionAsItWas()
     {
         var sg = await SecretaryGeneral();
