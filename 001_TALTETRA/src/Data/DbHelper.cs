@@ -77,7 +77,20 @@ namespace Data.Access
         private static async Task<NpgsqlCommand> Prepare(string connectionString, string spName, object[] values)
         {
             var conn = new NpgsqlConnection(connectionString);
-            await conn.OpenAsync();
+            try
+            {
+                await conn.OpenAsync();
+                return await Build(conn, spName, values);
+            }
+            catch
+            {
+                await conn.DisposeAsync();
+                throw;
+            }
+        }
+
+        private static async Task<NpgsqlCommand> Build(NpgsqlConnection conn, string spName, object[] values)
+        {
             var args = await Signature(conn, spName);
             var cmd = new NpgsqlCommand { Connection = conn };
             var named = values.Length > 0 && values.All(v => v is DbParameter)
