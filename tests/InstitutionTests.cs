@@ -126,6 +126,7 @@ public class InstitutionTests(AppFixture app)
         Assert.Contains(await app.Service<IInstitutionApprovalBL>().GetAllApprovals(), a => a.Institution.InstitutionId == id);
         Assert.Contains(await app.Service<IInstitutionRenewalBL>().GetAllRenewals(), a => a.Institution.InstitutionId == id);
         Assert.Contains(name, await c.GetStringAsync("/Approval/ApprovalList"));
+        Assert.Equal($"/institution/edit/{id}", (await c.GetAsync($"/Approval/Edit/{id}")).Headers.Location?.OriginalString);
         Assert.Contains(name, await c.GetStringAsync("/Renewal/RenewalList"));
         Assert.Contains("status=Registered", await c.GetStringAsync("/Institution/InstitutionListStatus?status=Registered"));
         Assert.Contains(name, await c.GetStringAsync("/Institution/GetInstitutionListStatus?status=Registered&draw=1&pageNumber=1&pageSize=10&searchTerm=" + Uri.EscapeDataString(name)));

@@ -403,10 +403,10 @@ WITH i AS (INSERT INTO PractitionerInstitution(PractitionerId, InstitutionId, Cr
   SELECT DISTINCT p_practitionerid, trim(x::text)::integer, p_createdby FROM unnest(xpath('/Items/Item/Id/text()', p_dataxml::xml)) x
   WHERE trim(x::text) ~ '^[0-9]+$' ON CONFLICT DO NOTHING RETURNING 1)
 SELECT count(*)::integer FROM i $$;
-CREATE FUNCTION Proc_PractitionerInstitution_GetById(p_practitionerid bigint) RETURNS TABLE(EndDate timestamp, InstitutionTypeName text,
+CREATE FUNCTION Proc_PractitionerInstitution_GetById(p_practitionerid bigint) RETURNS TABLE(StartDate timestamp, EndDate timestamp, InstitutionTypeName text,
   InstitutionSubTypeName text, DesignationTypeName text, CouncilName text, InstitutionName text, RegistrationNumber text, RegistrationDate timestamp,
   StatusName text, NatureOfInstitution text, InstitutionId integer, PractitionerId bigint, PractitionerInstitutionId bigint) LANGUAGE sql AS $$
-SELECT pi.EndDate, r.InstitutionTypeName, r.InstitutionSubTypeName, r.DesignationTypeName, r.CouncilName, r.InstitutionName,
+SELECT pi.StartDate, pi.EndDate, r.InstitutionTypeName, r.InstitutionSubTypeName, r.DesignationTypeName, r.CouncilName, r.InstitutionName,
   coalesce(r.RegistrationNumber, ''), r.RegistrationDate, r.StatusName, r.NatureOfInstitution, r.InstitutionId, pi.PractitionerId, pi.PractitionerInstitutionId
 FROM PractitionerInstitution pi JOIN part2_inst(NULL, NULL, NULL) r ON r.InstitutionId = pi.InstitutionId
 WHERE pi.PractitionerId = p_practitionerid ORDER BY r.InstitutionName $$;

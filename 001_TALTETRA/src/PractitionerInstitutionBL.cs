@@ -119,7 +119,7 @@ namespace TALTETRA
                 InstitutionId = (int)rw["InstitutionId"],
                 PractitionerId = (long)rw["PractitionerId"],
                 PractitionerInstitutionId = (long)rw["PractitionerInstitutionId"],
-                StartDate = rw["EndDate"] == DBNull.Value ? null : (DateTime)rw["EndDate"]
+                StartDate = rw["StartDate"] == DBNull.Value ? null : (DateTime)rw["StartDate"]
             };
         }
     }

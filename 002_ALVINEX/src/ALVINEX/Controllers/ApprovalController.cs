@@ -48,7 +48,7 @@ public class ApprovalController : Controller
     {
         try {
             var institutionId = int.Parse(id);
-            return RedirectToAction("edit", "institution");
+            return RedirectToAction("edit", "institution", new { id = institutionId });
            }
         catch (Exception ex)
         {

@@ -583,7 +583,7 @@ public class InstitutionController : Controller
                 return Json(new {
                     success = phoneResult,
                     message = phoneResult ? "Phone added successfully" : SystemMessages.Message.UpdateFailed,
-                    redirectUrl = Url.Action("edit", "institution", new  { institutionId = phoneInput.InstitutionId, flag = 0 , tab = "institution-contact"})
+                    redirectUrl = Url.Action("edit", "institution", new  { id = phoneInput.InstitutionId, flag = 0 , tab = "institution-contact"})
                 });
             }
             
@@ -609,7 +609,7 @@ public class InstitutionController : Controller
             {
                 success = result,
                 message = result ? "Phone edited successfully" : SystemMessages.Message.UpdateFailed,
-                redirectUrl = Url.Action("edit", "institution", new { institutionId = phoneInput.InstitutionId, flag = 0 , tab = "institution-contact"})
+                redirectUrl = Url.Action("edit", "institution", new { id = phoneInput.InstitutionId, flag = 0 , tab = "institution-contact"})
             });
         }
         catch (Exception ex)
