@@ -166,7 +166,7 @@ public class AccountJobsTests(AppFixture app)
     [Fact]
     public async Task AdministratorAddsEditsAndListsStaffUsers()
     {
-        var user = await AddUser(app, 3);
+        var user = await AddUser(app, 17);
         var admin = await app.SignIn();
         var list = await admin.GetStringAsync("/Profile/UserList");
         var id = Regex.Match(list, $"/profile/edit/(\\d+)'[^<]*</a></td>\\s*<td>[^<]*</td>\\s*<td>{Regex.Escape(user)}<", RegexOptions.IgnoreCase).Groups[1].Value;

@@ -6,7 +6,7 @@ using Xunit;
 [Collection("app")]
 public class ChangeRequestTests(AppFixture app)
 {
-    async Task<HttpClient> SecretaryGeneral() => await app.SignIn(await AccountJobsTests.AddUser(app, 5), AccountJobsTests.Password);
+    async Task<HttpClient> SecretaryGeneral() => await app.SignIn(await AccountJobsTests.AddUser(app, 9), AccountJobsTests.Password);
 
     static Task<HttpResponseMessage> Post(HttpClient c, string url, string comments) => c.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { ["comments"] = comments }));
 

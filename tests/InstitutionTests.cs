@@ -157,7 +157,7 @@ public class InstitutionTests(AppFixture app)
         await Act(admin, "Inspect", id);
         var r = await admin.GetAsync("/Institution/InstitutionInspection");
         Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
-        var dsg = await Staff(6);
+        var dsg = await Staff(11);
         Assert.Contains("GetInstitutionInspection", await dsg.GetStringAsync("/Institution/InstitutionInspection"));
         var grid = await Json(await dsg.GetAsync("/Institution/GetInstitutionInspection?draw=1&pageNumber=1&pageSize=10&searchTerm=" + number));
         var row = grid.GetProperty("data")[0];
@@ -179,7 +179,7 @@ public class InstitutionTests(AppFixture app)
         var j = await Json(await Act(admin, "UpdateConditions", id, ",\"Conditions\":\"Admin wish\""));
         Assert.Equal("Conditions update request submitted for approval", j.GetProperty("message").GetString());
         Assert.Equal("", (await Get(id)).Conditions);
-        var sg = await Staff(5);
+        var sg = await Staff(9);
         j = await Json(await Act(sg, "UpdateConditions", id, ",\"Conditions\":\"No night shifts\""));
         Assert.True(j.GetProperty("success").GetBoolean());
         Assert.Equal("No night shifts", (await Get(id)).Conditions);

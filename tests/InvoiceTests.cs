@@ -122,7 +122,7 @@ public class InvoiceTests(AppFixture app)
     public async Task FinanceRecordsAManualPaymentOnlyWithTheFiguresItNeeds()
     {
         var (invoiceId, _) = await NewInvoice(await app.SignIn());
-        var finance = await app.SignIn(await AccountJobsTests.AddUser(app, 3), AccountJobsTests.Password);
+        var finance = await app.SignIn(await AccountJobsTests.AddUser(app, 17), AccountJobsTests.Password);
         var form = $"/Invoice/UpdateInvoiceStatus/{invoiceId}";
         var fields = await AccountJobsTests.Hidden(finance, form, new()
         {

@@ -24,6 +24,7 @@ public class UploadTests(AppFixture app)
     public async Task UploadListDownloadEditAndDeleteAnInstitutionDocument()
     {
         var admin = await app.SignIn();
+        var secretaryGeneral = await AccountJobsTests.AddUser(app, 9);
         var (id, _, _) = await CertificateTests.NewInstitution();
         Assert.False(Submitted(await admin.GetStringAsync($"/Upload/DocumentList/{id}"), "Floor Plan"));
 
@@ -34,6 +35,7 @@ public class UploadTests(AppFixture app)
         Assert.Equal($"/upload/documentlist/{id}", added.Headers.Location?.OriginalString);
         var list = await admin.GetStringAsync($"/Upload/DocumentList/{id}");
         Assert.True(Submitted(list, "Floor Plan"));
+        Assert.Contains(secretaryGeneral, app.Mail.Output);
         Assert.False(Submitted(await admin.GetStringAsync($"/Upload/GetComplianceByCategory?categoryId=2&institutionId={id}"), "Floor Plan"));
         var docId = Regex.Match(list, @"downloadfilefromdatabase/(\d+)").Groups[1].Value;
         var file = await admin.GetAsync($"/Upload/DownloadFileFromDatabase/{docId}");

@@ -4,8 +4,8 @@ INSERT INTO LoginStatus (StatusId, StatusName, StatusDescription, AllowLogin, Cr
 (1, 'Active', 'May sign in', true, 'system'), (2, 'Locked', 'Locked out', false, 'system'), (3, 'Deactivated', 'Account closed', false, 'system');
 INSERT INTO Role (RoleId, RoleName, RoleDescription, ReadWrite, CreatedBy) VALUES
 (1, 'Administrator', 'Runs the system', true, 'system'), (2, 'Practitioner', 'Registered practitioner', true, 'system'),
-(3, 'Finance', 'Invoices and payments', true, 'system'), (4, 'Councils', 'Council reviewers', false, 'system'),
-(5, 'Secretary General', 'Approves changes and certificates', true, 'system'), (6, 'Deputy Secretary General', 'Inspections and approvals', true, 'system');
+(17, 'Finance', 'Invoices and payments', true, 'system'), (4, 'Councils', 'Council reviewers', false, 'system'),
+(9, 'Secretary General', 'Approves changes and certificates', true, 'system'), (11, 'Deputy Secretary General', 'Inspections and approvals', true, 'system');
 INSERT INTO Person (PersonId, FirstName, LastName, CreatedBy) VALUES (1, 'System', 'Administrator', 'system');
 INSERT INTO PersonLogin (PersonId, RoleId, StatusId, UserName, Password, PasswordSalt, CreatedBy)
 VALUES (1, 1, 1, 'admin@localhost', '492301641407411923816022212220020820417080185', 'Qk7dR2mXa9P', 'system');
@@ -81,8 +81,8 @@ SELECT m.*, 'system' FROM (VALUES
 ) m;
 INSERT INTO RoleMenu (RoleId, MenuId, CreatedBy)
 SELECT g.RoleId, m.MenuId, 'system' FROM ApplicationMenu m JOIN (VALUES
-(1, ARRAY[1, 100, 200, 300, 400, 500, 600, 700, 900]), (2, ARRAY[1, 800, 900]), (3, ARRAY[1, 300, 400, 900]), (4, ARRAY[1, 100, 900]),
-(5, ARRAY[1, 100, 200, 400, 500, 900]), (6, ARRAY[1, 100, 200, 400, 500, 900])) g(RoleId, Groups) ON coalesce(m.ParentId, m.MenuId) = ANY (g.Groups);
+(1, ARRAY[1, 100, 200, 300, 400, 500, 600, 700, 900]), (2, ARRAY[1, 800, 900]), (17, ARRAY[1, 300, 400, 900]), (4, ARRAY[1, 100, 900]),
+(9, ARRAY[1, 100, 200, 400, 500, 900]), (11, ARRAY[1, 100, 200, 400, 500, 900])) g(RoleId, Groups) ON coalesce(m.ParentId, m.MenuId) = ANY (g.Groups);
 
 INSERT INTO Title (TitleId, TitleName, TitleDescription) VALUES
 (1, 'Mr', 'Mister'), (2, 'Mrs', 'Missus'), (3, 'Ms', 'Ms'), (4, 'Miss', 'Miss'), (5, 'Dr', 'Doctor'), (6, 'Prof', 'Professor');
