@@ -62,10 +62,12 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
         Assert.True((await Json(conditions)).GetProperty("success").GetBoolean());
         Assert.Contains("Outpatient services only", await admin.GetStringAsync($"/Certification/CertificateDetail/{id}"));
 
+        string first = null;
         await InContentRoot(app, async () =>
         {
             var print = await Json(await Post(admin, "/Certification/Print", new() { ["institutionId"] = id.ToString() }));
             Assert.Contains($"/Certificates/{regNo}.pdf", print.GetProperty("message").GetString());
+            first = (string)(await Sql("SELECT CertSerialNumber FROM Certificate WHERE InstitutionId = $1", id))[0];
             var download = await Json(await Post(admin, "/Certification/Download", new() { ["institutionId"] = id.ToString() }));
             Assert.Equal($"/Certificates/{regNo}.pdf", download.GetProperty("actionPath").GetString());
             var pdf = Path.Combine("wwwroot", "Certificates", regNo + ".pdf");
@@ -74,6 +76,7 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
         });
         var cert = await Sql("SELECT c.CertSerialNumber, s.StatusName FROM Certificate c JOIN Institution i ON i.InstitutionId = c.InstitutionId JOIN RegistrationStatus s ON s.StatusId = i.StatusId WHERE c.InstitutionId = $1", id);
         Assert.Matches($@"^\d{{5}}/{DateTime.Now.Year}$", (string)cert[0]);
+        Assert.Equal(int.Parse(first[..5]) + 1, int.Parse(((string)cert[0])[..5]));
         Assert.Equal("Registered", cert[1]);
         Assert.Contains(mail, app.Mail.Output, StringComparison.OrdinalIgnoreCase);
     }

@@ -73,6 +73,35 @@ public class ChangeRequestTests(AppFixture app)
     }
 
     [Fact]
+    public async Task AnApprovedAddressChangeShowsOnTheInstitution()
+    {
+        var (inst, _, _) = await CertificateTests.NewInstitution();
+        var admin = await app.SignIn();
+        var address = Assert.Single(await app.Service<IInstitutionAddressBL>().GetAddress(inst));
+        var input = System.Text.Json.JsonSerializer.Serialize(new { InstitutionId = inst, AddressLine1 = "7 Approved Street", CityId = address.CityId, AddressTypeId = address.AddressTypeId });
+        await admin.PostAsync("/Address/SaveAddress", new FormUrlEncodedContent(new Dictionary<string, string> { ["areaId"] = "1", ["addressId"] = address.AddressId.ToString(), ["input"] = input }));
+        var requestId = (await app.Service<IChangeRequestBL>().GetByEntity("Institution", inst)).Single(r => r.ChangeType == "UpdateAddress").ChangeRequestId;
+
+        var sg = await SecretaryGeneral();
+        Assert.Contains("7 Approved Street", await sg.GetStringAsync($"/sg/change-request/details/{requestId}"));
+        await Post(sg, $"/sg/change-request/approve/{requestId}", "Moved");
+        Assert.Equal("7 Approved Street", Assert.Single(await app.Service<IInstitutionAddressBL>().GetAddress(inst)).AddressLine1);
+    }
+
+    [Fact]
+    public async Task AnApprovedPractitionerDeletionRemovesThePractitioner()
+    {
+        var (_, practitioner, _) = await CertificateTests.NewInstitution();
+        var admin = await app.SignIn();
+        await admin.PostAsync("/admin/practitioner/request-delete", new FormUrlEncodedContent(new Dictionary<string, string> { ["practitionerId"] = $"{practitioner}", ["reason"] = "Duplicate" }));
+        var requestId = (await app.Service<IChangeRequestBL>().GetByEntity("Practitioner", practitioner)).Single(r => r.ChangeType == "Delete").ChangeRequestId;
+
+        var sg = await SecretaryGeneral();
+        await Post(sg, $"/sg/change-request/approve-deletion/{requestId}", "Duplicate confirmed");
+        Assert.Null(await CertificateTests.Sql("SELECT 1 FROM Practitioner WHERE PractitionerId = $1", practitioner));
+    }
+
+    [Fact]
     public async Task RejectingLeavesTheInstitutionAsItWas()
     {
         var sg = await SecretaryGeneral();

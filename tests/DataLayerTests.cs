@@ -40,10 +40,21 @@ public class DataLayerTests(AppFixture app)
     }
 
     [Fact]
-    public async Task NamedParametersBindByName()
+    public async Task NamedParametersPageSearchAndSortTheInstitutionList()
     {
-        var (items, total, filtered) = await app.Service<IInstitutionBL>().GetByStatusOptimized(true, 1, 5, "", "", "asc");
-        Assert.True(items.Count <= 5);
-        Assert.True(total >= filtered);
+        var (first, _, regNo) = await CertificateTests.NewInstitution();
+        var (second, _, _) = await CertificateTests.NewInstitution();
+        var bl = app.Service<IInstitutionBL>();
+
+        var (page, total, filtered) = await bl.GetByStatusOptimized(true, 1, 1, "", "InstitutionName", "asc");
+        Assert.Single(page);
+        Assert.True(total >= 2 && filtered == total);
+        var (found, _, matching) = await bl.GetByStatusOptimized(true, 1, 10, regNo, "", "asc");
+        Assert.Equal(first, Assert.Single(found).InstitutionId);
+        Assert.Equal(1, matching);
+        var ascending = (await bl.GetByStatusOptimized(true, 1, 500, "", "InstitutionName", "asc")).Items.Select(i => i.InstitutionName).ToList();
+        var descending = (await bl.GetByStatusOptimized(true, 1, 500, "", "InstitutionName", "desc")).Items.Select(i => i.InstitutionName).ToList();
+        Assert.NotEqual(ascending, descending);
+        Assert.Contains(await bl.GetByStatus(true), i => i.InstitutionId == second);
     }
 }

@@ -122,7 +122,8 @@ public class InvoiceTests(AppFixture app)
     public async Task FinanceRecordsAManualPaymentOnlyWithTheFiguresItNeeds()
     {
         var (invoiceId, _) = await NewInvoice(await app.SignIn());
-        var finance = await app.SignIn(await AccountJobsTests.AddUser(app, 17), AccountJobsTests.Password);
+        var financeUser = await AccountJobsTests.AddUser(app, 17);
+        var finance = await app.SignIn(financeUser, AccountJobsTests.Password);
         var form = $"/Invoice/UpdateInvoiceStatus/{invoiceId}";
         var fields = await AccountJobsTests.Hidden(finance, form, new()
         {
@@ -134,5 +135,6 @@ public class InvoiceTests(AppFixture app)
         fields["TotalIncludingVAT"] = "100";
         Assert.Contains(SystemMessages.Message.UpdateSuccessful, await AccountJobsTests.Text(await AppFixture.PostForm(finance, form, new(fields))));
         Assert.Contains("Your payment was sucessful", await finance.GetStringAsync($"/Invoice/Processed/{invoiceId}"));
+        Assert.Contains(financeUser, app.Mail.Output);
     }
 }

@@ -48,6 +48,8 @@ public class RoleTests(AppFixture app)
         Assert.NotEqual(0, tree.GetArrayLength());
         var menuId = tree[0].GetProperty("id").GetInt32();
         Assert.False(tree[0].GetProperty("checked").GetBoolean());
+        var member = await app.SignIn(await AccountJobsTests.AddUser(app, int.Parse(id)), AccountJobsTests.Password);
+        Assert.DoesNotContain("class=\"nav-link\"", await member.GetStringAsync("/Home/Index"));
 
         var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
         var request = new HttpRequestMessage(HttpMethod.Post, "/Role/SaveRoleAccess")
@@ -58,5 +60,6 @@ public class RoleTests(AppFixture app)
         Assert.Equal("true", await (await admin.SendAsync(request)).Content.ReadAsStringAsync());
         tree = JsonDocument.Parse(await admin.GetStringAsync($"/Role/GetRoleSecurity/{id}")).RootElement;
         Assert.True(tree.EnumerateArray().Single(m => m.GetProperty("id").GetInt32() == menuId).GetProperty("checked").GetBoolean());
+        Assert.Contains($">{tree[0].GetProperty("text").GetString()}</a>", await member.GetStringAsync("/Home/Index"));
     }
 }

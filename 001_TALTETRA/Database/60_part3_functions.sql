@@ -189,13 +189,13 @@ WITH u AS (UPDATE Institution SET StatusId = s.StatusId, RegistrationDate = coal
 CREATE OR REPLACE FUNCTION Proc_Certificate_SerialNo_Gen(p_institutionid bigint, p_createdby text) RETURNS integer LANGUAGE plpgsql AS $$
 DECLARE v_id integer; v_no integer;
 BEGIN
-  SELECT CertificateId, split_part(CertSerialNumber, '/', 1)::integer INTO v_id, v_no FROM Certificate WHERE InstitutionId = p_institutionid ORDER BY CertificateId DESC LIMIT 1;
+  SELECT CertificateId INTO v_id FROM Certificate WHERE InstitutionId = p_institutionid ORDER BY CertificateId DESC LIMIT 1;
   IF v_id IS NULL THEN
     INSERT INTO Certificate(InstitutionId, CreatedBy) SELECT p_institutionid, p_createdby FROM Institution WHERE InstitutionId = p_institutionid RETURNING CertificateId INTO v_id;
   END IF;
-  IF v_no IS NULL AND v_id IS NOT NULL THEN
+  IF v_id IS NOT NULL THEN
     SELECT coalesce(max(split_part(CertSerialNumber, '/', 1)::integer), 0) + 1 INTO v_no FROM Certificate
-      WHERE CertSerialNumber IS NOT NULL AND extract(year FROM CertDateIssued) = extract(year FROM now());
+      WHERE split_part(CertSerialNumber, '/', 2) = extract(year FROM now())::text;
     UPDATE Certificate SET CertSerialNumber = lpad(v_no::text, 5, '0') || '/' || extract(year FROM now()), SerialNo = lpad(v_no::text, 5, '0') || '/' || extract(year FROM now()),
       CertDateIssued = now(), PrintedBy = p_createdby, UpdatedBy = p_createdby, DateLastUpdatedUtc = now() WHERE CertificateId = v_id;
   END IF;
