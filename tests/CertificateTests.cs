@@ -124,6 +124,8 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
         Assert.Equal(HttpStatusCode.Redirect, (await practitioner.GetAsync("/Certification/CertificationList")).StatusCode);
         Assert.Contains($"surveyform?certificateId={certificateId}", await practitioner.GetStringAsync("/Certification/PracCertificationList"));
 
+        var check = $"/Survey/Check?certificateId={certificateId}";
+        Assert.False((await Json(await practitioner.GetAsync(check))).GetProperty("data").GetBoolean());
         var response = await AppFixture.PostForm(practitioner, "/Survey/SubmitFullSurvey", new()
         {
             ["CertificateId"] = certificateId.ToString(), ["IsRegisteredWithTALTETRA"] = "true", ["CommunicationChannels"] = "Email", ["ServiceSpeedRating"] = "4",
@@ -133,6 +135,9 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
         var survey = await Sql("SELECT r.CommunicationChannels, r.ServiceSpeedRating, c.SurveyStatus FROM SurveyResponse r JOIN Certificate c ON c.CertificateId = r.CertificateId WHERE r.CertificateId = $1", certificateId);
         Assert.Equal(new object[] { "Email", 4, "Completed" }, survey);
         Assert.Contains("Completed", await practitioner.GetStringAsync("/Certification/PracCertificationList"));
+        Assert.True((await Json(await practitioner.GetAsync(check))).GetProperty("data").GetBoolean());
+        var answer = await Json(await practitioner.GetAsync($"/Survey/GetSurveyResponse?certificateId={certificateId}"));
+        Assert.Equal("More online services", answer.GetProperty("data").GetProperty("suggestions").GetString());
     }
 
     [Theory]

@@ -292,6 +292,8 @@ INSERT INTO SentEmail(ToEmail, InstitutionName, DateSent) VALUES ($1, $2, $3) $$
 CREATE OR REPLACE FUNCTION Proc_SurveyResponses_GetAll() RETURNS SETOF SurveyResponse LANGUAGE sql AS $$ SELECT * FROM SurveyResponse ORDER BY ResponseDate DESC $$;
 CREATE OR REPLACE FUNCTION Proc_SurveyResponse_GetById(p_id integer) RETURNS SETOF SurveyResponse LANGUAGE sql AS $$
 SELECT * FROM SurveyResponse WHERE SurveyResponseId = $1 $$;
+CREATE OR REPLACE FUNCTION Proc_SurveyResponse_GetByCertificateId(p_certificateid integer) RETURNS SETOF SurveyResponse LANGUAGE sql AS $$
+SELECT * FROM SurveyResponse WHERE CertificateId = $1 ORDER BY SurveyResponseId DESC LIMIT 1 $$;
 CREATE OR REPLACE FUNCTION Proc_CheckSurveyAvailability(p_certificateid integer) RETURNS TABLE(IsAvailable boolean) LANGUAGE sql AS $$
 SELECT EXISTS (SELECT 1 FROM Certificate WHERE CertificateId = $1 AND NOT HasCompletedSurvey) $$;
 CREATE OR REPLACE FUNCTION Proc_SurveyResponse_Create(p_certificateid integer, p_surveytype text, p_surveyquarter text, p_surveyyear integer,

@@ -64,6 +64,11 @@ namespace TALTETRA.Survey.Dal
 			return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_SurveyResponse_GetById", id);
 		}
 
+		public async Task<IDataReader> GetSurveyResponseByCertificateId(int certificateId)
+		{
+			return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_SurveyResponse_GetByCertificateId", certificateId);
+		}
+
 		/// <summary>
 		/// Only CertificateId of the certificate is sent; other members do not affect the check.
 		/// </summary>

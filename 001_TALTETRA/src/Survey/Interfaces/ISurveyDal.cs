@@ -7,6 +7,7 @@ public interface ISurveyDal
     Task<IDataReader> GetAll();
     Task<object> Insert(SurveyResponse obj);
     Task<IDataReader> GetSurveyResponseById(int id);
+    Task<IDataReader> GetSurveyResponseByCertificateId(int certificateId);
     Task<IDataReader> CheckSurveyAvailability(Certificate obj);
     Task<int> Set(SurveyResponse obj);
 }

@@ -58,6 +58,15 @@ public class SurveyBL(ISurveyDal dal) : ISurveyBl
         return MapReaderToSurveyResponse(rdr);
     }
 
+    /// <summary>
+    /// The latest response given for a certificate, or null when it has none.
+    /// </summary>
+    public async Task<SurveyResponse?> GetByCertificateIdAsync(int certificateId)
+    {
+        using var rdr = await _dal.GetSurveyResponseByCertificateId(certificateId);
+        return rdr.Read() ? MapReaderToSurveyResponse(rdr) : null;
+    }
+
     public async Task<int> UpdateAsync(SurveyResponse response) => await _dal.Set(response);
 
     /// <summary>
