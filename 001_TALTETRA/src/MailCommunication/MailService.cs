@@ -36,8 +36,9 @@ namespace MailCommunication
                     response.ErrorMessage = $"Mail template {request.MailId} not found";
                     return response;
                 }
-                response.Subject = string.Format(template.Subject, request.Data ?? Array.Empty<object>());
-                response.Content = string.Format(template.Body, request.Data ?? Array.Empty<object>());
+                var data = request.Data ?? Array.Empty<object>();
+                response.Subject = string.Format(template.Subject, data);
+                response.Content = string.Format(template.Body, data);
 
                 var setting = config.MailSetting;
                 using var message = new MailMessage
