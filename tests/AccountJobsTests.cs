@@ -89,7 +89,7 @@ public class AccountJobsTests(AppFixture app)
 
     private static readonly string AvatarFolder = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/Data/Avatar");
 
-    private static async Task<HttpResponseMessage> PostAvatar(HttpClient client, int width, int height)
+    private static async Task<HttpResponseMessage> PostAvatar(HttpClient client, int width, int height, bool withFile = true)
     {
         var page = await client.GetStringAsync("/Account/UploadAvatar");
         Directory.CreateDirectory(AvatarFolder);
@@ -101,8 +101,8 @@ public class AccountJobsTests(AppFixture app)
         {
             { new StringContent(Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value), "__RequestVerificationToken" },
             { new StringContent(Regex.Match(page, "name=\"PersonId\" type=\"hidden\" value=\"(\\d+)\"").Groups[1].Value), "PersonId" },
-            { file, "PostedFile", "me.png" }
         };
+        if (withFile) form.Add(file, "PostedFile", "me.png");
         return await client.PostAsync("/Account/UploadAvatar", form);
     }
 
@@ -111,9 +111,15 @@ public class AccountJobsTests(AppFixture app)
     {
         var user = await AddUser(app, 1);
         var client = await app.SignIn(user, Password);
-        Assert.Contains(SystemMessages.Message.UploadPictureSuccessful, await Text(await PostAvatar(client, 20, 20)));
+        Assert.Contains("Please select a photo to upload", await Text(await PostAvatar(client, 20, 20, withFile: false)));
+        var saved = await Text(await PostAvatar(client, 20, 20));
+        Assert.Contains(SystemMessages.Message.UploadPictureSuccessful, saved);
+        Assert.Contains("<li class=\"breadcrumb-item\">Profile Picture</li>", saved);
+        Assert.DoesNotContain("href=\"Profile Picture Upload\"", saved);
         Assert.Contains("Your image should not be more than", await Text(await PostAvatar(client, 2000, 10)));
         var avatar = (await app.Service<IPersonLoginBL>().GetByUsername(new PersonLogin { UserName = user })).Person.AvatarImage;
+        Assert.Contains($"<img src=\"{avatar}\"", await (await app.SignIn(user, Password)).GetStringAsync("/Dashboard/Index"));
+        Assert.StartsWith("/Data/Avatar/", avatar);
         var file = Path.Combine(AvatarFolder, Path.GetFileName(avatar));
         Assert.True(File.Exists(file));
         File.Delete(file);
@@ -158,7 +164,9 @@ public class AccountJobsTests(AppFixture app)
         var response = await AppFixture.PostForm(client, "/Register/Register", new(fields));
         Assert.Equal("/register/success", response.Headers.Location?.OriginalString.ToLower());
         var practitioner = await app.SignIn(email, Password);
-        Assert.Contains("(Practitioner)", await practitioner.GetStringAsync("/Dashboard/Index"));
+        var dashboard = await practitioner.GetStringAsync("/Dashboard/Index");
+        Assert.Contains("(Practitioner)", dashboard);
+        Assert.Contains("href=\"/Practitioner/PractitionerList\"", dashboard);
         var again = await AppFixture.PostForm(client, "/Register/Register", new(fields));
         Assert.Equal("/register/exist", again.Headers.Location?.OriginalString.ToLower());
     }
@@ -229,6 +237,7 @@ public class AccountJobsTests(AppFixture app)
         {
             var json = JsonDocument.Parse(await client.GetStringAsync($"/Dashboard/{action}")).RootElement;
             Assert.Equal(JsonValueKind.Array, json.ValueKind);
+            Assert.Contains($"data-url=\"/Dashboard/{action}\"", await client.GetStringAsync("/Dashboard/Index"));
         }
     }
 }

@@ -13,6 +13,22 @@ public class AccountTests(AppFixture app)
         Assert.Contains("TotalInstitutions", await dashboard.Content.ReadAsStringAsync());
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task RememberMeMakesTheCookieOutliveTheBrowserSession(bool remember)
+    {
+        var client = app.CreateClient(new() { AllowAutoRedirect = false });
+        var fields = new Dictionary<string, string> { ["UserName"] = AppFixture.Admin, ["Password"] = AppFixture.AdminPassword };
+        if (remember) fields["RememberLogin"] = "true";
+        var response = await AppFixture.PostForm(client, "/Account/Login", fields);
+        Assert.Equal(remember, response.Headers.GetValues("Set-Cookie").Single(c => c.StartsWith("ALVINEX=")).Contains("expires="));
+    }
+
+    [Fact]
+    public async Task PrivacyPageAnswers() =>
+        Assert.Equal(HttpStatusCode.OK, (await (await app.SignIn()).GetAsync("/Home/Privacy")).StatusCode);
+
     [Fact]
     public async Task WrongPasswordShowsTheLoginPageAgainWithItsMessage()
     {

@@ -12,6 +12,17 @@ public class MailTests(AppFixture app)
             (_, name) => Task.FromResult(ReferenceDataTests.Fields("MailName", name, "Subject=Hello {0}&Body=Dear {0}")));
 
     [Fact]
+    public async Task AddOrEditWithoutASubjectShowsTheFormWithItsError()
+    {
+        var client = await app.SignIn();
+        foreach (var url in new[] { "/Mail/Add", "/Mail/Edit/1" })
+        {
+            var response = await AppFixture.PostForm(client, url, new() { ["MailId"] = "1", ["MailName"] = "S" + Guid.NewGuid().ToString("N")[..10], ["Subject"] = "", ["Body"] = "b" });
+            Assert.Contains(SystemMessages.Message.ErrorMessage, System.Net.WebUtility.HtmlDecode(await response.Content.ReadAsStringAsync()));
+        }
+    }
+
+    [Fact]
     public async Task NotifyStaffMailsTheUsersOfTheRole()
     {
         var client = await app.SignIn();

@@ -33,6 +33,28 @@ public class ReferenceDataTests(AppFixture app)
             return new() { ["CategoryId"] = "1", ["CurrencyId"] = "1", ["UnitSubTypeId"] = unitId };
         });
 
+    [Theory]
+    [InlineData("Country")]
+    [InlineData("Province")]
+    [InlineData("City")]
+    public async Task AddWithoutANameShowsTheErrorMessage(string controller)
+    {
+        var response = await AppFixture.PostForm(await app.SignIn(), $"/{controller}/Add", new() { [controller + "Name"] = "", ["CountryId"] = "1" });
+        Assert.Contains(SystemMessages.Message.ErrorMessage, WebUtility.HtmlDecode(await response.Content.ReadAsStringAsync()));
+    }
+
+    [Theory]
+    [InlineData("PractitionerStatus/StateList")]
+    [InlineData("RegistrationStatus/StatusList")]
+    public async Task ListPagesLoadOnlyScriptsTheProjectHolds(string page)
+    {
+        var client = await app.SignIn();
+        var scripts = Regex.Matches(await client.GetStringAsync("/" + page), "src='(/assets/js/[^']+)'");
+        Assert.Equal(2, scripts.Count);
+        foreach (Match script in scripts)
+            Assert.Equal(HttpStatusCode.OK, (await client.GetAsync(script.Groups[1].Value)).StatusCode);
+    }
+
     public static Dictionary<string, string> Fields(string nameField, string name, string extra) =>
         (extra ?? "").Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')).ToDictionary(p => p[0], p => p[1])
         .Append(KeyValuePair.Create(nameField, name)).ToDictionary();

@@ -73,6 +73,7 @@ SELECT m.*, 'system' FROM (VALUES
 (802, 800, 2, 'My Invoices', 'Invoice', 'InvoiceList', '/Invoice/InvoiceList', NULL),
 (803, 800, 3, 'My Certificates', 'Certification', 'PracCertificationList', '/Certification/PracCertificationList', NULL),
 (804, 800, 4, 'My Renewals', 'Renewal', 'RenewalList', '/Renewal/RenewalList', NULL),
+(805, 800, 5, 'My Practitioner Record', 'Practitioner', 'PractitionerList', '/Practitioner/PractitionerList', NULL),
 (900, NULL, 10, 'My Account', NULL, NULL, NULL, 'fa fa-user'),
 (901, 900, 1, 'Notifications', 'UserNotification', 'NotificationList', '/UserNotification/NotificationList', NULL),
 (902, 900, 2, 'Change Password', 'Account', 'ChangePassword', '/Account/ChangePassword', NULL),

@@ -171,6 +171,7 @@ namespace ALVINEX.Controllers
                 var authenticate = await _login.Authenticate(input);
                 if (authenticate.PersonId > 0)
                 {
+                    authenticate.RememberLogin = input.RememberLogin;
                     await _session.SetCookie(_httpContext.HttpContext, authenticate);
                     if (returnUrl != null && Url.IsLocalUrl(returnUrl))
                     {
@@ -202,7 +203,7 @@ namespace ALVINEX.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> UploadAvatar(ProfilePhotoModel input)
         {
-            if (input.PostedFile.Length > 0)
+            if (input.PostedFile != null && input.PostedFile.Length > 0)
             {
 
                 var result = await SavePicture(input);

@@ -83,6 +83,7 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
+                await SetViewBags();
                 return View(input);
             }
 
@@ -135,6 +136,7 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
+                await SetViewBags(input.TemplateId);
                 // An exception here renders the add view rather than edit, still holding the
                 // submitted data.
                 return View("add", input);
