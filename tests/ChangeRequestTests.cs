@@ -89,6 +89,26 @@ public class ChangeRequestTests(AppFixture app)
     }
 
     [Fact]
+    public async Task ApprovedAddressChangesOfAPractitionerAreSaved()
+    {
+        var (_, person, _) = await CertificateTests.NewInstitution();
+        var admin = await app.SignIn();
+        async Task Approve(string addressId, string line)
+        {
+            var input = System.Text.Json.JsonSerializer.Serialize(new { PersonId = person, AddressLine1 = line, CityId = 1, AddressTypeId = 1 });
+            await admin.PostAsync("/Address/SaveAddress", new FormUrlEncodedContent(new Dictionary<string, string> { ["areaId"] = "2", ["addressId"] = addressId, ["input"] = input }));
+            var requestId = (await app.Service<IChangeRequestBL>().GetByEntity("Practitioner", person)).Max(r => r.ChangeRequestId);
+            var sg = await SecretaryGeneral();
+            Assert.Contains(line, await sg.GetStringAsync($"/sg/change-request/details/{requestId}"));
+            await Post(sg, $"/sg/change-request/approve/{requestId}", "ok");
+        }
+        await Approve("", "3 Added Street");
+        var added = Assert.Single(await app.Service<IPersonAddressBL>().GetAddress(person));
+        await Approve(added.AddressId.ToString(), "4 Moved Street");
+        Assert.Equal("4 Moved Street", Assert.Single(await app.Service<IPersonAddressBL>().GetAddress(person)).AddressLine1);
+    }
+
+    [Fact]
     public async Task AnApprovedPractitionerDeletionRemovesThePractitioner()
     {
         var (_, practitioner, _) = await CertificateTests.NewInstitution();
@@ -132,6 +152,8 @@ public class ChangeRequestTests(AppFixture app)
         var sg = await SecretaryGeneral();
         await Post(sg, "/sg/change-request/approve/0", "x");
         Assert.Contains("Failed to approve change request.", await sg.GetStringAsync("/sg/change-request"));
+        Assert.Equal("/sg/change-request", (await sg.GetAsync("/sg/change-request/details/0")).Headers.Location?.OriginalString);
+        Assert.Contains("Change request not found.", await sg.GetStringAsync("/sg/change-request"));
         var (_, requestId, _) = await RenameRequest();
         Assert.Equal("/sg/change-request/pending-deletions", (await sg.GetAsync($"/sg/change-request/deletion-details/{requestId}")).Headers.Location?.OriginalString);
         await Post(sg, $"/sg/change-request/approve-deletion/{requestId}", "x");

@@ -232,6 +232,9 @@ public class InstitutionTests(AppFixture app)
         await Post(c, "/admin/institution/request-delete", new() { ["institutionId"] = dupId.ToString(), ["reason"] = "duplicate" });
         await Post(c, "/admin/institution/request-delete", new() { ["institutionId"] = dupId.ToString(), ["reason"] = "again" });
         Assert.Single(await app.Service<IChangeRequestBL>().GetByEntity("Institution", dupId));
+        await Post(c, "/admin/institution/request-delete", new() { ["institutionId"] = "-1", ["reason"] = "none" });
+        Assert.Empty(await app.Service<IChangeRequestBL>().GetByEntity("Institution", -1));
+        Assert.Equal("/admin/institution/list", (await c.GetAsync("/admin/institution/find-duplicates-by-id/-1")).Headers.Location?.OriginalString);
         Assert.Contains("duplicate", await c.GetStringAsync("/admin/institution/deletion-requests"));
     }
 
@@ -307,6 +310,8 @@ public class InstitutionTests(AppFixture app)
         Assert.Contains("Ward A", await r.Content.ReadAsStringAsync());
         await AppFixture.PostForm(c, "/InstitutionUnit/SaveUnit", new() { ["unitId"] = unitId.ToString(), ["input"] = input }, edit);
         await AppFixture.PostForm(c, "/InstitutionUnit/SetStatus", new() { ["input"] = JsonSerializer.Serialize(new { UnitId = unitId, InstitutionId = id }) }, edit);
+        await AppFixture.PostForm(c, "/InstitutionUnit/SetStatus", new() { ["input"] = JsonSerializer.Serialize(new { UnitId = -1, InstitutionId = id }) }, edit);
+        Assert.Contains("Unit not found", await (await AppFixture.PostForm(c, "/InstitutionUnit/SaveUnit", new() { ["unitId"] = "-1", ["input"] = input }, edit)).Content.ReadAsStringAsync());
         var types = (await app.Service<IChangeRequestBL>().GetByEntity("Institution", id)).Select(x => x.ChangeType).Order();
         Assert.Equal(new[] { "AddUnit", "DeleteUnit", "UpdateUnit" }, types);
         var j = await Json(await AppFixture.PostForm(c, "/InstitutionUnit/SaveUnit", new() { ["input"] = "{\"UnitName\":" }, edit));

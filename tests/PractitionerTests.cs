@@ -83,6 +83,7 @@ public class PractitionerTests(AppFixture app)
         var s = Unique();
         var id = await NewPractitioner(client, s);
         Assert.Equal("L" + s, (await app.Service<IPractitionerBL>().GetPractioner(id)).LastName);
+        Assert.Contains("L" + s, (string)(await CertificateTests.Sql("SELECT Data FROM AuditLog WHERE TableName = 'Practitioner' AND PrimaryKeyValues = $1", $"{id}"))[0]);
         var login = await app.Service<IPersonLoginBL>().GetByUsername(new PersonLogin { UserName = s + "@prac.test" });
         Assert.Equal(2, login.Role.RoleId);
     }
@@ -93,8 +94,10 @@ public class PractitionerTests(AppFixture app)
         var client = await app.SignIn();
         var s = Unique();
         var id = await NewPractitioner(client, s);
-        Assert.Contains("L" + s, await client.GetStringAsync($"/practitioner/edit?pId={id}&pracId={id}"));
-        var input = JsonSerializer.Serialize(new { PractitionerId = id, PersonId = id, FirstName = "Renamed", LastName = "L" + s, ProfessionId = 1 });
+        var page = await client.GetStringAsync($"/practitioner/edit?pId={id}&pracId={id}");
+        Assert.Contains("L" + s, page);
+        Assert.All(new[] { "id=\"address-form\"", "id=\"email-form\"", "id=\"phone-form\"", "area = 2" }, f => Assert.Contains(f, page));
+        var input = JsonSerializer.Serialize(new { PractitionerId = id, PersonId = id, FirstName = "Renamed", LastName = "L" + s, ProfessionId = 1, StatusId = 2 });
         var r = await Post(client, "/Practitioner/Update", new() { ["input"] = input });
         Assert.True(r.GetProperty("success").GetBoolean());
         var request = Assert.Single(await Requests("Practitioner", id));
@@ -102,6 +105,8 @@ public class PractitionerTests(AppFixture app)
         Assert.Contains("Name changed.", request.ChangeDescription);
         Assert.Contains("L" + s, await client.GetStringAsync("/admin/practitioner/pending-changes"));
         Assert.Equal("Tariro", (await app.Service<IPractitionerBL>().GetPractioner(id)).FirstName);
+        var sg = await app.SignIn(await AccountJobsTests.AddUser(app, 9), AccountJobsTests.Password);
+        Assert.Contains("<tr><td>Status</td><td>Active</td><td>Suspended</td></tr>", await sg.GetStringAsync($"/sg/change-request/details/{request.ChangeRequestId}"));
     }
 
     [Fact]
@@ -145,6 +150,8 @@ public class PractitionerTests(AppFixture app)
         var client = await app.SignIn();
         var empty = await Post(client, "/PractitionerInstitution/SaveInstitutions", new() { ["input"] = "null" });
         Assert.Equal("Invalid request", empty.GetProperty("message").GetString());
+        var unknown = await Post(client, "/PractitionerInstitution/SaveInstitutions", new() { ["input"] = "{\"PersonId\":1,\"PractitionerId\":1,\"InstitutionList\":[\"-1\"]}" });
+        Assert.Equal("Failed to submit the linking request", unknown.GetProperty("message").GetString());
         var bad = await Post(client, "/PractitionerInstitution/Delete", new() { ["id"] = "x", ["pid"] = "1", ["institutionId"] = "1" });
         Assert.Equal("An error occurred while processing your request", bad.GetProperty("message").GetString());
     }
@@ -192,6 +199,9 @@ public class PractitionerTests(AppFixture app)
         var fields = new Dictionary<string, string> { ["practitionerId"] = $"{id}", ["reason"] = "twin " + s };
         Assert.Equal(HttpStatusCode.Redirect, (await client.PostAsync("/admin/practitioner/request-delete", new FormUrlEncodedContent(fields))).StatusCode);
         Assert.Contains("twin " + s, await client.GetStringAsync("/admin/practitioner/deletion-requests"));
+        Assert.Contains($"/sg/change-request/deletion-details/{(await Requests("Practitioner", id))[0].ChangeRequestId}\"", await client.GetStringAsync("/admin/practitioner/pending-changes"));
+        await client.PostAsync("/admin/practitioner/request-delete", new FormUrlEncodedContent(new Dictionary<string, string> { ["practitionerId"] = "-1", ["reason"] = "none" }));
+        Assert.Empty(await Requests("Practitioner", -1));
         await client.PostAsync("/admin/practitioner/request-delete", new FormUrlEncodedContent(fields));
         Assert.Contains("There is already a pending deletion request", await client.GetStringAsync("/admin/practitioner/list"));
         Assert.Single(await Requests("Practitioner", id));

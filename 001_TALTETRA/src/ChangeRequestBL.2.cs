@@ -26,6 +26,7 @@ namespace TALTETRA
         private readonly IPractitionerInstitutionBL practitionerInstitutionBL;
         private readonly IInstitutionUnitBL institutionUnitBL;
         private readonly IPersonLoginBL personLoginBL;
+        private readonly IPersonAddressBL personAddressBL;
 
         public ChangeRequestBL(
             IChangeRequestDAL _dal,
@@ -41,7 +42,8 @@ namespace TALTETRA
             IPersonPhoneBL _personPhoneBL,
             IPractitionerInstitutionBL _practitionerInstitutionBL,
             IInstitutionUnitBL _institutionUnitBL,
-            IPersonLoginBL _personLoginBL)
+            IPersonLoginBL _personLoginBL,
+            IPersonAddressBL _personAddressBL)
         {
             dal = _dal;
             practitionerBL = _practitionerBL;
@@ -57,6 +59,7 @@ namespace TALTETRA
             practitionerInstitutionBL = _practitionerInstitutionBL;
             institutionUnitBL = _institutionUnitBL;
             personLoginBL = _personLoginBL;
+            personAddressBL = _personAddressBL;
         }
 
         /// <summary>
@@ -299,6 +302,28 @@ namespace TALTETRA
                     {
                         return false;
                     }
+                case "AddAddress":
+                case "UpdateAddress":
+                    // As the institution's cases, but a new address is linked to the person.
+                    var addressInput = changeRequest.GetProposedData<AddressInputDto>();
+                    var address = new Address
+                    {
+                        AddressId = addressInput.AddressId,
+                        AddressLine1 = addressInput.AddressLine1,
+                        AddressLine2 = addressInput.AddressLine2,
+                        AddressLine3 = addressInput.AddressLine3,
+                        AddressLine4 = addressInput.AddressLine4,
+                        PostalCode = addressInput.PostalCode,
+                        CityId = addressInput.CityId,
+                        AddressTypeId = addressInput.AddressTypeId > 0 ? addressInput.AddressTypeId : 1,
+                        GPSLongitude = addressInput.GPSLongitude,
+                        GPSLatitude = addressInput.GPSLatitude,
+                        Active = true,
+                        CreatedBy = changeRequest.ReviewedBy,
+                        UpdatedBy = changeRequest.ReviewedBy
+                    };
+                    if (changeRequest.ChangeType == "UpdateAddress") return await addressBL.Update(address);
+                    return await personAddressBL.Save(new PersonAddress { AddressId = await addressBL.Save(address), PersonId = addressInput.PersonId });
 
                 default:
                     return false;

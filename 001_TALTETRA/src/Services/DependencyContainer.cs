@@ -212,7 +212,8 @@ namespace TALTETRA.Services
                 sp.GetRequiredService<IPersonPhoneBL>(),
                 sp.GetRequiredService<IPractitionerInstitutionBL>(),
                 sp.GetRequiredService<IInstitutionUnitBL>(),
-                sp.GetRequiredService<IPersonLoginBL>()
+                sp.GetRequiredService<IPersonLoginBL>(),
+                sp.GetRequiredService<IPersonAddressBL>()
             ));
             // Returns the same collection so the calls can be chained.
             return services;

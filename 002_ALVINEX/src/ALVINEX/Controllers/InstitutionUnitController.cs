@@ -60,7 +60,7 @@ namespace ALVINEX.Controllers
                 {
                     institutionId = model.InstitutionId;
                     var dbUnit = await _unit.GetById(model.UnitId);
-                    if (dbUnit != null)
+                    if (dbUnit != null && dbUnit.UnitId != 0)
                     {
                         var changeRequest = new ChangeRequest
                         {
@@ -119,7 +119,7 @@ namespace ALVINEX.Controllers
                 var recordId = int.Parse(id);
                 var instId = int.Parse(institutionId);
                 var unit = await _unit.GetById(recordId);
-                if (unit != null)
+                if (unit != null && unit.UnitId != 0)
                 {
                     var changeRequest = new ChangeRequest
                     {
@@ -198,7 +198,7 @@ namespace ALVINEX.Controllers
                         oldValue = await _unit.GetById(unitId.Value);
                         unit.UnitId = unitId.Value;
 
-                        if (oldValue != null)
+                        if (oldValue != null && oldValue.UnitId != 0)
                         {
                             changeType = "UpdateUnit";
                             description = $"Update unit: {unit.UnitName}";

@@ -410,6 +410,7 @@ namespace ALVINEX.Controllers
                     var result = await _practitioner.Save(practioner);
 
                     // Log practitioner creation
+                    practioner.PractitionerId = result;
                     await auditPractitioner(practioner.PractitionerId.ToString(), "CREATE", practioner);
 
                     return Json(new JsonFeedback

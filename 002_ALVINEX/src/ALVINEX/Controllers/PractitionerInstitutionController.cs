@@ -196,7 +196,7 @@ namespace ALVINEX.Controllers
                             var institution = await _institution.GetById(int.Parse(instId));
                             // Unknown institutions are skipped silently, so one request may cover
                             // fewer institutions than were sent.
-                            if (institution != null)
+                            if (institution != null && institution.InstitutionId != 0)
                             {
                                 // Create a change request for linking the practitioner to the institution
                                 var changeRequest = new ChangeRequest
@@ -292,7 +292,7 @@ namespace ALVINEX.Controllers
                         if (!string.IsNullOrEmpty(id))
                         {
                             var dbPractitioner = await _practitioner.GetPractioner(int.Parse(id));
-                            if (dbPractitioner != null)
+                            if (dbPractitioner != null && dbPractitioner.PractitionerId != 0)
                             {
                                 // Each readable name becomes one element of the joined list in
                                 // ChangeDescription, for example "A B (123), C D (456)".
@@ -520,7 +520,7 @@ namespace ALVINEX.Controllers
                         if (!string.IsNullOrEmpty(id))
                         {
                             var practitioner = await _practitioner.GetPractioner(int.Parse(id));
-                            if (practitioner != null)
+                            if (practitioner != null && practitioner.PractitionerId != 0)
                             {
                                 practitionerNames.Add($"{practitioner.FirstName} {practitioner.LastName} ({practitioner.PracticeNumber})");
                                 practitionerDetails.Add(new

@@ -422,7 +422,7 @@ namespace ALVINEX.Controllers.Admin
                 var institution = await _institution.GetById(institutionId);
                 _logger.LogInformation("Institution retrieved: {InstitutionExists}", institution != null);
                 
-                if (institution == null)
+                if (institution == null || institution.InstitutionId == 0)
                 {
                     _logger.LogWarning("Institution not found for ID: {InstitutionId}", institutionId);
                     TempData["Message"] = "Institution not found.";
@@ -502,7 +502,7 @@ namespace ALVINEX.Controllers.Admin
             {
                 var institutionId = int.Parse(id);
                 var sourceInstitution = await _institution.GetById(institutionId);
-                if (sourceInstitution == null)
+                if (sourceInstitution == null || sourceInstitution.InstitutionId == 0)
                 {
                     TempData["Message"] = "Institution not found.";
                     TempData["MessageType"] = "error";

@@ -215,7 +215,7 @@ namespace ALVINEX.Controllers.Admin
             try
             {
                 var practitioner = await _practitioner.GetPractioner(practitionerId);
-                if (practitioner == null)
+                if (practitioner == null || practitioner.PractitionerId == 0)
                 {
                     TempData["Message"] = "Practitioner not found.";
                     TempData["MessageType"] = "error";

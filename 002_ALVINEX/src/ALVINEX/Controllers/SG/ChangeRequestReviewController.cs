@@ -34,6 +34,7 @@ public class ChangeRequestReviewController : Controller
     private readonly TALTETRA.IProfessionBL _profession;
     private readonly TALTETRA.ICityBL _city;
     private readonly TALTETRA.IRegistrationStatusBL _status;
+    private readonly TALTETRA.IPractitionerStatusBL _practitionerStatus;
     private readonly TALTETRA.IUnitSubTypeBL _unitSubType;
     private readonly TALTETRA.IInstitutionTypeBL _institutionType;
     private readonly TALTETRA.IInstitutionSubTypeBL _institutionSubType;
@@ -63,6 +64,7 @@ public class ChangeRequestReviewController : Controller
         TALTETRA.IProfessionBL profession,
         TALTETRA.ICityBL city,
         TALTETRA.IRegistrationStatusBL status,
+        TALTETRA.IPractitionerStatusBL practitionerStatus,
         TALTETRA.IUnitSubTypeBL unitSubType,
         TALTETRA.IInstitutionTypeBL institutionType,
         TALTETRA.IInstitutionSubTypeBL institutionSubType,
@@ -91,6 +93,7 @@ public class ChangeRequestReviewController : Controller
         _profession = profession;
         _city = city;
         _status = status;
+        _practitionerStatus = practitionerStatus;
         _unitSubType = unitSubType;
         _institutionType = institutionType;
         _institutionSubType = institutionSubType;
@@ -210,7 +213,7 @@ public class ChangeRequestReviewController : Controller
             var changeRequestId = long.Parse(id);
             var changeRequest = await _changeRequest.GetById(changeRequestId);
             
-            if (changeRequest == null)
+            if (changeRequest == null || changeRequest.ChangeRequestId == 0)
             {
                 TempData["Message"] = "Change request not found.";
                 TempData["MessageType"] = "error";
@@ -281,8 +284,9 @@ public class ChangeRequestReviewController : Controller
             }
             else
             {
-                // For other entity types, parse JSON data
-                switch (changeRequest.EntityType)
+                // For other entity types, parse JSON data; a person's address add or update is
+                // shown by the institution's address cases, which read only the address fields
+                switch (changeRequest.ChangeType is "AddAddress" or "UpdateAddress" ? "Institution" : changeRequest.EntityType)
                 {
                     case "Practitioner":
                         // Handle all Practitioner types: UpdateEmail, DeleteEmail, AddPhone, UpdatePhone, DeletePhone, Update
@@ -383,7 +387,7 @@ public class ChangeRequestReviewController : Controller
                                 await CompareAndAddDifferenceWithName(viewModel.Differences, "TitleId", "Title", originalData.TitleId.ToString(), proposedData.TitleId.ToString(), GetTitleNameById);
                                 await CompareAndAddDifferenceWithName(viewModel.Differences, "GenderId", "Gender", originalData.GenderId.ToString(), proposedData.GenderId.ToString(), GetGenderNameById);
                                 await CompareAndAddDifferenceWithName(viewModel.Differences, "ProfessionId", "Profession", originalData.ProfessionId.ToString(), proposedData.ProfessionId.ToString(), GetProfessionNameById);
-                                await CompareAndAddDifferenceWithName(viewModel.Differences, "StatusId", "Status", originalData.StatusId.ToString(), proposedData.StatusId.ToString(), GetStatusNameById);
+                                await CompareAndAddDifferenceWithName(viewModel.Differences, "StatusId", "Status", originalData.StatusId.ToString(), proposedData.StatusId.ToString(), GetPractitionerStatusNameById);
                                 break;
                         }
                         break;
@@ -652,7 +656,7 @@ public class ChangeRequestReviewController : Controller
                                 await CompareAndAddDifferenceWithName(viewModel.Differences, "TitleId", "Title", originalPractitionerData.TitleId.ToString(), proposedPractitionerData.TitleId.ToString(), GetTitleNameById);
                                 await CompareAndAddDifferenceWithName(viewModel.Differences, "GenderId", "Gender", originalPractitionerData.GenderId.ToString(), proposedPractitionerData.GenderId.ToString(), GetGenderNameById);
                                 await CompareAndAddDifferenceWithName(viewModel.Differences, "ProfessionId", "Profession", originalPractitionerData.ProfessionId.ToString(), proposedPractitionerData.ProfessionId.ToString(), GetProfessionNameById);
-                                await CompareAndAddDifferenceWithName(viewModel.Differences, "StatusId", "Status", originalPractitionerData.StatusId.ToString(), proposedPractitionerData.StatusId.ToString(), GetStatusNameById);
+                                await CompareAndAddDifferenceWithName(viewModel.Differences, "StatusId", "Status", originalPractitionerData.StatusId.ToString(), proposedPractitionerData.StatusId.ToString(), GetPractitionerStatusNameById);
                                 break;
                         }
                         break;
@@ -1621,6 +1625,12 @@ public class ChangeRequestReviewController : Controller
     private async Task<string> GetStatusNameById(int statusId)
     {
         var status = await _status.GetById(statusId);
+        return status?.StatusName ?? "Unknown Status";
+    }
+
+    private async Task<string> GetPractitionerStatusNameById(int statusId)
+    {
+        var status = await _practitionerStatus.GetById(statusId);
         return status?.StatusName ?? "Unknown Status";
     }
 
