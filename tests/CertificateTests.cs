@@ -94,8 +94,9 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
     {
         var admin = await app.SignIn();
         var (id, _, _) = await NewInstitution();
-        var certificateId = (int)(await Sql("INSERT INTO Certificate(InstitutionId, CertSerialNumber, CertDateIssued) VALUES ($1, '99999/2020', now()) RETURNING CertificateId", id))[0];
-        Assert.Equal(HttpStatusCode.Redirect, (await admin.GetAsync($"/CertificateReprint/AuthoriseReprint/{certificateId}?institutionId={id}")).StatusCode);
+        await Sql("INSERT INTO Certificate(InstitutionId, CertSerialNumber, CertDateIssued) VALUES ($1, '99999/2020', '2020-03-04')", id);
+        var row = System.Text.RegularExpressions.Regex.Match(await admin.GetStringAsync($"/Institution/Edit/{id}?flag=0"), "href='([^']*authorisereprint[^']*)'.*?99999/2020</td><td>04 Mar 2020</td>", System.Text.RegularExpressions.RegexOptions.Singleline);
+        Assert.Equal(HttpStatusCode.Redirect, (await admin.GetAsync(System.Net.WebUtility.HtmlDecode(row.Groups[1].Value))).StatusCode);
         var queue = await admin.GetStringAsync("/CertificateReprint/ReprintQueue");
         var reprintId = System.Text.RegularExpressions.Regex.Match(queue, $"data-id=\"(\\d+)\" data-institution=\"{id}\"").Groups[1].Value;
         Assert.NotEmpty(reprintId);
@@ -126,6 +127,7 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
 
         var check = $"/Survey/Check?certificateId={certificateId}";
         Assert.False((await Json(await practitioner.GetAsync(check))).GetProperty("data").GetBoolean());
+        Assert.Contains($"<h1 class=\"page-header\">Clinic {regNo[1..]}</h1>", await practitioner.GetStringAsync($"/Survey/SurveyForm?certificateId={certificateId}"));
         var response = await AppFixture.PostForm(practitioner, "/Survey/SubmitFullSurvey", new()
         {
             ["CertificateId"] = certificateId.ToString(), ["IsRegisteredWithTALTETRA"] = "true", ["CommunicationChannels"] = "Email", ["ServiceSpeedRating"] = "4",
@@ -143,6 +145,7 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
     [Theory]
     [InlineData(false, "1", "Unauthorized - Practitioner role required")]
     [InlineData(true, "0", "Certificate ID is required")]
+    [InlineData(true, "1", "Certificate not found")]
     public async Task TheSurveyIsRefusedToStaffAndWithoutACertificate(bool practitioner, string certificateId, string message)
     {
         var client = practitioner ? await app.SignIn(await AccountJobsTests.AddUser(app, 2), AccountJobsTests.Password) : await app.SignIn();

@@ -50,6 +50,7 @@ public class InstitutionTests(AppFixture app)
         var row = grid.GetProperty("data")[0];
         Assert.Equal(name, row.GetProperty("institutionName").GetString());
         var id = int.Parse(Regex.Match(row.GetProperty("action").GetString(), "edit/(\\d+)\\?flag=0").Groups[1].Value);
+        Assert.Contains($"/upload/documentlist/{id}'", row.GetProperty("action").GetString());
         return (id, name, number);
     }
 
@@ -63,6 +64,7 @@ public class InstitutionTests(AppFixture app)
         Assert.Contains(name, page);
         Assert.Contains("1 Main Road", page);
         Assert.Contains("@inst.local", page);
+        Assert.Equal("CREATE", (await CertificateTests.Sql("SELECT Operation FROM AuditLog WHERE TableName = 'Institution' AND PrimaryKeyValues = $1", id.ToString()))?[0]);
     }
 
     [Fact]
@@ -159,8 +161,9 @@ public class InstitutionTests(AppFixture app)
         Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
         var dsg = await Staff(11);
         Assert.Contains("GetInstitutionInspection", await dsg.GetStringAsync("/Institution/InstitutionInspection"));
-        var grid = await Json(await dsg.GetAsync("/Institution/GetInstitutionInspection?draw=1&pageNumber=1&pageSize=10&searchTerm=" + number));
+        var grid = await Json(await dsg.GetAsync("/Institution/GetInstitutionInspection?draw=1&start=0&length=10&searchTerm=" + number));
         var row = grid.GetProperty("data")[0];
+        Assert.Equal(0, (await Json(await dsg.GetAsync("/Institution/GetInstitutionInspection?draw=2&start=10&length=10&searchTerm=" + number))).GetProperty("data").GetArrayLength());
         Assert.Equal(name, row.GetProperty("institutionName").GetString());
         Assert.False(string.IsNullOrEmpty(row.GetProperty("councilName").GetString()));
         Assert.DoesNotContain("markAsInspected", row.GetProperty("manage").GetString());
@@ -223,7 +226,9 @@ public class InstitutionTests(AppFixture app)
         Assert.Contains($"find-duplicates-by-id/{id}", grid.GetProperty("data")[0].GetProperty("action").GetString());
         var dups = await c.GetStringAsync($"/admin/institution/find-duplicates-by-id/{id}");
         Assert.Contains($"value=\"{dupId}\"", dups);
-        Assert.Contains(name, await c.GetStringAsync($"/admin/institution/edit/{id}"));
+        var page = await c.GetStringAsync($"/admin/institution/edit/{id}");
+        Assert.Contains(name, page);
+        Assert.DoesNotContain("edit-phone", page);
         var r = await Post(c, "/admin/institution/submit-changes", new() { ["input"] = JsonSerializer.Serialize(new { InstitutionId = id, InstitutionName = name + " X", RegistrationNumber = number }) });
         Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
         Assert.Contains(name, await c.GetStringAsync("/admin/institution/pending-changes"));
@@ -243,7 +248,9 @@ public class InstitutionTests(AppFixture app)
         var address = Assert.Single(await app.Service<IInstitutionAddressBL>().GetAddress(id));
         var input = JsonSerializer.Serialize(new { InstitutionId = id, AddressLine1 = "2 New Street", CityId = address.CityId, AddressTypeId = address.AddressTypeId });
         var r = await Post(c, "/Address/SaveAddress", new() { ["areaId"] = "1", ["addressId"] = address.AddressId.ToString(), ["input"] = input });
-        Assert.Contains("1 Main Road", await r.Content.ReadAsStringAsync());
+        var body = await r.Content.ReadAsStringAsync();
+        Assert.Contains("1 Main Road", body);
+        Assert.Contains("Change request submitted. The address will be updated once approved.", body);
         r = await Post(c, "/Address/SaveAddress", new() { ["areaId"] = "1", ["input"] = input });
         Assert.Contains("address-table", await r.Content.ReadAsStringAsync());
         await Post(c, "/Address/SetStatus", new() { ["areaId"] = "1", ["input"] = JsonSerializer.Serialize(new { AddressId = address.AddressId, InstitutionId = id }) });
@@ -260,6 +267,7 @@ public class InstitutionTests(AppFixture app)
         var c = await app.SignIn();
         var (id, _, _) = await NewInstitution(c);
         var edit = $"/Institution/Edit/{id}?flag=0";
+        Assert.Contains($"name=\"updatedBy\" type=\"hidden\" value=\"{AppFixture.Admin}\"", await c.GetStringAsync(edit));
         var r = await AppFixture.PostForm(c, "/Institution/UpdatePhone", new() { ["PhoneId"] = Guid.Empty.ToString(), ["InstitutionId"] = id.ToString(), ["CountryId"] = "1", ["Number"] = "0242 111 222" }, edit);
         Assert.True((await Json(r)).GetProperty("success").GetBoolean());
         var phone = (await app.Service<IInstitutionPhoneBL>().GetContactPhones(id)).Single(p => p.Number == "0242 111 222");

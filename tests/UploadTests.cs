@@ -41,6 +41,7 @@ public class UploadTests(AppFixture app)
         var file = await admin.GetAsync($"/Upload/DownloadFileFromDatabase/{docId}");
         Assert.Equal("application/pdf", file.Content.Headers.ContentType?.MediaType);
         Assert.Equal(Pdf, await file.Content.ReadAsByteArrayAsync());
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync("/Upload/DownloadFileFromDatabase/0")).StatusCode);
 
         var edit = await AppFixture.PostForm(admin, "/Upload/Edit", new()
         {
@@ -81,6 +82,14 @@ public class UploadTests(AppFixture app)
             ["InstitutionId"] = "0", ["ApplicationId"] = appId.ToString(), ["CategoryId"] = "1", ["DocumentTypeId"] = "1", ["DocumentDescription"] = "Signed application"
         }, Pdf);
         Assert.Equal($"/upload/applicationdocumentlist/{appId}", added.Headers.Location?.OriginalString);
-        Assert.Contains("Signed application", await admin.GetStringAsync($"/Upload/ApplicationDocumentList/{appId}"));
+        Assert.Contains($"/upload/applicationdocumentlist/{appId}'", await admin.GetStringAsync("/Application/ApplicationList"));
+        var list = await admin.GetStringAsync($"/Upload/ApplicationDocumentList/{appId}");
+        Assert.Contains("Signed application", list);
+        var docId = Regex.Match(list, @"downloadfilefromdatabase/(\d+)").Groups[1].Value;
+        var edit = await AppFixture.PostForm(admin, "/Upload/Edit", new()
+        {
+            ["DocumentId"] = docId, ["InstitutionId"] = "0", ["ApplicationId"] = appId.ToString(), ["CategoryId"] = "1", ["DocumentTypeId"] = "1", ["DocumentDescription"] = "Signed application"
+        }, $"/Upload/Edit/{docId}");
+        Assert.Equal($"/upload/applicationdocumentlist/{appId}", edit.Headers.Location?.OriginalString);
     }
 }

@@ -185,7 +185,7 @@ SELECT count(*)::integer FROM u $$;
 CREATE OR REPLACE FUNCTION Proc_Institution_UpdateStatusOnCertPrinted(p_institutionid bigint, p_createdby text) RETURNS integer LANGUAGE sql AS $$
 WITH u AS (UPDATE Institution SET StatusId = s.StatusId, RegistrationDate = coalesce(RegistrationDate, now()), UpdatedBy = $2, DateLastUpdatedUtc = now()
   FROM RegistrationStatus s WHERE InstitutionId = $1 AND lower(s.StatusName) = 'registered' RETURNING 1) SELECT count(*)::integer FROM u $$;
--- gives the institution's latest certificate a serial number unless it has one (creating the certificate if none), returns its number
+-- gives the institution's latest certificate the year's next serial number on every call, even when it has one (creating the certificate if none), returns that number
 CREATE OR REPLACE FUNCTION Proc_Certificate_SerialNo_Gen(p_institutionid bigint, p_createdby text) RETURNS integer LANGUAGE plpgsql AS $$
 DECLARE v_id integer; v_no integer;
 BEGIN

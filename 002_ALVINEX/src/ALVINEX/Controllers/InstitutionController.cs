@@ -171,7 +171,7 @@ public class InstitutionController : Controller
         {
             Action = $"<a href='{Url.Action("edit","institution" , new { id = item.InstitutionId, flag = 0 }) }' " +
                   $"class='btn btn-info btn-xs me-1'><i class='fa fa-edit'></i> Manage</a>" +
-                  $"<a href='{Url.Action("documentlist","upload" , new {  institutionId = item.InstitutionId })}' " +
+                  $"<a href='{Url.Action("documentlist","upload" , new {  id = item.InstitutionId })}' " +
                   $"class='btn btn-secondary btn-xs'><i class='fa fa-box-arrow-up'></i> Documents</a>",
             RegistrationNumber = item.RegistrationNumber ?? "",
             InstitutionName = item.InstitutionName ?? "",
@@ -216,7 +216,7 @@ public class InstitutionController : Controller
         var data = result.Item1.Select(item => new
         {
             Action = $"<a href='{Url.Action("edit","institution" , new { id = item.InstitutionId, flag = 0 }) }' class='btn btn-info btn-xs edit'><i class='fa fa-edit'></i> Manage</a> " +
-                     $"<a href='{Url.Action("documentlist", "upload", new { institutionId = item.InstitutionId })}' class='btn btn-secondary btn-xs edit'><i class='fa fa-box-arrow-up'></i> Documents</a>",
+                     $"<a href='{Url.Action("documentlist", "upload", new { id = item.InstitutionId })}' class='btn btn-secondary btn-xs edit'><i class='fa fa-box-arrow-up'></i> Documents</a>",
             RegistrationNumber = item.RegistrationNumber,
             InstitutionName = item.InstitutionName,
             InstitutionType = item.InstitutionType.InstitutionTypeName,
@@ -271,9 +271,9 @@ public class InstitutionController : Controller
             string action;
             if (documents.Any(d => d.DocumentTypeId == 9))
                 action = $"<a href='javascript:void(0);' onclick='markAsInspected({item.InstitutionId})' class='btn btn-info btn-xs edit'>Inspected</a> " +
-                         $"<a href='{Url.Action("documentlist", "upload", new { institutionId = item.InstitutionId })}' class='btn btn-secondary btn-xs edit'>Documents</a>";
+                         $"<a href='{Url.Action("documentlist", "upload", new { id = item.InstitutionId })}' class='btn btn-secondary btn-xs edit'>Documents</a>";
             else
-                action = $"<a href='{Url.Action("documentlist", "upload", new { institutionId = item.InstitutionId })}' class='btn btn-secondary btn-xs edit'><i class='fa fa-box-arrow-up'></i> Documents</a>";
+                action = $"<a href='{Url.Action("documentlist", "upload", new { id = item.InstitutionId })}' class='btn btn-secondary btn-xs edit'><i class='fa fa-box-arrow-up'></i> Documents</a>";
 
             data.Add(new
             {
@@ -386,7 +386,7 @@ public class InstitutionController : Controller
 
             if (result > 0)
             {
-                _ = auditInstitution(result.ToString(), "CREATE", input);
+                await auditInstitution(result.ToString(), "CREATE", input);
             }
 
             return result > 0 ? RedirectToAction("institutionlist", "institution") : await ErrorView(input);

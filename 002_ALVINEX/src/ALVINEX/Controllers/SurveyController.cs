@@ -35,7 +35,7 @@ namespace ALVINEX.Controllers
         [HttpGet]
         public async Task<IActionResult> SurveyForm(int certificateId)
         {
-            Certificate? certificate = await _certificate.GetById(certificateId);
+            Certificate? certificate = (await _certificate.GetAllApprovalsByPractitioner(LoggedInUser.PersonId)).FirstOrDefault(c => c.CertificateId == certificateId);
 
             SurveyInputModel? model = new SurveyInputModel
             {
@@ -92,7 +92,7 @@ namespace ALVINEX.Controllers
                     return Json(new { success = false, message = "Certificate ID is required" });
                 }
 
-                Certificate? certificate = await _certificate.GetById(model.CertificateId);
+                Certificate? certificate = (await _certificate.GetAllApprovalsByPractitioner(LoggedInUser.PersonId)).FirstOrDefault(c => c.CertificateId == model.CertificateId);
                 if (certificate == null)
                 {
                     return Json(new { success = false, message = "Certificate not found" });

@@ -284,7 +284,7 @@ namespace ALVINEX.Controllers
         {
             var file = await _document.GetById(id);
 
-            if (file == null)
+            if (file == null || file.DocumentId == 0)
             {
                 return NotFound();
             }
@@ -460,6 +460,7 @@ namespace ALVINEX.Controllers
                 var resultData = await _document.Update(SetAudit(input));
                 if (resultData > 0)
                 {
+                    if (input.ApplicationId > 0) return RedirectToAction("applicationdocumentlist", "upload", new { id = input.ApplicationId });
                     return RedirectToAction("documentlist", "upload", new { id = input.InstitutionId });
                 }
                 ModelState.AddModelError("", resultData > 0 ? string.Empty : SystemMessages.Message.UpdateFailed);

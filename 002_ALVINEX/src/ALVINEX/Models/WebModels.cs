@@ -8,8 +8,12 @@ namespace alvinex.Models
     public class DataTablesRequest
     {
         public int Draw { get; set; }
-        public int PageNumber { get; set; } = 1;
-        public int PageSize { get; set; } = 10;
+        private int pageNumber = 1, pageSize = 10;
+        /// <summary>DataTables' own paging (first row, rows a page); when sent, the page and its size follow from them.</summary>
+        public int? Start { get; set; }
+        public int? Length { get; set; }
+        public int PageNumber { get => Length > 0 ? (Start ?? 0) / Length.Value + 1 : pageNumber; set => pageNumber = value; }
+        public int PageSize { get => Length > 0 ? Length.Value : pageSize; set => pageSize = value; }
         public string SearchTerm { get; set; }
         public string SortColumn { get; set; }
         public string SortOrder { get; set; }
