@@ -110,6 +110,39 @@ public class PractitionerTests(AppFixture app)
     }
 
     [Fact]
+    public async Task APractitionerOpensAndChangesOnlyTheirOwnRecord()
+    {
+        var s = Unique();
+        var other = await NewPractitioner(await app.SignIn(), Unique());
+        var own = await app.Service<IPractitionerBL>().Save(new Practitioner
+        {
+            FirstName = "Rudo", LastName = "L" + s, ProfessionId = 1, PracticeNumber = "P" + s, CreatedBy = "test", Email = new ContactEmail { EmailAddress = s + "@prac.test", EmailTypeId = 1 },
+            Phone = new ContactPhone(), Login = new PersonLogin { UserName = s + "@prac.test", Password = "Prac#2026", RoleId = 2 }
+        });
+        var prac = await app.SignIn(s + "@prac.test", "Prac#2026");
+        Assert.Contains("L" + s, await prac.GetStringAsync($"/practitioner/edit?pId={own}&pracId={own}"));
+        Assert.Equal(HttpStatusCode.Redirect, (await prac.GetAsync($"/practitioner/edit?pId={other}&pracId={other}")).StatusCode);
+        string Input(long id) => JsonSerializer.Serialize(new { PractitionerId = id, PersonId = id, FirstName = "Renamed", LastName = "L" + s, ProfessionId = 1 });
+        Assert.False((await Post(prac, "/Practitioner/Update", new() { ["input"] = Input(other) })).GetProperty("success").GetBoolean());
+        Assert.Empty(await Requests("Practitioner", other));
+        Assert.True((await Post(prac, "/Practitioner/Update", new() { ["input"] = Input(own) })).GetProperty("success").GetBoolean());
+        var bad = await Post(prac, "/Practitioner/Update", new() { ["input"] = "{\"PractitionerId\":" });
+        Assert.Equal(SystemMessages.Message.ErrorMessage, bad.GetProperty("message").GetString());
+    }
+
+    [Fact]
+    public async Task AddThatSavesNothingMailsNobody()
+    {
+        var client = await app.SignIn();
+        var s = "a" + Unique()[..9];
+        await NewPractitioner(client, s);
+        var form = Form(s);
+        form["Email.EmailAddress"] = s.ToUpper() + "@prac.test";
+        Assert.Equal(HttpStatusCode.OK, (await AppFixture.PostForm(client, "/Practitioner/Add", form)).StatusCode);
+        Assert.DoesNotContain(s.ToUpper() + "@prac.test", MailWith(s.ToUpper() + "@prac.test"));
+    }
+
+    [Fact]
     public async Task DeactivateSetsTheChosenStatus()
     {
         var client = await app.SignIn();

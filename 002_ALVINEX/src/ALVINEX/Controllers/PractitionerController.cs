@@ -220,6 +220,7 @@ namespace ALVINEX.Controllers
                 }
 
                 long result = await _practitioner.Save(SetAudit(input));
+                if (result <= 0) return await FailedForm(input);
                 List<MailAddress> mailAddresses = new()
                 {
                     new MailAddress()
@@ -238,13 +239,7 @@ namespace ALVINEX.Controllers
                 };
 
                 MailResponse response = await _mail.SendEmail(mailRequest);
-                if (response.Success)
-                {
-                    return result > 0
-                        ? RedirectToAction("practitionerlist", "practitioner")
-                        : await FailedForm(input);
-                }
-                return await FailedForm(input);
+                return RedirectToAction("practitionerlist", "practitioner");
             }
             catch (Exception ex)
             {
@@ -269,6 +264,7 @@ namespace ALVINEX.Controllers
         {
             try
             {
+                if (IsPractitioner && (pracId != LoggedInUser.PersonId || pId != LoggedInUser.PersonId)) return RedirectToAction("practitionerlist", "practitioner");
                 Practitioner practioner = await _practitioner.GetPractioner(pracId);
                 List<Address> address = await _address.GetAddress(pId);
                 List<ContactEmail> email = await _email.GetContactEmails(pId);
@@ -307,7 +303,7 @@ namespace ALVINEX.Controllers
             try
             {
                 Practitioner? practitioner = JsonConvert.DeserializeObject<Practitioner>(input);
-                if (practitioner != null)
+                if (practitioner != null && (!IsPractitioner || practitioner.PractitionerId == LoggedInUser.PersonId))
                 {
                     // Fetch original data before creating change request
                     var original = await _practitioner.GetPractioner(practitioner.PractitionerId);
@@ -375,7 +371,7 @@ namespace ALVINEX.Controllers
                 _logger.LogError(3000, ex, nameof(PractitionerController));
                 return Json(new JsonFeedback
                 {
-                    Message = ex.StackTrace ?? Message.ErrorMessage,
+                    Message = Message.ErrorMessage,
                     Success = false
                 });
             }
