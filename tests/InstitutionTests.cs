@@ -1,6 +1,8 @@
 using System.Net;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Mvc.Razor;
+using Microsoft.AspNetCore.Mvc.Rendering;
 using TALTETRA;
 using Xunit;
 
@@ -149,6 +151,19 @@ public class InstitutionTests(AppFixture app)
         Assert.Equal(SystemMessages.Message.MinimumRegistrationRecquirementsNotCompleted, j.GetProperty("message").GetString());
         j = await Json(await Post(c, "/Institution/Register", new() { ["input"] = "not json" }));
         Assert.False(j.GetProperty("success").GetBoolean());
+        j = await Json(await Act(c, "RequestRenewal", 0));
+        Assert.Equal((false, SystemMessages.Message.UpdateFailed), (j.GetProperty("success").GetBoolean(), j.GetProperty("message").GetString()));
+    }
+
+    [Fact]
+    public async Task CompiledViewsReadTheCamelCaseStatusAndWireTheTealTheme()
+    {
+        Assert.Contains("Status: item.status ||", await (await Staff(11)).GetStringAsync("/Institution/InstitutionInspection"));
+        var page = (RazorPage)Activator.CreateInstance(typeof(Program).Assembly.GetType("AspNetCoreGeneratedDocument.Views_Shared__ThemeSetting"));
+        var writer = new StringWriter();
+        page.ViewContext = new ViewContext { Writer = writer };
+        await page.ExecuteAsync();
+        Assert.Contains("data-toggle=\"theme-selector\"", Regex.Match(writer.ToString(), "<a [^>]*theme-teal[^>]*>").Value);
     }
 
     [Fact]
@@ -349,6 +364,20 @@ public class InstitutionTests(AppFixture app)
         Assert.Equal(name, Assert.Single(grid.GetProperty("data").EnumerateArray()).GetProperty("institutionName").GetString());
         Assert.Equal(HttpStatusCode.Redirect, (await prac.GetAsync("/Institution/InstitutionListStatus?status=Registered")).StatusCode);
         Assert.Contains("Rudo", await c.GetStringAsync($"/Institution/GetPractitioners?institutionId={id}"));
+    }
+
+    [Fact]
+    public async Task PractitionerDataCallsForOtherListsGiveOnlyTheirInstitutions()
+    {
+        var c = await app.SignIn();
+        var (id, name, _) = await NewInstitution(c);
+        var (otherId, other, _) = await NewInstitution(c);
+        var prac = await app.SignIn(await NewPractitioner(id), "Prac#2026");
+        var status = Uri.EscapeDataString((await Get(otherId)).Status.StatusName);
+        var grid = await prac.GetStringAsync($"/Institution/GetInstitutionListStatus?status={status}&draw=1&pageNumber=1&pageSize=10&searchTerm={Uri.EscapeDataString(other)}");
+        Assert.DoesNotContain(other, grid);
+        Assert.Contains(name, grid);
+        Assert.Equal(HttpStatusCode.Redirect, (await prac.GetAsync("/Institution/GetInstitutionInspection?draw=1&start=0&length=10")).StatusCode);
     }
 
     [Fact]

@@ -201,6 +201,7 @@ public class InstitutionController : Controller
     public async Task<IActionResult> GetInstitutionListStatus(string status, DataTablesRequest request)
     {
         ViewBag.Status = status;
+        if (_config.Security.Role.Practitioner == LoggedInUser.RoleId) return await GetInstitutionList(request);
         
         int recordsTotal = 0, recordsFiltered = 0;
         
@@ -252,6 +253,7 @@ public class InstitutionController : Controller
     [HttpGet]
     public async Task<IActionResult> GetInstitutionInspection(DataTablesRequest request)
     {
+        if (_config.Security.Role.Practitioner == LoggedInUser.RoleId) return RedirectToAction("InstitutionList");
         int recordsTotal = 0, recordsFiltered = 0;
         
         var result = await _institution.GetByFilteredStatusOptimized(
@@ -629,7 +631,7 @@ public class InstitutionController : Controller
             // For regular form submissions
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             TempData["ErrorMessage"] = SystemMessages.Message.ErrorMessage;
-            return RedirectToAction("edit", "institution", new { institutionid = phoneInput?.InstitutionId ?? 0, flag = 0 });
+            return RedirectToAction("edit", "institution", new { id = phoneInput?.InstitutionId ?? 0, flag = 0 });
         }
     }
 
@@ -864,7 +866,7 @@ public class InstitutionController : Controller
             {
                 institution.UpdatedBy = LoggedInUser.EmailAddress;
                 var result = await _institution.Renewal(institution);
-                return Json(new JsonFeedback { Message = result > 0 ? SystemMessages.Message.UpdateSuccessful : SystemMessages.Message.UpdateSuccessful, Success = true });
+                return Json(new JsonFeedback { Message = result > 0 ? SystemMessages.Message.UpdateSuccessful : SystemMessages.Message.UpdateFailed, Success = result > 0 });
             }
             return Json(new JsonFeedback { Message = SystemMessages.Message.UpdateFailed, Success = false });
         }

@@ -672,7 +672,7 @@ namespace ALVINEX.Controllers.Admin
             }
 
             // Check practice number
-            if (string.Equals(p1.PracticeNumber, p2.PracticeNumber, StringComparison.OrdinalIgnoreCase))
+            if (!string.IsNullOrEmpty(p1.PracticeNumber) && string.Equals(p1.PracticeNumber, p2.PracticeNumber, StringComparison.OrdinalIgnoreCase))
             {
                 reasons.Add("Same practice number");
             }
