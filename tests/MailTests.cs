@@ -15,10 +15,12 @@ public class MailTests(AppFixture app)
     public async Task AddOrEditWithoutASubjectShowsTheFormWithItsError()
     {
         var client = await app.SignIn();
-        foreach (var url in new[] { "/Mail/Add", "/Mail/Edit/1" })
+        foreach (var (url, caption) in new[] { ("/Mail/Add", "Add Mail Template"), ("/Mail/Edit/1", "Edit Mail Template") })
         {
             var response = await AppFixture.PostForm(client, url, new() { ["MailId"] = "1", ["MailName"] = "S" + Guid.NewGuid().ToString("N")[..10], ["Subject"] = "", ["Body"] = "b" });
-            Assert.Contains(SystemMessages.Message.ErrorMessage, System.Net.WebUtility.HtmlDecode(await response.Content.ReadAsStringAsync()));
+            var page = System.Net.WebUtility.HtmlDecode(await response.Content.ReadAsStringAsync());
+            Assert.Contains(SystemMessages.Message.ErrorMessage, page);
+            Assert.Contains($"<title>{caption}", page);
         }
     }
 

@@ -44,6 +44,22 @@ public class ReferenceDataTests(AppFixture app)
     }
 
     [Theory]
+    [InlineData("Province", "ProvinceList", "ProvinceId")]
+    [InlineData("City", "CityList", "CityId")]
+    public async Task EditToAnExistingNameShowsTheEditFormWithItsLists(string controller, string list, string idField)
+    {
+        var client = await app.SignIn();
+        string[] names = ["T" + Guid.NewGuid().ToString("N")[..10], "T" + Guid.NewGuid().ToString("N")[..10]];
+        foreach (var name in names)
+            await AppFixture.PostForm(client, $"/{controller}/Add", new() { [controller + "Name"] = name, ["CountryId"] = "1" });
+        var id = IdOf(await client.GetStringAsync($"/{controller}/{list}"), names[1]);
+        var response = await AppFixture.PostForm(client, $"/{controller}/Edit/{id}", new() { [idField] = id, [controller + "Name"] = names[0], ["CountryId"] = "1" });
+        var page = WebUtility.HtmlDecode(await response.Content.ReadAsStringAsync());
+        Assert.Contains(SystemMessages.Message.UpdateAlreadyExist, page);
+        Assert.Matches("<option selected=\"selected\" value=\"1\">", page);
+    }
+
+    [Theory]
     [InlineData("PractitionerStatus/StateList")]
     [InlineData("RegistrationStatus/StatusList")]
     public async Task ListPagesLoadOnlyScriptsTheProjectHolds(string page)

@@ -137,9 +137,9 @@ namespace ALVINEX.Controllers
                 _logger.LogError(3000, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 await SetViewBags(input.TemplateId);
-                // An exception here renders the add view rather than edit, still holding the
-                // submitted data.
-                return View("add", input);
+                // An exception here renders the edit view again, still holding the submitted
+                // data.
+                return View("edit", input);
             }
         }
 

@@ -116,7 +116,7 @@ namespace ALVINEX.Controllers
                 _logger.LogError(3000, ex, nameof(ProvinceController), input);
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 await SetViewBag(input.CountryId);
-                return View("add", input);
+                return View("edit", input);
             }
         }
 
