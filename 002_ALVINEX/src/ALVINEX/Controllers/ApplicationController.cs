@@ -87,6 +87,7 @@ public class ApplicationController : Controller
         {
             var result = await _application.Save(SetAudit(input));
             ModelState.AddModelError("", result ? string.Empty : SystemMessages.Message.AddAlreadyExist);
+            if (!result) await SetViewBags(input.CouncilId, input.StatusId, input.InstitutionNatureId, input.ApplicationNatureId);
             if (!result) return View(input);
 
             return RedirectToAction("applicationlist","application");
@@ -95,6 +96,7 @@ public class ApplicationController : Controller
         {
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             _logger.LogError(AppLogging.ErrorTemplate, ex, "ApplicationController");
+            await SetViewBags(input.CouncilId, input.StatusId, input.InstitutionNatureId, input.ApplicationNatureId);
             return View(input);
         }
     }
@@ -111,7 +113,7 @@ public class ApplicationController : Controller
             var applicationId = int.Parse(id);
             var result = await _application.GetById(applicationId);
             if (result.ApplicationId > 0) {
-              await SetViewBags(result.ApplicationId);
+              await SetViewBags(result.CouncilId, result.StatusId, result.InstitutionNatureId, result.ApplicationNatureId);
               return View(result);
             } 
             return RedirectToAction("applicationlist","application");
@@ -133,7 +135,7 @@ public class ApplicationController : Controller
             var applicationId = int.Parse(id);
             var result = await _application.GetById(applicationId);
             if (result.ApplicationId > 0) {
-              await SetViewBags(result.ApplicationId);
+              await SetViewBags(result.CouncilId, result.StatusId, result.InstitutionNatureId, result.ApplicationNatureId);
               return View(result);
             } 
             return RedirectToAction("applicationlist","application");
@@ -157,7 +159,7 @@ public class ApplicationController : Controller
             var result = await _application.Update(SetAudit(input));
             _logger.LogInformation($"Result of the the edit "+ result.ToString());
             ModelState.AddModelError("", result ? string.Empty : SystemMessages.Message.UpdateAlreadyExist);
-             await SetViewBags(input.ApplicationId);
+             await SetViewBags(input.CouncilId, input.StatusId, input.InstitutionNatureId, input.ApplicationNatureId);
             if (!result) return View("edit",input);
                 return RedirectToAction("applicationlist","application");
         }
@@ -165,8 +167,8 @@ public class ApplicationController : Controller
         {
             _logger.LogError(AppLogging.ErrorTemplate, ex, "ApplicationController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-            await SetViewBags(input.ApplicationId);
-            return View("add",input);
+            await SetViewBags(input.CouncilId, input.StatusId, input.InstitutionNatureId, input.ApplicationNatureId);
+            return View("edit",input);
         }
     }
 
@@ -181,7 +183,7 @@ public class ApplicationController : Controller
         {
             var applicationId = int.Parse(id);
             var result = await _application.GetById(applicationId);
-            await SetViewBags(result.ApplicationId);
+            await SetViewBags(result.CouncilId, result.StatusId, result.InstitutionNatureId, result.ApplicationNatureId);
             return View(result);
         }
         catch (Exception ex)
