@@ -114,8 +114,8 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                // If parsing fails, the catch only logs the error, and GetUnits then reparses the
-                // same value and throws without being handled.
+                // If parsing fails, the catch logs the error and answers with a failure, so GetUnits
+                // never reparses the same value.
                 var recordId = int.Parse(id);
                 var instId = int.Parse(institutionId);
                 var unit = await _unit.GetById(recordId);
@@ -147,9 +147,10 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, nameof(InstitutionUnitController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
+                return Json(new { success = false });
             }
-            // The unit list is re-rendered whether or not the request succeeded, so the model
-            // error added in the catch does not reach the caller as a result.
+            // The unit list is re-rendered only when the request went through; a failure answers
+            // as SetStatus does.
             return await GetUnits(institutionId);
         }
         private async Task<long> CreateUnit(InstitutionUnit institutionUnit)
