@@ -87,7 +87,7 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, nameof(CountryController), Array.Empty<object>());
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                return View("add", input);
+                return View("edit", input);
             }
         }
 

@@ -87,7 +87,7 @@ public class DocumentTypeController : Controller
         {
             _logger.LogError(3000, ex, nameof(DocumentTypeController));
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-            return View("add", input);
+            return View("edit", input);
         }
         
     }

@@ -119,8 +119,8 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                // On an exception the add view is rendered instead of edit.
-                return View("add", input);
+                // On an exception the edit view is rendered again.
+                return View("edit", input);
             }
         }
 

@@ -106,9 +106,8 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                // This returns the add view, not the edit view, so an exception during update
-                // re-renders the input in the add form.
-                return View("add", input);
+                // An exception during update re-renders the input in the edit form.
+                return View("edit", input);
             }
         }
 

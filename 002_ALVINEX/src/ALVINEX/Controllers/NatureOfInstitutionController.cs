@@ -101,9 +101,8 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, error, "NatureOfInstitutionController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                // An exception renders the add view with the submitted input rather than the edit
-                // view.
-                return View("add", input);
+                // An exception renders the edit view again with the submitted input.
+                return View("edit", input);
             }
         }
 

@@ -119,9 +119,8 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                // If an exception is thrown, the input is shown again in the add view, not the
-                // edit view.
-                return View("add", input);
+                // If an exception is thrown, the input is shown again in the edit view.
+                return View("edit", input);
             }
         }
 

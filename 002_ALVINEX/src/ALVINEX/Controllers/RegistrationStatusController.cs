@@ -130,7 +130,7 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, ""+ "RegistrationStatusController" + "");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                return View("add", input);
+                return View("edit", input);
             }
         }
 

@@ -100,7 +100,7 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(Startup.EventId, ex, nameof(RoleController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                return View("add", input);
+                return View("edit", input);
             }
            
         }

@@ -93,7 +93,7 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(Startup.EventId, ex, nameof(UnitSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                return View("add", input);
+                return View("edit", input);
             }
            
         }
