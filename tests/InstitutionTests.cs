@@ -296,7 +296,7 @@ public class InstitutionTests(AppFixture app)
         r = await AppFixture.PostForm(c, "/Institution/UpdateEmail", new() { ["EmailId"] = email.EmailId.ToString(), ["InstitutionId"] = id.ToString(), ["EmailTypeId"] = "1", ["EmailAddress"] = "new" + address }, edit);
         Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
         Assert.Contains("new" + address, await c.GetStringAsync($"/Email/GetEmails?institutionId={id}"));
-        var j = await Json(await Post(c, "/Email/SetStatus", new() { ["areaId"] = "1", ["input"] = JsonSerializer.Serialize(new { EmailId = email.EmailId }) }));
+        var j = await Json(await AppFixture.PostForm(c, "/Email/SetStatus", new() { ["areaId"] = "1", ["input"] = JsonSerializer.Serialize(new { EmailId = email.EmailId }) }, edit));
         Assert.True(j.GetProperty("success").GetBoolean());
         Assert.DoesNotContain("new" + address, await c.GetStringAsync($"/Email/GetEmails?institutionId={id}"));
         r = await AppFixture.PostForm(c, "/Institution/UpdateEmail", new() { ["EmailId"] = Guid.NewGuid().ToString(), ["InstitutionId"] = id.ToString(), ["EmailAddress"] = "x@y.z" }, edit);
@@ -358,12 +358,13 @@ public class InstitutionTests(AppFixture app)
         var (id, name, _) = await NewInstitution(c);
         var email = await NewPractitioner(id);
         var text = "Visit " + U();
-        var r = await Post(c, "/Comment/SetInstitutionComment", new() { ["input"] = JsonSerializer.Serialize(new { InstitutionId = id, CommentTypeId = 1, Comments = text }) });
+        var edit = $"/Institution/Edit/{id}?flag=0";
+        var r = await AppFixture.PostForm(c, "/Comment/SetInstitutionComment", new() { ["input"] = JsonSerializer.Serialize(new { InstitutionId = id, CommentTypeId = 1, Comments = text }) }, edit);
         Assert.Contains(text, await r.Content.ReadAsStringAsync());
-        Assert.Contains(text, await c.GetStringAsync($"/Institution/Edit/{id}?flag=0"));
+        Assert.Contains(text, await c.GetStringAsync(edit));
         Assert.Contains(email, app.Mail.Output);
         Assert.Contains(text, app.Mail.Output);
-        var j = await Json(await Post(c, "/Comment/SetInstitutionComment", new() { ["input"] = "{" }));
+        var j = await Json(await AppFixture.PostForm(c, "/Comment/SetInstitutionComment", new() { ["input"] = "{" }, edit));
         Assert.False(j.GetProperty("success").GetBoolean());
     }
 }

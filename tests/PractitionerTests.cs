@@ -163,13 +163,14 @@ public class PractitionerTests(AppFixture app)
         var s = Unique();
         var id = await NewPractitioner(client, s);
         string Input(string old, string @new, bool primary) => JsonSerializer.Serialize(new { PersonId = id, OldEmail = old, NewEmail = @new, IsPrimary = primary, EmailTypeId = 1 });
-        var change = await Post(client, "/Email/ChangePractitionerEmail", new() { ["input"] = Input(s + "@prac.test", "n" + s + "@prac.test", true) });
+        async Task<JsonElement> Change(string input) => JsonDocument.Parse(await (await AppFixture.PostForm(client, "/Email/ChangePractitionerEmail", new() { ["input"] = input }, $"/admin/practitioner/edit/{id}")).Content.ReadAsStringAsync()).RootElement;
+        var change = await Change(Input(s + "@prac.test", "n" + s + "@prac.test", true));
         Assert.True(change.GetProperty("success").GetBoolean());
         Assert.Contains("/practitioner/verify-email-change?token=3D", MailWith($"<n{s}@prac.test>").Split($"<n{s}@prac.test>")[^1].Replace("='\nb'", ""));
-        var add = await Post(client, "/Email/ChangePractitionerEmail", new() { ["input"] = Input("", "w" + s + "@prac.test", false) });
+        var add = await Change(Input("", "w" + s + "@prac.test", false));
         Assert.Equal("Email Address Added.", add.GetProperty("message").GetString());
         Assert.Contains("w" + s + "@prac.test", await client.GetStringAsync($"/admin/practitioner/edit/{id}"));
-        var taken = await Post(client, "/Email/ChangePractitionerEmail", new() { ["input"] = Input(s + "@prac.test", AppFixture.Admin, true) });
+        var taken = await Change(Input(s + "@prac.test", AppFixture.Admin, true));
         Assert.Equal("The email address is already in use as a login username.", taken.GetProperty("message").GetString());
     }
 

@@ -117,6 +117,7 @@ public class CommentController : Controller
 
     /////////////////////// Ajax - to set comment/////////////////////////
     [HttpPost]
+    [ValidateAntiForgeryToken]
     public async Task<IActionResult> SetInstitutionComment(string input)
     {
         try

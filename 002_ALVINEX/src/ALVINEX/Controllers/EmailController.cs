@@ -62,6 +62,7 @@ namespace ALVINEX.Controllers;
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> SetStatus(int areaId, string input)
         {
 
@@ -80,7 +81,8 @@ namespace ALVINEX.Controllers;
             }
         }
 
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> Delete(string institutionId, string id)
         {
             try
@@ -206,6 +208,7 @@ namespace ALVINEX.Controllers;
             }
         }
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> ChangePractitionerEmail(int areaId, string emailId, string input)
         {
             try
@@ -283,6 +286,7 @@ namespace ALVINEX.Controllers;
 
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> ChangeEmail(int areaId, string emailId,  string input)
         {
 

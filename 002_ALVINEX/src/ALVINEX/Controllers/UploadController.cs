@@ -303,6 +303,7 @@ namespace ALVINEX.Controllers
         }
 
         [HttpPost]        
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> SetStatus(string input)
         {
             List<Document> comments = new List<Document>();
@@ -490,6 +491,7 @@ namespace ALVINEX.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> Upload(Document input)
         {
             try
