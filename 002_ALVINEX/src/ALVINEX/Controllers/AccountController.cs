@@ -6,6 +6,7 @@ using TALTETRA.Models;
 using TALTETRA.Security;
 using MailCommunication;
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using SixLabors.ImageSharp;
@@ -26,9 +27,11 @@ namespace ALVINEX.Controllers
         private readonly IPersonBL _person;
         private readonly IMailService _mail;
         private readonly IContactEmailBL _contactEmail;
+        private readonly ITimeLimitedDataProtector _resetToken;
 
-        public AccountController(IPersonLoginBL login, IPersonBL person, ILoginSessionBL session, IMapper mapper, IAppConfig config, IMailService mail, IHttpContextAccessor httpContext, ILogger<AccountController> logger, IContactEmailBL contactEmail)
+        public AccountController(IPersonLoginBL login, IPersonBL person, ILoginSessionBL session, IMapper mapper, IAppConfig config, IMailService mail, IHttpContextAccessor httpContext, ILogger<AccountController> logger, IContactEmailBL contactEmail, IDataProtectionProvider dataProtection)
         {
+            _resetToken = dataProtection.CreateProtector(nameof(ResetPassword)).ToTimeLimitedDataProtector();
             _mail = mail;
             _login = login;
             _logger = logger;
@@ -61,15 +64,12 @@ namespace ALVINEX.Controllers
                 PersonLogin user = await _login.GetByUsername(input);
                 if (!string.IsNullOrEmpty(user.Person?.Email.EmailAddress))
                 {
-                    int passwordLength = _config.Security.MinimumPasswordSize;
-                    string newPassword = _login.GenerateRandomString(passwordLength);
-                    MailResponse sent = await SendEmail(user, newPassword);
-
-                    if (sent.Success == true)
-                    {
-                        //create new password
-                        bool isPasswordCreated = await _login.CreateNewPassword(new ChangePassword { PersonId = user.PersonId, Password = newPassword, UserName = input.UserName, UpdatedBy = input.UserName });
-                    }
+                    //mail the account a link that resets the password when followed within the hour
+                    string token = _resetToken.Protect(user.UserName, TimeSpan.FromHours(1));
+                    string resetLink = $"{Request.Scheme}://{Request.Host}/account/resetpassword?token={token}";
+                    var toEmail = new List<MailAddress>() { new MailAddress() { EmailAddress = user.Person.Email.EmailAddress, DisplayName = string.Format("{0} {1} {2}", user.Person.FirstName, user.Person.MiddleName, user.Person.LastName) } };
+                    object[] data = new object[] { "Your password reset request", $"A request to reset your {_config.MailSetting.DisplayName} password (<a href=\"{resetLink}\">follow this link within an hour to receive a new password</a>)", toEmail[0].DisplayName };
+                    MailResponse sent = await _mail.SendEmail(new MailRequest { MailId = _config.MailKey.StaffNotification, ToEmail = toEmail, Data = data });
 
                     ModelState.AddModelError("", sent.Message);
                     return View(input);
@@ -84,6 +84,37 @@ namespace ALVINEX.Controllers
                 _logger.LogError(3000, ex, nameof(AccountController));
                 return View(input);
             }
+        }
+
+        [HttpGet]
+        public async Task<IActionResult> ResetPassword(string token)
+        {
+            var feedback = new FeedBack { Root = "Forgot Password", Action = "Reset Password", Caption = "Error", Message = SystemMessages.Message.ErrorMessage };
+            try
+            {
+                PersonLogin user = await _login.GetByUsername(new PersonLogin { UserName = _resetToken.Unprotect(token) });
+                int passwordLength = _config.Security.MinimumPasswordSize;
+                string newPassword = _login.GenerateRandomString(passwordLength);
+
+                //create new password, then mail it
+                bool isPasswordCreated = await _login.CreateNewPassword(new ChangePassword { PersonId = user.PersonId, Password = newPassword, UserName = user.UserName, UpdatedBy = user.UserName });
+                if (isPasswordCreated)
+                {
+                    MailResponse sent = await SendEmail(user, newPassword);
+                    feedback.Caption = sent.Success ? "Success" : "Error";
+                    feedback.Message = sent.Message;
+                    feedback.Successful = sent.Success;
+                }
+            }
+            catch (System.Security.Cryptography.CryptographicException)
+            {
+                feedback.Message = "Invalid or expired link provided";
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(3000, ex, nameof(AccountController));
+            }
+            return View("succesful", feedback);
         }
 
         private async Task<MailResponse> SendEmail(PersonLogin user, string newPassword)
