@@ -110,7 +110,7 @@ namespace ALVINEX.Controllers
                 return Json(
                  new JsonFeedback
                  {
-                     Message = $"{SystemMessages.Message.ErrorMessage} {ex.StackTrace}",
+                     Message = SystemMessages.Message.ErrorMessage,
                      Success = false,
                  });
 
@@ -148,7 +148,7 @@ namespace ALVINEX.Controllers
                 return Json(
                  new JsonFeedback
                  {
-                     Message = $"{SystemMessages.Message.ErrorMessage} {ex.StackTrace}",
+                     Message = SystemMessages.Message.ErrorMessage,
                      Success = false,
                  });
 
@@ -168,8 +168,8 @@ namespace ALVINEX.Controllers
             try
             {
                 var excelData = await _report.GetCertificates(System.Int32.Parse(year));
-                // The raw year string goes into the file name, so each year keeps its own file.
-                // Parse has already rejected anything that is not an integer.
+                // The raw year string goes into the file name. Parse has already rejected anything
+                // that is not an integer.
                 var tempPath = DownloadReport(excelData, "Certificates_" + year);
                 excelData.Dispose();
                 return Json(
@@ -187,7 +187,7 @@ namespace ALVINEX.Controllers
                 return Json(
                  new JsonFeedback
                  {
-                     Message = $"{SystemMessages.Message.ErrorMessage} {ex.StackTrace}",
+                     Message = SystemMessages.Message.ErrorMessage,
                      Success = false,
                  });
 
@@ -231,7 +231,7 @@ namespace ALVINEX.Controllers
                 return Json(
                  new JsonFeedback
                  {
-                     Message = $"{SystemMessages.Message.ErrorMessage} {ex.StackTrace}",
+                     Message = SystemMessages.Message.ErrorMessage,
                      Success = false,
                  });
 
@@ -316,7 +316,7 @@ namespace ALVINEX.Controllers
                 _logger.LogError(3000, ex, "ReportController");
                 return Json(new JsonFeedback
                 {
-                    Message = SystemMessages.Message.ErrorMessage + " " + ex.Message,
+                    Message = SystemMessages.Message.ErrorMessage,
                     Success = false,
                 });
             }
@@ -376,7 +376,7 @@ namespace ALVINEX.Controllers
                 _logger.LogError(3000, ex, "ReportController");
                 return Json(new JsonFeedback
                 {
-                    Message = SystemMessages.Message.ErrorMessage + " " + ex.Message,
+                    Message = SystemMessages.Message.ErrorMessage,
                     Success = false,
                 });
             }
@@ -387,8 +387,7 @@ namespace ALVINEX.Controllers
 
         /// <summary>
         /// Writes the DataTable to a single-sheet workbook and returns a site-relative link to it.
-        /// The file name is only reportName plus ".xlsx", so every request for the same report
-        /// overwrites the one file, and two users running it at once write to the same path. An
+        /// The file name is reportName plus a new Guid, so each run writes its own file. An
         /// empty table still produces a file holding only the title and header row.
         /// </summary>
         private string DownloadReport(DataTable dT, string reportName)
@@ -455,7 +454,7 @@ namespace ALVINEX.Controllers
             var rootFolder = _config.AppData.GlobalRootFolder;
             var rootPath = _config.AppData.RootPath;
             var folderName = _config.AppData.ReportFolder;
-            var fileName = string.Format("{0}.xlsx", reportName);
+            var fileName = string.Format("{0}_{1:N}.xlsx", reportName, Guid.NewGuid());
 
             // The path is built from the process working directory, not the content root, so the
             // save location moves if the app is started from another directory.
