@@ -208,11 +208,15 @@ public class PhoneController : Controller
                         CreatedBy = LoggedInUser.EmailAddress,
                     };
                     Guid phoneId = await _contactphone.Save(contactPhone);
-                    return PartialView("_contactphone");
+                    if (input.InstitutionId > 0)
+                        await _instphone.Save(new InstitutionPhone { PhoneId = phoneId, InstitutionId = input.InstitutionId });
+                    else
+                        await _personphone.Save(new PersonPhone { PhoneId = phoneId, PersonId = input.PersonId });
+                    return PartialView("_contactphone", input.InstitutionId > 0 ? await _instphone.GetContactPhones(input.InstitutionId) : await _personphone.GetContactPhones(input.PersonId));
                    
                 }
                 TempData["ErrorMessage"] = Message.UpdateFailed;
-                return PartialView("_contactphone");
+                return PartialView("_contactphone", input.InstitutionId > 0 ? await _instphone.GetContactPhones(input.InstitutionId) : await _personphone.GetContactPhones(input.PersonId));
             }
             return PartialView("_contactphone", new List<ContactPhone>());
         }

@@ -191,6 +191,7 @@ namespace ALVINEX.Controllers
                     int appId = input.ApplicationId;
                     Document objDoc = new Document()
                     {
+                        DocumentId = docId,
                         InstitutionId = instId,
                         ApplicationId = appId,
 
@@ -505,6 +506,11 @@ namespace ALVINEX.Controllers
 
                     Document objDoc = new Document()
                     {
+                        DocumentId = input.DocumentId,
+                        InstitutionId = input.InstitutionId,
+                        ApplicationId = input.ApplicationId,
+                        DocumentTypeId = input.DocumentTypeId,
+                        CategoryId = input.CategoryId,
                         DateCreatedUtc = DateTime.UtcNow,
                         DocumentFileType = input.FormFile.ContentType,
                         DocumentFileExtension = ext,
@@ -518,7 +524,7 @@ namespace ALVINEX.Controllers
                         objDoc.Data = dataStream.ToArray();
                     }
 
-                    var res = !docId.HasValue ? await _document.Save(objDoc) : await _document.Update(objDoc);
+                    var res = docId == null || docId == 0 ? await _document.Save(objDoc) : await _document.Update(objDoc);
                     
                     var institution = await _institution.GetById(input.InstitutionId);
 
