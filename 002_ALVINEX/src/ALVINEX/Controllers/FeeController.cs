@@ -110,9 +110,7 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                // The dropdowns are not refilled on this path, so the view renders without its
-                // ViewBag lists.
-                return View(input);
+                return await ErrorView("add", input);
             }   
         }
         #endregion
@@ -121,7 +119,7 @@ namespace ALVINEX.Controllers
         /// Rebuilds the dropdowns for a failed post, restoring only the category and currency
         /// selections; the class and subtype lists come back unselected.
         /// </summary>
-        public async Task<IActionResult> ErrorView(string viewName, Fee input)
+        private async Task<IActionResult> ErrorView(string viewName, Fee input)
         {
             await SetViewBags(input.CategoryId, input.CurrencyId, null, null, null);
             return View(viewName, input);
@@ -172,8 +170,7 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                // On an exception the add view is rendered instead of edit, without dropdowns.
-                return View("add", input);
+                return await ErrorView("edit", input);
             }
         }
 

@@ -120,6 +120,7 @@ public class OrganisationController : Controller
         {
             _logger.LogError(3000, ex, nameof(OrganisationController));
             ModelState.AddModelError("", Message.ErrorMessage);
+            await SetViewBags(input.CityId, input.AddressTypeId);
             return View(input);
         }
     }
@@ -168,6 +169,7 @@ public class OrganisationController : Controller
         {
             _logger.LogError(3000, ex, nameof(OrganisationController));
             ModelState.AddModelError("", Message.ErrorMessage);
+            await SetViewBags(input.CityId, input.AddressTypeId);
             return View(input);
         }
     }

@@ -120,14 +120,14 @@ namespace ALVINEX.Controllers
             {
                 _logger.LogError(3000, ex, nameof(ProfileController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                return View("add", input);
+                return await ErrorView(input, true);
             }
         }
 
         private async Task<IActionResult> ErrorView(Person input, bool editMode)
         {
-            await SetViewBags(editMode, input.Login.RoleId, input.Email.EmailTypeId, input.Login.StatusId);            
-            return View("add", input);
+            await SetViewBags(editMode, input.Login.RoleId, input.Email?.EmailTypeId, input.Login.StatusId);            
+            return View(editMode ? "edit" : "add", input);
         }
 
         private IActionResult AccessDenied()
