@@ -43,12 +43,16 @@ public class AccountJobsTests(AppFixture app)
     private string Mail() => Regex.Replace(app.Mail.Output, "='\\s*b'", "").Replace("=3D", "=");
 
     [Fact]
-    public async Task ForgotPasswordMailsANewPasswordThatSignsIn()
+    public async Task ForgotPasswordMailsALinkThatMailsANewPasswordThatSignsIn()
     {
         var user = await AddUser(app, 1);
         var client = app.CreateClient(new() { AllowAutoRedirect = false });
         var response = await AppFixture.PostForm(client, "/Account/ForgotPassword", new() { ["UserName"] = user });
         Assert.Contains("The email was sent.", await Text(response));
+        await app.SignIn(user, Password);
+        var link = Regex.Match(Mail(), $"<{Regex.Escape(user)}>.*?href=\"https?://[^/]+(/account/resetpassword\\?token=[\\w-]+)\"", RegexOptions.Singleline).Groups[1].Value;
+        Assert.Contains("Invalid or expired link provided", await Text(await client.GetAsync("/account/resetpassword?token=abc")));
+        Assert.Contains("The email was sent.", await Text(await client.GetAsync(link)));
         var password = Regex.Match(Mail(), $"User name: {Regex.Escape(user)}<br/>New password: (\\w+)").Groups[1].Value;
         Assert.NotEmpty(password);
         await app.SignIn(user, password);
@@ -189,6 +193,50 @@ public class AccountJobsTests(AppFixture app)
             ["Login.UserName"] = user, ["Login.Password"] = Password, ["Login.RoleId"] = "1"
         });
         Assert.Contains(SystemMessages.Message.AddAlreadyExist, await Text(duplicate));
+    }
+
+    [Fact]
+    public async Task AFailedUserEditShowsTheEditFormAgain()
+    {
+        var response = await AppFixture.PostForm(await app.SignIn(), "/Profile/Edit", new() { ["PersonId"] = "0", ["FirstName"] = "Test", ["LastName"] = "Gone", ["Login.RoleId"] = "1", ["Login.StatusId"] = "1" }, "/Profile/Edit/1");
+        var page = await Text(response);
+        Assert.Contains(SystemMessages.Message.UpdateFailed, page);
+        Assert.Contains("action=\"/profile/edit\"", page);
+    }
+
+    [Fact]
+    public async Task FeeErrorViewIsNotAnAction() =>
+        Assert.Equal(HttpStatusCode.NotFound, (await (await app.SignIn()).GetAsync("/Fee/ErrorView?viewName=add")).StatusCode);
+
+    [Fact]
+    public async Task SavePhoneLinksANewPhoneToTheInstitutionAndAnswersItsList()
+    {
+        var admin = await app.SignIn();
+        var (id, _, _) = await CertificateTests.NewInstitution();
+        var number = "0242 " + Unique()[..6];
+        var response = await AppFixture.PostForm(admin, "/Phone/SavePhone", new()
+        {
+            ["PhoneId"] = Guid.Empty.ToString(), ["InstitutionId"] = id.ToString(), ["PhoneTypeId"] = "1", ["CountryId"] = "1", ["Number"] = number, ["Active"] = "true"
+        }, $"/Institution/Edit/{id}?flag=0");
+        Assert.Contains(number, await Text(response));
+        Assert.Contains(number, await admin.GetStringAsync($"/Phone/GetPhones?institutionId={id}"));
+    }
+
+    [Fact]
+    public async Task EmailDeleteAndCommentsTakeOnlyPostsWithTheFormToken()
+    {
+        var admin = await app.SignIn();
+        var (id, _, _) = await CertificateTests.NewInstitution();
+        var email = $"desk{Unique()}@clinic.test";
+        var emailId = (await CertificateTests.Sql("WITH e AS (INSERT INTO ContactEmail(EmailTypeId, EmailAddress, IsPrimary) VALUES (1, $1, true) RETURNING EmailId) INSERT INTO InstitutionEmail(EmailId, InstitutionId) SELECT EmailId, $2 FROM e RETURNING EmailId", email, id))[0].ToString();
+        Assert.Equal(HttpStatusCode.MethodNotAllowed, (await admin.GetAsync($"/Email/Delete?institutionId={id}&id={emailId}")).StatusCode);
+        var comment = new Dictionary<string, string> { ["input"] = JsonSerializer.Serialize(new { InstitutionId = id, CommentTypeId = 1, Comments = "Unsigned" }) };
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsync("/Comment/SetInstitutionComment", new FormUrlEncodedContent(comment))).StatusCode);
+        var edit = $"/Institution/Edit/{id}?flag=0";
+        var page = await admin.GetStringAsync(edit);
+        Assert.Contains(email, page);
+        Assert.DoesNotContain("Unsigned", page);
+        Assert.DoesNotContain(email, await Text(await AppFixture.PostForm(admin, "/Email/Delete", new() { ["institutionId"] = id.ToString(), ["id"] = emailId }, edit)));
     }
 
     [Fact]

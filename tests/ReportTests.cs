@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using ClosedXML.Excel;
 using TALTETRA.Config;
 using Xunit;
@@ -9,6 +10,8 @@ public class ReportTests(AppFixture app)
 {
     static async Task<JsonElement> Post(HttpClient c, string url, Dictionary<string, string> f) =>
         JsonDocument.Parse(await (await c.PostAsync(url, new FormUrlEncodedContent(f))).Content.ReadAsStringAsync()).RootElement;
+
+    static string Link(JsonElement response) => Regex.Match(response.GetProperty("message").GetString(), "href='([^']+)'").Groups[1].Value;
 
     [Theory]
     [InlineData("Compliance")]
@@ -47,10 +50,10 @@ INSERT INTO SurveyResponse(CertificateId, SurveyYear, SurveyQuarter, HadInspecti
             {
                 var response = await Post(admin, $"/Report/{url}", fields);
                 Assert.True(response.GetProperty("success").GetBoolean(), url);
-                var link = $"/{data.RootPath}/{data.ReportFolder}/{file}.xlsx";
-                Assert.Contains(link, response.GetProperty("message").GetString());
+                var link = Link(response);
+                Assert.StartsWith($"/{data.RootPath}/{data.ReportFolder}/{file}_", link);
                 Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync(link)).StatusCode);
-                var path = Path.Combine(data.GlobalRootFolder, data.RootPath, data.ReportFolder, file + ".xlsx");
+                var path = Path.Combine(data.GlobalRootFolder, link.TrimStart('/'));
                 using (var workbook = new XLWorkbook(path))
                     Assert.Contains(workbook.Worksheet(1).CellsUsed(), c => c.GetString() == regNo);
                 File.Delete(path);
@@ -71,6 +74,24 @@ INSERT INTO SurveyResponse(CertificateId, SurveyYear, SurveyQuarter, HadInspecti
     {
         var response = await Post(await app.SignIn(), "/Report/Compliance", new() { ["statusId"] = "" });
         Assert.False(response.GetProperty("success").GetBoolean());
-        Assert.StartsWith(SystemMessages.Message.ErrorMessage, response.GetProperty("message").GetString());
+        Assert.Equal(SystemMessages.Message.ErrorMessage, response.GetProperty("message").GetString());
+    }
+
+    [Fact]
+    public async Task TwoRunsOfAReportWriteTwoFiles()
+    {
+        var admin = await app.SignIn();
+        await CertificateTests.NewInstitution();
+        var data = app.Service<IAppConfig>().AppData;
+        await CertificateTests.InContentRoot(app, async () =>
+        {
+            var links = new[] { Link(await Post(admin, "/Report/Compliance", new() { ["statusId"] = "5" })), Link(await Post(admin, "/Report/Compliance", new() { ["statusId"] = "5" })) };
+            Assert.NotEqual(links[0], links[1]);
+            foreach (var link in links)
+            {
+                Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync(link)).StatusCode);
+                File.Delete(Path.Combine(data.GlobalRootFolder, link.TrimStart('/')));
+            }
+        });
     }
 }

@@ -8,14 +8,14 @@ public class UploadTests(AppFixture app)
 {
     static readonly byte[] Pdf = "%PDF-1.4 floor plan"u8.ToArray();
 
-    /// <summary>Posts Upload/Add as multipart with the add page's anti-forgery token and, when given, a PDF as FormFile.</summary>
-    static async Task<HttpResponseMessage> Add(HttpClient client, string formUrl, Dictionary<string, string> fields, byte[] file)
+    /// <summary>Posts Upload/Add (or url) as multipart with the add page's anti-forgery token and, when given, a PDF as FormFile.</summary>
+    static async Task<HttpResponseMessage> Add(HttpClient client, string formUrl, Dictionary<string, string> fields, byte[] file, string url = "/Upload/Add")
     {
         var token = Regex.Match(await client.GetStringAsync(formUrl), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
         var form = new MultipartFormDataContent { { new StringContent(token), "__RequestVerificationToken" } };
         foreach (var f in fields) form.Add(new StringContent(f.Value), f.Key);
         if (file != null) form.Add(new ByteArrayContent(file) { Headers = { ContentType = new MediaTypeHeaderValue("application/pdf") } }, "FormFile", "plan.pdf");
-        return await client.PostAsync("/Upload/Add", form);
+        return await client.PostAsync(url, form);
     }
 
     static bool Submitted(string page, string requirement) => Regex.IsMatch(page, $@"<td>{requirement}</td>\s*<td>Yes</td>\s*<td>Yes</td>");
@@ -91,5 +91,36 @@ public class UploadTests(AppFixture app)
             ["DocumentId"] = docId, ["InstitutionId"] = "0", ["ApplicationId"] = appId.ToString(), ["CategoryId"] = "1", ["DocumentTypeId"] = "1", ["DocumentDescription"] = "Signed application"
         }, $"/Upload/Edit/{docId}");
         Assert.Equal($"/upload/applicationdocumentlist/{appId}", edit.Headers.Location?.OriginalString);
+    }
+
+    [Fact]
+    public async Task AddWithAnExistingDocumentIdReplacesThatDocumentsFile()
+    {
+        var admin = await app.SignIn();
+        var (id, _, _) = await CertificateTests.NewInstitution();
+        var fields = new Dictionary<string, string> { ["InstitutionId"] = id.ToString(), ["ApplicationId"] = "0", ["CategoryId"] = "1", ["DocumentTypeId"] = "4" };
+        await Add(admin, $"/Upload/Add/{id}?type=Institution", fields, Pdf);
+        var docId = Regex.Match(await admin.GetStringAsync($"/Upload/DocumentList/{id}"), @"downloadfilefromdatabase/(\d+)").Groups[1].Value;
+        var second = "%PDF-1.4 second floor"u8.ToArray();
+        var replaced = await Add(admin, $"/Upload/Add/{id}?type=Institution", new(fields) { ["DocumentId"] = docId }, second);
+        Assert.Equal($"/upload/documentlist/{id}", replaced.Headers.Location?.OriginalString);
+        Assert.Equal(second, await admin.GetByteArrayAsync($"/Upload/DownloadFileFromDatabase/{docId}"));
+        Assert.Equal(1L, (await CertificateTests.Sql("SELECT count(*) FROM Document WHERE InstitutionId = $1", id))[0]);
+    }
+
+    [Fact]
+    public async Task UploadStoresTheDocumentUnderItsInstitutionAndSetStatusNeedsTheFormToken()
+    {
+        var admin = await app.SignIn();
+        var (id, _, _) = await CertificateTests.NewInstitution();
+        var form = $"/Upload/Add/{id}?type=Institution";
+        var uploaded = await Add(admin, form, new() { ["InstitutionId"] = id.ToString(), ["CategoryId"] = "1", ["DocumentTypeId"] = "4", ["DocumentDescription"] = "Site plan" }, Pdf, "/Upload/Upload");
+        Assert.Contains(SystemMessages.Message.SaveSuccessful, WebUtility.HtmlDecode(await uploaded.Content.ReadAsStringAsync()));
+        var list = await admin.GetStringAsync($"/Upload/DocumentList/{id}");
+        Assert.True(Submitted(list, "Floor Plan"));
+        var input = new Dictionary<string, string> { ["input"] = $"{{\"DocumentId\":{Regex.Match(list, @"downloadfilefromdatabase/(\d+)").Groups[1].Value},\"InstitutionId\":{id}}}" };
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsync("/Upload/SetStatus", new FormUrlEncodedContent(input))).StatusCode);
+        Assert.Contains("Site plan", await admin.GetStringAsync($"/Upload/DocumentList/{id}"));
+        Assert.DoesNotContain("Site plan", await (await AppFixture.PostForm(admin, "/Upload/SetStatus", input, form)).Content.ReadAsStringAsync());
     }
 }
