@@ -13,11 +13,11 @@ public class InvoiceTests(AppFixture app)
 {
     private static string Id(string page, string pattern) => Regex.Match(page, pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
 
-    /// <summary>A new institution and an outstanding invoice for it, raised through Invoice/Create with a fee that fits every institution.</summary>
-    private async Task<(long InvoiceId, string Institution)> NewInvoice(HttpClient admin)
+    /// <summary>An outstanding invoice for the given institution or a new one, raised through Invoice/Create with a fee that fits every institution.</summary>
+    private async Task<(long InvoiceId, string Institution)> NewInvoice(HttpClient admin, int? existingId = null, string existingName = null)
     {
-        var name = $"Clinic {AccountJobsTests.Unique()}";
-        var institutionId = await app.Service<IInstitutionBL>().Save(new InstitutionDto
+        var name = existingName ?? $"Clinic {AccountJobsTests.Unique()}";
+        var institutionId = existingId ?? await app.Service<IInstitutionBL>().Save(new InstitutionDto
         {
             InstitutionTypeId = 1, DesignationTypeId = 1, CouncilId = 1, StatusId = 1, InstitutionName = name, RegistrationNumber = $"R{AccountJobsTests.Unique()}",
             RegistrationDate = DateTime.Today, CreatedBy = "test", Address = new() { AddressLine1 = "1 Test Road", CityId = 1 },
@@ -119,6 +119,46 @@ public class InvoiceTests(AppFixture app)
     }
 
     [Fact]
+    public async Task TheGatewayIsAskedForTheInvoicesPriceAndPaysOnlyTheInvoiceItNames()
+    {
+        var admin = await app.SignIn();
+        var (invoiceId, _) = await NewInvoice(admin);
+        var payPage = $"/Invoice/Pay/{invoiceId}?forex=false";
+        var asked = (await AppFixture.PostForm(admin, "/Invoice/Pay", await AccountJobsTests.Hidden(admin, payPage), payPage)).Headers.Location!.Query;
+        var edited = await AppFixture.PostForm(admin, "/Invoice/Pay", await AccountJobsTests.Hidden(admin, payPage, new() { ["ExchangeRate"] = "0.01" }), payPage);
+        Assert.Equal(asked, edited.Headers.Location!.Query);
+
+        var (otherId, _) = await NewInvoice(admin);
+        var otherNumber = (await app.Service<IInvoiceBL>().GetInvoice(otherId)).InvoiceNumber;
+        var anonymous = app.CreateClient(new() { AllowAutoRedirect = false });
+        var result = PaynowResult(otherNumber, "Paid", app.Service<IAppConfig>().PayNowIntegration.Local.IntegrationKey);
+        Assert.Equal(HttpStatusCode.BadRequest, (await anonymous.PostAsync($"/invoice/paymentstatus/{invoiceId}", new FormUrlEncodedContent(result))).StatusCode);
+        Assert.Contains("Your payment was not sucessful", await anonymous.GetStringAsync($"/invoice/processed/{invoiceId}"));
+    }
+
+    [Fact]
+    public async Task APractitionerSeesAndPaysOnlyOwnInvoicesAndCannotMarkThemPaid()
+    {
+        var admin = await app.SignIn();
+        var user = await AccountJobsTests.AddUser(app, 2);
+        var personId = (long)(await CertificateTests.Sql("SELECT PersonId FROM PersonLogin WHERE UserName = $1", user))[0];
+        var (institutionId, _, regNo) = await CertificateTests.NewInstitution(personId);
+        var (ownId, _) = await NewInvoice(admin, institutionId, $"Clinic {regNo[1..]}");
+        var (otherId, other) = await NewInvoice(admin);
+        var practitioner = await app.SignIn(user, AccountJobsTests.Password);
+        Assert.Contains(regNo[1..], await practitioner.GetStringAsync($"/Invoice/InvoiceDetail/{ownId}"));
+        Assert.Contains(regNo[1..], await practitioner.GetStringAsync($"/Invoice/Pay/{ownId}?forex=true"));
+        foreach (var page in new[] { $"/Invoice/InvoiceDetail/{otherId}", $"/Invoice/Pay/{otherId}?forex=true", $"/Invoice/UpdateInvoiceStatus/{otherId}" })
+            Assert.DoesNotContain(other, await (await practitioner.GetAsync(page)).Content.ReadAsStringAsync());
+
+        await AppFixture.PostForm(practitioner, "/Invoice/UpdateInvoiceStatus", new()
+        {
+            ["InvoiceId"] = otherId.ToString(), ["Institution.InstitutionName"] = other, ["Payment.PaymentTypeId"] = "1", ["PaymentInForex"] = "true", ["TotalIncludingVAT"] = "1"
+        }, $"/Invoice/Pay/{ownId}?forex=true");
+        Assert.Contains("Your payment was not sucessful", await admin.GetStringAsync($"/Invoice/Processed/{otherId}"));
+    }
+
+    [Fact]
     public async Task FinanceRecordsAManualPaymentOnlyWithTheFiguresItNeeds()
     {
         var (invoiceId, _) = await NewInvoice(await app.SignIn());
@@ -136,5 +176,11 @@ public class InvoiceTests(AppFixture app)
         Assert.Contains(SystemMessages.Message.UpdateSuccessful, await AccountJobsTests.Text(await AppFixture.PostForm(finance, form, new(fields))));
         Assert.Contains("Your payment was sucessful", await finance.GetStringAsync($"/Invoice/Processed/{invoiceId}"));
         Assert.Contains(financeUser, app.Mail.Output);
+
+        var (secondId, _) = await NewInvoice(await app.SignIn());
+        var second = $"/Invoice/UpdateInvoiceStatus/{secondId}";
+        fields = await AccountJobsTests.Hidden(finance, second, new() { ["Payment.PaymentTypeId"] = "1", ["Payment.DatePaidUtc"] = "2026-01-05", ["PaymentInForex"] = "true", ["TotalIncludingVAT"] = "100" });
+        fields.Remove("Institution.InstitutionName");
+        Assert.Contains(SystemMessages.Message.ErrorMessage, await AccountJobsTests.Text(await AppFixture.PostForm(finance, second, fields)));
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Paynow gateway SDK, written from the project's callers (InvoiceController.Pay).
-// It contacts no server and answers unpaid: the redirect leads back to ReturnUrl with the payment still outstanding;
+// It contacts no server and answers unpaid: the redirect leads back to ReturnUrl, naming the reference and the total asked
+// for (as the gateway's page shows it), with the payment still outstanding;
 // only a correctly hashed "Paid" result posted to the app's ResultUrl (as a test does) marks it paid.
 namespace Webdev.Payments
 {
@@ -16,7 +17,8 @@ namespace Webdev.Payments
 
         public InitResponse Send(Payment payment)
         {
-            var link = $"{ReturnUrl}?reference={Uri.EscapeDataString(payment.Reference ?? "")}";
+            var amount = payment.Items.Sum(i => i.Amount).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+            var link = $"{ReturnUrl}?reference={Uri.EscapeDataString(payment.Reference ?? "")}&amount={amount}";
             return new(link, link + "&poll=1");
         }
     }

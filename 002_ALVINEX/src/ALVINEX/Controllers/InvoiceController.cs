@@ -89,6 +89,8 @@ public class InvoiceController : Controller
 
     private bool IsAdministrator => LoggedInUser.RoleId == _config.Security.Role.Administrator || LoggedInUser.RoleId == _config.Security.Role.Finance || LoggedInUser.RoleId == _config.Security.Role.DeputySecretaryGeneral;
 
+    private async Task<bool> IsOwnInvoice(long invoiceId) => IsAdministrator || (await _invoice.GetInvoices(LoggedInUser.PersonId)).Any(i => i.InvoiceId == invoiceId);
+
     [HttpGet]
     public async Task<IActionResult> InvoiceList()
     {
@@ -196,6 +198,10 @@ public class InvoiceController : Controller
     public async Task<IActionResult> InvoiceDetail(string id)
     {
       var invoiceId = long.Parse(id);
+      if (!await IsOwnInvoice(invoiceId))
+      {
+        return RedirectToAction("invoicelist", "invoice");
+      }
       var invoice = await _invoice.GetInvoice(invoiceId);
       var invoiceItems = await _invoiceItem.GetAll(invoiceId);
       var address = await _address.GetByInvoiceId(invoiceId);
@@ -245,6 +251,10 @@ public class InvoiceController : Controller
     {
       var invoiceId = long.Parse(id);
       var paymentInForex = !string.IsNullOrEmpty(forex) && bool.Parse(forex);
+      if (!await IsOwnInvoice(invoiceId))
+      {
+        return RedirectToAction("invoicelist", "invoice");
+      }
       var invoice = await _invoice.GetInvoice(invoiceId);
       var rate = await _rate.GetCurrentRate();
       var usdZwlRate = rate.CrossRate;
@@ -264,6 +274,10 @@ public class InvoiceController : Controller
       {
         var baseUrl = BaseUrl;
         var invoiceId = input.InvoiceId;
+        if (!await IsOwnInvoice(invoiceId))
+        {
+          return RedirectToAction("invoicelist", "invoice");
+        }
 
         string resultUrl = $"{baseUrl}/{_config.PayNowIntegration.ResultUrl}/{invoiceId}";
         string returnUrl = $"{baseUrl}/{_config.PayNowIntegration.ReturnUrl}/{invoiceId}";
@@ -271,7 +285,7 @@ public class InvoiceController : Controller
         string integrationKey = input.PaymentInForex ? _config.PayNowIntegration.Forex.IntegrationKey : _config.PayNowIntegration.Local.IntegrationKey;
 
 
-        var exchangeRate = input.ExchangeRate ?? decimal.Zero;
+        var exchangeRate = (await _rate.GetCurrentRate()).CrossRate;
         var paynow = new Paynow(integrationId, integrationKey)
         {
           ResultUrl = resultUrl,
@@ -346,6 +360,10 @@ public class InvoiceController : Controller
         string status = _httpContext.HttpContext.Request.Form["status"];
         string customerfees = _httpContext.HttpContext.Request.Form["customerfees"];
         string merchantfees = _httpContext.HttpContext.Request.Form["merchantfees"];
+        if ((await _invoice.GetInvoice(invoiceId)).InvoiceNumber != reference)
+        {
+          return BadRequest();
+        }
 
         var paynowResponse = new TALTETRA.PayNow.PayNowResponse
         {
@@ -401,6 +419,10 @@ public class InvoiceController : Controller
         string status = _httpContext.HttpContext.Request.Form["status"];
         string customerfees = _httpContext.HttpContext.Request.Form["customerfees"];
         string merchantfees = _httpContext.HttpContext.Request.Form["merchantfees"];
+        if ((await _invoice.GetInvoice(invoiceId)).InvoiceNumber != reference)
+        {
+          return BadRequest();
+        }
 
         var paynowResponse = new TALTETRA.PayNow.PayNowResponse
         {
@@ -460,6 +482,10 @@ public class InvoiceController : Controller
     [HttpGet]
     public async Task<IActionResult> UpdateInvoiceStatus(string id)
     {
+      if (LoggedInUser.RoleId != _config.Security.Role.Finance)
+      {
+        return RedirectToAction("invoicelist", "invoice");
+      }
       var invoiceId = long.Parse(id);
       var result = await _invoice.GetInvoice(invoiceId);
       result.Payment.AmountPaid = result.TotalIncludingVAT;
@@ -468,8 +494,13 @@ public class InvoiceController : Controller
     }
 
     [HttpPost]
+    [ValidateAntiForgeryToken]
     public async Task<IActionResult> UpdateInvoiceStatus(Invoice input)
     {
+      if (LoggedInUser.RoleId != _config.Security.Role.Finance)
+      {
+        return RedirectToAction("invoicelist", "invoice");
+      }
       try
       {
         if (!input.PaymentInForex && (input.ExchangeRate == 0 || input.ExchangeRate == null))
@@ -507,6 +538,7 @@ public class InvoiceController : Controller
       catch (Exception ex)
       {
         _logger.LogError(3000, ex, "CouncilController");
+        this.ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
       }
 
       return await UpdateStatusErrorView(input);
