@@ -95,8 +95,13 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
         var admin = await app.SignIn();
         var (id, _, _) = await NewInstitution();
         await Sql("INSERT INTO Certificate(InstitutionId, CertSerialNumber, CertDateIssued) VALUES ($1, '99999/2020', '2020-03-04')", id);
-        var row = System.Text.RegularExpressions.Regex.Match(await admin.GetStringAsync($"/Institution/Edit/{id}?flag=0"), "href='([^']*authorisereprint[^']*)'.*?99999/2020</td><td>04 Mar 2020</td>", System.Text.RegularExpressions.RegexOptions.Singleline);
-        Assert.Equal(HttpStatusCode.Redirect, (await admin.GetAsync(System.Net.WebUtility.HtmlDecode(row.Groups[1].Value))).StatusCode);
+        var edit = $"/Institution/Edit/{id}?flag=0";
+        var row = System.Text.RegularExpressions.Regex.Match(await admin.GetStringAsync(edit), "action=\"([^\"]*authorisereprint[^\"]*)\".*?99999/2020</td><td>04 Mar 2020</td>", System.Text.RegularExpressions.RegexOptions.Singleline);
+        var authorise = System.Net.WebUtility.HtmlDecode(row.Groups[1].Value);
+        Assert.Equal(HttpStatusCode.MethodNotAllowed, (await admin.GetAsync(authorise)).StatusCode);
+        var authorised = await AppFixture.PostForm(admin, authorise, new(), edit);
+        Assert.Equal(HttpStatusCode.Redirect, authorised.StatusCode);
+        Assert.Contains("Certificate has been added to reprint queue", await admin.GetStringAsync(authorised.Headers.Location!.OriginalString));
         var queue = await admin.GetStringAsync("/CertificateReprint/ReprintQueue");
         var reprintId = System.Text.RegularExpressions.Regex.Match(queue, $"data-id=\"(\\d+)\" data-institution=\"{id}\"").Groups[1].Value;
         Assert.NotEmpty(reprintId);
@@ -109,9 +114,11 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
     [Fact]
     public async Task AReprintOfAnUnknownCertificateIsNotQueued()
     {
+        var admin = await app.SignIn();
         var before = (long)(await Sql("SELECT count(*) FROM CertificateReprint"))[0];
-        await (await app.SignIn()).GetAsync("/CertificateReprint/AuthoriseReprint/0?institutionId=0");
+        var response = await AppFixture.PostForm(admin, "/CertificateReprint/AuthoriseReprint/0?institutionId=0", new(), "/Institution/Add");
         Assert.Equal(before, (long)(await Sql("SELECT count(*) FROM CertificateReprint"))[0]);
+        Assert.Contains("Failed to add certificate to reprint queue", await admin.GetStringAsync(response.Headers.Location!.OriginalString));
     }
 
     [Fact]
@@ -140,6 +147,26 @@ SELECT InstitutionId, (SELECT PractitionerId FROM pr) FROM i", s, (object)person
         Assert.True((await Json(await practitioner.GetAsync(check))).GetProperty("data").GetBoolean());
         var answer = await Json(await practitioner.GetAsync($"/Survey/GetSurveyResponse?certificateId={certificateId}"));
         Assert.Equal("More online services", answer.GetProperty("data").GetProperty("suggestions").GetString());
+        var other = await app.SignIn(await AccountJobsTests.AddUser(app, 2), AccountJobsTests.Password);
+        Assert.False((await Json(await other.GetAsync($"/Survey/GetSurveyResponse?certificateId={certificateId}"))).GetProperty("success").GetBoolean());
+    }
+
+    [Fact]
+    public async Task APractitionerDownloadsOwnCertificateButCannotPrintOrConditionAnother()
+    {
+        var user = await AccountJobsTests.AddUser(app, 2);
+        var (own, _, regNo) = await NewInstitution((long)(await Sql("SELECT PersonId FROM PersonLogin WHERE UserName = $1", user))[0]);
+        var (other, _, _) = await NewInstitution();
+        var practitioner = await app.SignIn(user, AccountJobsTests.Password);
+        await InContentRoot(app, async () =>
+        {
+            Assert.False((await Json(await Post(practitioner, "/Certification/Print", new() { ["institutionId"] = other.ToString() }))).GetProperty("success").GetBoolean());
+            Assert.True((await Json(await Post(practitioner, "/Certification/Download", new() { ["institutionId"] = own.ToString() }))).GetProperty("success").GetBoolean());
+            File.Delete(Path.Combine("wwwroot", "Certificates", regNo + ".pdf"));
+        });
+        var conditions = await Post(practitioner, "/Certification/SetCertificateConditions", new() { ["input"] = JsonSerializer.Serialize(new { InstitutionId = other, Conditions = "None" }) });
+        Assert.False((await Json(conditions)).GetProperty("success").GetBoolean());
+        Assert.Null(await Sql("SELECT CertificateId FROM Certificate WHERE InstitutionId = $1", other));
     }
 
     [Theory]

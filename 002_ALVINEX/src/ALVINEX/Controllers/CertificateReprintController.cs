@@ -31,7 +31,8 @@ public class CertificateReprintController : Controller
         return View(queue);
     }
     
-    [HttpGet]
+    [HttpPost]
+    [ValidateAntiForgeryToken]
     public async Task<IActionResult> AuthoriseReprint(int id,int institutionId)
     {
         try 
@@ -39,13 +40,13 @@ public class CertificateReprintController : Controller
             var result = await _reprint.AuthoriseReprint(id,LoggedInUser.EmailAddress);
             var message = result >0 ? "Certificate has been added to reprint queue" : 
                     "Failed to add certificate to reprint queue";
-            ModelState.AddModelError("",message);
+            TempData["Message"] = message;
             return RedirectToAction("institutionlist", "institution");
         }
         catch(Exception ex) 
         {
             _logger.LogError(ex, nameof(InstitutionController));
-            ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
+            TempData["Message"] = SystemMessages.Message.ErrorMessage;
             return RedirectToAction("institutionlist", "institution");
         }
     }

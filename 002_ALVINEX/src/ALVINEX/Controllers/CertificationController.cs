@@ -90,7 +90,7 @@ namespace ALVINEX.Controllers
             {
                 TALTETRA.Certificate data = JsonConvert.DeserializeObject<TALTETRA.Certificate>(input);
 
-                if (data is not null)
+                if (data is not null && !await IsOthersInstitution(data.InstitutionId))
                 {
                     data.CreatedBy = LoggedInUser.EmailAddress;
                     var cert = await _certification.Save(data);
@@ -98,7 +98,7 @@ namespace ALVINEX.Controllers
                     return this.Json(new TALTETRA.Common.JsonFeedback()
                     {
                         Message = cert > 0 ? SystemMessages.Message.UpdateSuccessful : SystemMessages.Message.UpdateFailed,
-                        Success = true
+                        Success = cert > 0
                     });
                 }
                 return Json(new JsonFeedback
@@ -196,6 +196,11 @@ namespace ALVINEX.Controllers
         [HttpPost]
         public async Task<IActionResult> Print(int institutionId, bool sendNotification = true)
         {
+            if (await IsOthersInstitution(institutionId))
+            {
+                return Json(new JsonFeedback { Message = SystemMessages.Message.UpdateFailed, Success = false });
+            }
+
             GemBox.Pdf.ComponentInfo.SetLicense("FREE-LIMITED-KEY");
             GemBox.Document.ComponentInfo.SetLicense("FREE-LIMITED-KEY");
 
@@ -599,6 +604,8 @@ namespace ALVINEX.Controllers
 
             return textbox;
         }
+
+        private async Task<bool> IsOthersInstitution(int institutionId) => _config.Security.Role.Practitioner == LoggedInUser.RoleId && !(await _certification.GetAllApprovalsByPractitioner(LoggedInUser.PersonId)).Any(c => c.InstitutionId == institutionId);
 
         private LoginSession LoggedInUser
         {

@@ -248,6 +248,11 @@ namespace ALVINEX.Controllers
         {
             try
             {
+                if (_config.Security.Role.Practitioner == LoggedInUser.RoleId && !(await _certificate.GetAllApprovalsByPractitioner(LoggedInUser.PersonId)).Any(c => c.CertificateId == certificateId))
+                {
+                    return Json(new { success = false, message = "Certificate not found" });
+                }
+
                 System.Type serviceType = _survey.GetType();
 
                 System.Reflection.MethodInfo? method = serviceType.GetMethod("GetByCertificateIdAsync",
