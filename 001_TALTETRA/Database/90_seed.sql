@@ -1,5 +1,5 @@
 -- Part 1 seed rows: reference data with the ids appsettings.json names, the menus and role menus, and the first administrator
--- (admin@localhost / Admin#2026; Password = EncryptionBL.MD5Hash(salt, password), the MD5 bytes of salt + password as decimal numbers).
+-- (admin@localhost / Admin#2026; Password = EncryptionBL.MD5Hash(salt, password), PBKDF2-HMAC-SHA256 of the password with the salt, 600000 rounds, as hex).
 INSERT INTO LoginStatus (StatusId, StatusName, StatusDescription, AllowLogin, CreatedBy) VALUES
 (1, 'Active', 'May sign in', true, 'system'), (2, 'Locked', 'Locked out', false, 'system'), (3, 'Deactivated', 'Account closed', false, 'system');
 INSERT INTO Role (RoleId, RoleName, RoleDescription, ReadWrite, CreatedBy) VALUES
@@ -8,7 +8,7 @@ INSERT INTO Role (RoleId, RoleName, RoleDescription, ReadWrite, CreatedBy) VALUE
 (9, 'Secretary General', 'Approves changes and certificates', true, 'system'), (11, 'Deputy Secretary General', 'Inspections and approvals', true, 'system');
 INSERT INTO Person (PersonId, FirstName, LastName, CreatedBy) VALUES (1, 'System', 'Administrator', 'system');
 INSERT INTO PersonLogin (PersonId, RoleId, StatusId, UserName, Password, PasswordSalt, CreatedBy)
-VALUES (1, 1, 1, 'admin@localhost', '492301641407411923816022212220020820417080185', 'Qk7dR2mXa9P', 'system');
+VALUES (1, 1, 1, 'admin@localhost', 'F3B54C91E1B488B05AFA51C0E14BAC5DBE1EF8390DCE42DAA3F3344732B47AE3', 'Qk7dR2mXa9P', 'system');
 INSERT INTO ContactEmail (EmailId, EmailTypeId, EmailAddress, IsPrimary, CreatedBy) VALUES ('00000000-0000-0000-0001-000000000001', 2, 'admin@localhost', true, 'system');
 INSERT INTO PersonEmail (PersonId, EmailId) VALUES (1, '00000000-0000-0000-0001-000000000001');
 

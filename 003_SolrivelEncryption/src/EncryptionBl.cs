@@ -11,7 +11,7 @@ namespace Solrivel.Encryption
 
         public string MD5Hash(string strVal)
         {
-            var strByte = MD5.Create().ComputeHash(Encoding.ASCII.GetBytes(strVal));
+            var strByte = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(strVal));
             var strBuild = new StringBuilder();
 
             for (var byteInd = 0; byteInd < strByte.Length; byteInd++)
@@ -21,10 +21,14 @@ namespace Solrivel.Encryption
             return strBuild.ToString();
         }
 
+        /// <summary>
+        /// Password hash for storage despite the name: PBKDF2 with HMAC-SHA256 over the UTF-8 bytes of
+        /// the password and salt, as upper-case hex.
+        /// </summary>
         public string MD5Hash(string salt,string password)
         {
-            var computePwd = string.Format("{0}{1}", salt, password);
-            return MD5Hash(computePwd);
+            var hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(password), Encoding.UTF8.GetBytes(salt), 600000, HashAlgorithmName.SHA256, 32);
+            return Convert.ToHexString(hash);
         }
     }
 }
