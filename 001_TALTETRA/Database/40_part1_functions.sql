@@ -149,6 +149,7 @@ CREATE FUNCTION Proc_Currency_GetByStatus(p_active boolean) RETURNS SETOF Curren
 
 -- Read-only lookups
 CREATE FUNCTION Proc_Gender_GetByStatus(p_active boolean) RETURNS SETOF Gender LANGUAGE sql AS $$ SELECT * FROM Gender WHERE Active = p_active ORDER BY GenderId $$;
+CREATE FUNCTION Proc_IdentityType_GetByStatus(p_active boolean) RETURNS SETOF IdentityType LANGUAGE sql AS $$ SELECT * FROM IdentityType WHERE Active = p_active ORDER BY IdentityTypeId $$;
 CREATE FUNCTION Proc_EmailType_GetByStatus(p_active boolean) RETURNS SETOF EmailType LANGUAGE sql AS $$ SELECT * FROM EmailType WHERE Active = p_active ORDER BY EmailTypeId $$;
 CREATE FUNCTION Proc_PhoneType_GetByStatus(p_active boolean) RETURNS SETOF PhoneType LANGUAGE sql AS $$ SELECT * FROM PhoneType WHERE Active = p_active ORDER BY PhoneTypeId $$;
 CREATE FUNCTION Proc_AddressType_GetByStatus(p_active boolean) RETURNS SETOF AddressType LANGUAGE sql AS $$ SELECT * FROM AddressType WHERE Active = p_active ORDER BY AddressTypeId $$;

@@ -18,7 +18,7 @@ CREATE TYPE part2_practitioner AS (GenderName text, GenderId integer, PersonId b
   TotalCount integer, FilteredCount integer);
 CREATE TYPE part2_application AS (ApplicationId integer, CouncilId integer, CouncilName text, InstitutionName text, PractitionerFirstname text,
   PractitionerSurname text, InstitutionNatureId integer, NatureOfInstitution text, ApplicationNatureId integer, NatureOfApplication text,
-  StatusId integer, StatusName text);
+  StatusId integer, StatusName text, Active boolean);
 CREATE TYPE part2_approval AS (CouncilName text, InstitutionId integer, InstitutionName text, RegistrationNumber text, RegistrationDate timestamp,
   StatusName text, InstitutionClassName text);
 CREATE TYPE part2_renewal AS (CouncilCode text, CouncilName text, InstitutionId integer, InstitutionName text, RegistrationNumber text,
@@ -427,7 +427,7 @@ SELECT count(*)::integer FROM u $$;
 CREATE FUNCTION Proc_Application_GetByStatus(p_active boolean) RETURNS SETOF part2_application LANGUAGE sql AS $$
 SELECT a.ApplicationId, coalesce(a.CouncilId, 0), coalesce(c.CouncilName, ''), coalesce(a.InstitutionName, ''), a.PractitionerFirstname,
   a.PractitionerSurname, coalesce(a.InstitutionNatureId, 0), coalesce(n.NatureOfInstitution, ''), coalesce(a.ApplicationNatureId, 0),
-  coalesce(an.NatureOfApplication, ''), coalesce(a.StatusId, 0), coalesce(s.StatusName, '')
+  coalesce(an.NatureOfApplication, ''), coalesce(a.StatusId, 0), coalesce(s.StatusName, ''), coalesce(a.Active, true)
 FROM Application a LEFT JOIN Council c ON c.CouncilId = a.CouncilId LEFT JOIN InstitutionNature n ON n.InstitutionNatureId = a.InstitutionNatureId
   LEFT JOIN ApplicationNature an ON an.ApplicationNatureId = a.ApplicationNatureId LEFT JOIN RegistrationStatus s ON s.StatusId = a.StatusId
 WHERE p_active IS NULL OR a.Active = p_active ORDER BY a.ApplicationId DESC $$;

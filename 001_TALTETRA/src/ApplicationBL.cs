@@ -88,7 +88,8 @@ namespace TALTETRA
                 ApplicationNatureId = (int)rw["ApplicationNatureId"],
                 ApplicationNature = new ApplicationNature() { NatureOfApplication = (string)rw["NatureOfApplication"] },
                 StatusId = (int)rw["StatusId"],
-                Status = new RegistrationStatus() { StatusName = (string)rw["StatusName"] }
+                Status = new RegistrationStatus() { StatusName = (string)rw["StatusName"] },
+                Active = (bool)rw["Active"]
             };
         }
     }

@@ -103,7 +103,8 @@ namespace TALTETRA
             var city = new City()
             {
                 CityId = (int)rw["CityId"],
-                CityName = (string)rw["CityName"]
+                CityName = (string)rw["CityName"],
+                Active = (bool)rw["Active"]
             };
 
             city.Country = new Country()

@@ -5,12 +5,12 @@ using System.Data;
 namespace TALTETRA
 {
     /// <summary>
-    /// Read-only list of identity types. It depends on the ICountryDAL abstraction for its rows.
+    /// Read-only list of identity types. It depends on the IIdentityTypeDAL abstraction for its rows.
     /// </summary>
     public class IdentityTypeBL : IIdentityTypeBL
     {
-        private readonly ICountryDAL dal;
-        public IdentityTypeBL(ICountryDAL _dal)
+        private readonly IIdentityTypeDAL dal;
+        public IdentityTypeBL(IIdentityTypeDAL _dal)
         {
             dal = _dal;
         }       
