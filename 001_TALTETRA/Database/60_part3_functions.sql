@@ -95,17 +95,17 @@ CREATE OR REPLACE FUNCTION Proc_Invoice_GetByPractitionerId(p_practitionerid big
 SELECT * FROM p3_invoice WHERE InstitutionId IN (SELECT p3_prac_inst($1)) ORDER BY DateIssuedUtc DESC $$;
 CREATE OR REPLACE FUNCTION Proc_InvoiceItem_GetByInvoiceId(p_invoiceid bigint) RETURNS SETOF InvoiceItem LANGUAGE sql AS $$
 SELECT * FROM InvoiceItem WHERE InvoiceId = $1 ORDER BY DateCreatedUtc $$;
--- the mapper fills the organisation's address from the Client* columns and the client's from the plain ones
+-- the plain address columns are the organisation's (OrganisationAddressId), the Client* ones the client's (ClientAddressId)
 CREATE OR REPLACE FUNCTION Proc_InvoiceAddress_GetByInvoiceId(p_invoiceid bigint) RETURNS TABLE(InvoiceId bigint, ClientAddressId uuid, OrganisationAddressId uuid,
   AddressId uuid, AddressTypeName text, AddressTypeId integer, CityName text, CountryId integer, ProvinceName text, ProvinceId integer, CountryName text, CityId integer,
   AddressLine1 text, AddressLine2 text, AddressLine3 text, AddressLine4 text, PostalCode text, ClientAddressTypeName text, ClientAddressTypeId integer,
   ClientCityName text, ClientCountryId integer, ClientProvinceName text, ClientProvinceId integer, ClientCountryName text, ClientCityId integer,
   ClientAddressLine1 text, ClientAddressLine2 text, ClientAddressLine3 text, ClientAddressLine4 text, ClientPostalCode text) LANGUAGE sql AS $$
-SELECT x.InvoiceId, coalesce(x.ClientAddressId, z), coalesce(x.OrganisationAddressId, z), coalesce(c.AddressId, z), coalesce(c.AddressTypeName, ''),
-  coalesce(c.AddressTypeId, 0), c.CityName, coalesce(c.CountryId, 0), c.ProvinceName, c.ProvinceId, coalesce(c.CountryName, ''), coalesce(c.CityId, 0),
-  c.AddressLine1, c.AddressLine2, c.AddressLine3, c.AddressLine4, c.PostalCode, coalesce(o.AddressTypeName, ''), coalesce(o.AddressTypeId, 0), o.CityName,
-  coalesce(o.CountryId, 0), o.ProvinceName, o.ProvinceId, coalesce(o.CountryName, ''), coalesce(o.CityId, 0), o.AddressLine1, o.AddressLine2, o.AddressLine3,
-  o.AddressLine4, o.PostalCode
+SELECT x.InvoiceId, coalesce(x.ClientAddressId, z), coalesce(x.OrganisationAddressId, z), coalesce(o.AddressId, z), coalesce(o.AddressTypeName, ''),
+  coalesce(o.AddressTypeId, 0), o.CityName, coalesce(o.CountryId, 0), o.ProvinceName, o.ProvinceId, coalesce(o.CountryName, ''), coalesce(o.CityId, 0),
+  o.AddressLine1, o.AddressLine2, o.AddressLine3, o.AddressLine4, o.PostalCode, coalesce(c.AddressTypeName, ''), coalesce(c.AddressTypeId, 0), c.CityName,
+  coalesce(c.CountryId, 0), c.ProvinceName, c.ProvinceId, coalesce(c.CountryName, ''), coalesce(c.CityId, 0), c.AddressLine1, c.AddressLine2, c.AddressLine3,
+  c.AddressLine4, c.PostalCode
 FROM InvoiceAddress x CROSS JOIN (SELECT '00000000-0000-0000-0000-000000000000'::uuid z) e LEFT JOIN p3_address c ON c.AddressId = x.ClientAddressId
   LEFT JOIN p3_address o ON o.AddressId = x.OrganisationAddressId WHERE x.InvoiceId = $1 $$;
 

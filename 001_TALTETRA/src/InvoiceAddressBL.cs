@@ -42,7 +42,7 @@ namespace TALTETRA
                 ,
                 ClientAddressId = (Guid)rw["ClientAddressId"],
                 OrganisationAddressId = (Guid)rw["OrganisationAddressId"],
-                Client = new Address
+                OrgAddress = new Address
                 {
                     AddressId = (Guid)rw["AddressId"],
                     AddressType = new AddressType
@@ -73,7 +73,7 @@ namespace TALTETRA
                     AddressLine4 = rw["AddressLine4"] != DBNull.Value ? rw["AddressLine4"].ToString() : string.Empty,
                     PostalCode = rw["PostalCode"] != DBNull.Value ? rw["PostalCode"].ToString() : string.Empty
                 },
-                OrgAddress = new Address
+                Client = new Address
                 {
                     AddressId = (Guid)rw["ClientAddressId"],
                     AddressType = new AddressType
