@@ -1,9 +1,13 @@
+using System.Text.Json;
+using Data.Access;
 using TALTETRA;
+using TALTETRA.Config;
 using Xunit;
 
 /// <summary>
 /// The business layer over the real DbHelper and database: a reference-data round trip, the
-/// administrator's credentials, and DbHelper's binding of positional, null and named values.
+/// administrator's credentials, DbHelper's binding of positional, null and named values, and what
+/// the mappers read from each procedure's columns.
 /// </summary>
 [Collection("app")]
 public class DataLayerTests(AppFixture app)
@@ -56,5 +60,59 @@ public class DataLayerTests(AppFixture app)
         var descending = (await bl.GetByStatusOptimized(true, 1, 500, "", "InstitutionName", "desc")).Items.Select(i => i.InstitutionName).ToList();
         Assert.NotEqual(ascending, descending);
         Assert.Contains(await bl.GetByStatus(true), i => i.InstitutionId == second);
+    }
+
+    [Fact]
+    public async Task ListsCarryTheirActiveFlagsAndIdentityTypesComeFromTheirOwnTable()
+    {
+        Assert.All(await app.Service<ICityBL>().GetByStatus(true), c => Assert.True(c.Active));
+        var applications = app.Service<IApplicationBL>();
+        Assert.True(await applications.Save(new Application { CouncilId = 1, InstitutionName = "Clinic " + AccountJobsTests.Unique(), InstitutionNatureId = 1, ApplicationNatureId = 1, CreatedBy = "test" }));
+        Assert.All(await applications.GetByStatus(true), a => Assert.True(a.Active));
+        var identityTypes = new IdentityTypeBL(new IdentityTypeDAL(app.Service<IDbHelper>(), app.Service<IAppConfig>()));
+        Assert.Equal(["National ID", "Passport"], (await identityTypes.GetByStatus(true)).Select(t => t.IdentityTypeName));
+    }
+
+    [Fact]
+    public async Task InvoiceAddressesAreTheOrganisationsAndTheClientsAndDocumentUpdatesRecordTheUpdater()
+    {
+        var (institution, _, _) = await CertificateTests.NewInstitution();
+        var invoiceId = await app.Service<IInvoiceBL>().CreateInvoice(1, institution, 1, "Registration fee", "test");
+        var address = await app.Service<IInvoiceAddressBL>().GetByInvoiceId(invoiceId);
+        Assert.Equal((address.OrganisationAddressId, "1 Registry Street"), (address.OrgAddress.AddressId, address.OrgAddress.AddressLine1));
+        Assert.Equal((address.ClientAddressId, "12 Samora Machel Ave"), (address.Client.AddressId, address.Client.AddressLine1));
+
+        var uploads = app.Service<IUploadBL>();
+        var document = new Document { InstitutionId = institution, DocumentTypeId = 4, CategoryId = 1, DocumentName = "Plan", DocumentFileType = "application/pdf", DocumentFileExtension = ".pdf", Data = [1], CreatedBy = "creator@test.local" };
+        document.DocumentId = await uploads.Save(document);
+        document.DocumentDescription = "Second floor";
+        document.UpdatedBy = "editor@test.local";
+        Assert.True(await uploads.Update(document) > 0);
+        Assert.Equal("editor@test.local", (await CertificateTests.Sql("SELECT UpdatedBy FROM Document WHERE DocumentId = $1", document.DocumentId))[0]);
+    }
+
+    [Fact]
+    public async Task AnApprovedEmailUpdateMayKeepThePractitionersOwnLoginName()
+    {
+        var s = AccountJobsTests.Unique();
+        var input = JsonSerializer.Serialize(new
+        {
+            TitleId = 1, FirstName = "Tariro", LastName = "L" + s, GenderId = 2, DateOfBirth = "1985-03-04", ProfessionId = 1, StatusId = 1, PracticeNumber = "P" + s,
+            Email = new { EmailTypeId = 1, EmailAddress = s + "@prac.test" }, Phone = new { CountryId = 1, PhoneTypeId = 1, Number = "071" + s[..7] }, Login = new { }, InstitutionList = new string[0]
+        });
+        var saved = await (await app.SignIn()).PostAsync("/Practitioner/Save", new FormUrlEncodedContent(new Dictionary<string, string> { ["input"] = input }));
+        var id = long.Parse(JsonDocument.Parse(await saved.Content.ReadAsStringAsync()).RootElement.GetProperty("referenceId").GetString());
+        var email = Assert.Single(await app.Service<IPersonEmailBL>().GetContactEmails(id));
+
+        var bl = app.Service<IChangeRequestBL>();
+        var request = new ChangeRequest { EntityType = "PractitionerEmail", EntityId = id, ChangeType = "UpdateEmail", ChangeDescription = "Work address", SubmittedBy = "admin@localhost", CreatedBy = "admin@localhost" };
+        request.SetProposedData(new { EmailId = email.EmailId, email.EmailAddress, IsPrimary = true, PersonId = id, EmailTypeId = 2 });
+        var requestId = await bl.Save(request);
+        var pending = await bl.GetById(requestId);
+        pending.Status = "Approved";
+        pending.ReviewedBy = pending.UpdatedBy = "admin@localhost";
+        Assert.True(await bl.UpdateStatus(pending));
+        Assert.True(await bl.ApplyChanges(requestId));
+        Assert.Equal(2, Assert.Single(await app.Service<IPersonEmailBL>().GetContactEmails(id)).EmailTypeId);
     }
 }

@@ -734,7 +734,7 @@ namespace TALTETRA
                         Console.WriteLine($"Updating email: {emailId} to {emailAddress}, IsPrimary: {isPrimary}");
                         //Check if the email belongs to another id and hence can't be updated until someone else changes it
                         var login = await personLoginBL.GetByUsername(new PersonLogin{ UserName = emailAddress});
-                        if (!string.IsNullOrEmpty(login?.Person?.Email?.EmailAddress))
+                        if (!string.IsNullOrEmpty(login?.Person?.Email?.EmailAddress) && login.PersonId != personId)
                         {
                             Console.WriteLine($"Email {emailAddress} is already in use as a username by another person");
                             return false;

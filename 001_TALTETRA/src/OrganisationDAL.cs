@@ -41,8 +41,6 @@ namespace TALTETRA
 
         public async Task<int> Set(Organisation obj)
         {
-            // Update sends CreatedBy in the last slot, not UpdatedBy, so the updater must be
-            // placed in CreatedBy for it to reach the procedure.
             object[] parameters =
             {
                 obj.OrganisationId,
@@ -53,7 +51,7 @@ namespace TALTETRA
                 obj.EmailAddress!,
                 obj.TelephoneNumber!,
                 obj.FaxNumber!,
-                obj.CreatedBy!
+                obj.UpdatedBy!
             };
             var scalar = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Organisation_Update", parameters);
             return scalar != DBNull.Value ? (int)scalar : 0;

@@ -33,7 +33,7 @@ public class UploadDAL(IDbHelper _dal, IAppConfig _config) : IUploadDAL
         var outputId = await dal.ExecuteScalar(
             config.TALTETRAConnectionString,
             "Proc_Document_Update",
-            obj.DocumentId, obj.DocumentTypeId, obj.CategoryId, obj.DocumentFileType, obj.DocumentFileExtension, obj.DocumentName, obj.DocumentDescription, obj.Data, obj.CreatedBy);
+            obj.DocumentId, obj.DocumentTypeId, obj.CategoryId, obj.DocumentFileType, obj.DocumentFileExtension, obj.DocumentName, obj.DocumentDescription, obj.Data, obj.UpdatedBy);
 
         return outputId != DBNull.Value ? (int)outputId : 0;
     }
