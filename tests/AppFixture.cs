@@ -59,8 +59,8 @@ public class MailSink : IDisposable
     {
         process = Process.Start(new ProcessStartInfo("python3", $"-u -m smtpd -n -c DebuggingServer 127.0.0.1:{Port}")
         { RedirectStandardOutput = true, RedirectStandardError = true });
-        process.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-        process.BeginOutputReadLine();
+        // A thread of its own reads what the sink prints, so a busy thread pool cannot hold it back.
+        new Thread(() => { string line; while ((line = process.StandardOutput.ReadLine()) != null) lock (output) output.AppendLine(line); }) { IsBackground = true }.Start();
         process.BeginErrorReadLine();
         for (int i = 0; i < 50; i++)
         {
