@@ -194,6 +194,7 @@ public class PhoneController : Controller
                     {
                         return RedirectToAction("institutionlist", "institution");
                     }
+                    TempData["ErrorMessage"] = Message.UpdateFailed;
                 }
                 else //add
                 {
@@ -212,10 +213,7 @@ public class PhoneController : Controller
                         await _instphone.Save(new InstitutionPhone { PhoneId = phoneId, InstitutionId = input.InstitutionId });
                     else
                         await _personphone.Save(new PersonPhone { PhoneId = phoneId, PersonId = input.PersonId });
-                    return PartialView("_contactphone", input.InstitutionId > 0 ? await _instphone.GetContactPhones(input.InstitutionId) : await _personphone.GetContactPhones(input.PersonId));
-                   
                 }
-                TempData["ErrorMessage"] = Message.UpdateFailed;
                 return PartialView("_contactphone", input.InstitutionId > 0 ? await _instphone.GetContactPhones(input.InstitutionId) : await _personphone.GetContactPhones(input.PersonId));
             }
             return PartialView("_contactphone", new List<ContactPhone>());
