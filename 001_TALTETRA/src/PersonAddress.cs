@@ -22,7 +22,7 @@ public class PersonAddressDAL : IPersonAddressDAL {
 
 	public async Task<int> Insert(PersonAddress obj) {
 		// The procedure takes the address id first, then the person id.
-		object idObj = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_PersonAddress_Insert",
+		object idObj = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_PersonAddress_Insert",
 											  obj.AddressId, obj.PersonId);
 
 		return idObj != DBNull.Value ? (int)idObj : 0;
@@ -52,7 +52,7 @@ public class PersonEmailDAL : IPersonEmailDAL {
 	public async Task<int> Insert(PersonEmail obj) {
 		// Here the person id comes first, then the e-mail id, which is the reverse of the address
 		// and phone inserts.
-		object idObj = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_PersonEmail_Insert",
+		object idObj = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_PersonEmail_Insert",
 											  obj.PersonId, obj.EmailId);
 
 		return idObj != DBNull.Value ? (int)idObj : 0;
@@ -81,7 +81,7 @@ public class PersonPhoneDAL : IPersonPhoneDAL {
 
 	public async Task<int> Insert(PersonPhone obj) {
 		// The phone id comes first, then the person id.
-		object idObj = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_PersonPhone_Insert",
+		object idObj = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_PersonPhone_Insert",
 											  obj.PhoneId, obj.PersonId);
 
 		return idObj != DBNull.Value ? (int)idObj : 0;

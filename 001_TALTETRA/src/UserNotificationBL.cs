@@ -93,7 +93,7 @@ namespace TALTETRA
             {
                 // The procedure's first column must be an int; the value is widened to the long
                 // return type, and no row gives 0.
-                return rw.Read() ? (int)rw.GetInt32(0) : 0;
+                return rw.Read() ? rw.GetInt32(0) : 0;
             }
         }
 

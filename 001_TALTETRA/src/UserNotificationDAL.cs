@@ -27,7 +27,7 @@ namespace TALTETRA
         /// </summary>
         public async Task<bool> Save(UserNotification userNotification)
         {
-            object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_UserNotification_Insert", new object[] { userNotification.Subject, userNotification.Message, userNotification.PersonId });
+            object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_UserNotification_Insert", new object[] { userNotification.Subject, userNotification.Message, userNotification.PersonId });
             // The (int) unboxing requires the procedure to return an SQL int scalar.
             return result == System.DBNull.Value ? false : ((int)result > 0);
         }
@@ -69,7 +69,7 @@ namespace TALTETRA
         /// </summary>
         public async Task<bool> Delete(long notificationId)
         {
-            object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_UserNotification_DeleteById", new object[] { notificationId });
+            object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_UserNotification_DeleteById", new object[] { notificationId });
             return result == System.DBNull.Value ? false : (int)result > 0;
         }
     }
