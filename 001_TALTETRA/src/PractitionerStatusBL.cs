@@ -19,9 +19,9 @@ namespace TALTETRA
         /// When no row matches, this returns a new instance with StatusId 0 and an empty
         /// StatusName.
         /// </summary>
-        public async Task<PractitionerStatus> GetById(int positionId)
+        public async Task<PractitionerStatus> GetById(int statusId)
         {
-            using (IDataReader rw = await dal.Get(positionId))
+            using (IDataReader rw = await dal.Get(statusId))
             {
                 return rw.Read() ? GetRow(rw) : new PractitionerStatus();
             }
