@@ -8,6 +8,6 @@ namespace TALTETRA.Notify.Interfaces
     public interface IStaffNotifyBL
     {
         Task<bool> SendEmail(Person staff, string institutionName);
-        Task<bool> SendStaffNotification(int roleId, int mailId ,object[] mydata);
+        Task<bool> SendStaffNotification(int roleId, int mailId ,object[] data);
     }
 }

@@ -70,7 +70,7 @@ namespace TALTETRA.Notify.Logic
         /// Same as the public overload, but the template and data come from the caller and the
         /// request is tagged with the STAFF category.
         /// </summary>
-        private async Task<bool> SendEmail(Person staff, int mailId, object[] mydata)
+        private async Task<bool> SendEmail(Person staff, int mailId, object[] data)
         {
             try
             {
@@ -86,7 +86,7 @@ namespace TALTETRA.Notify.Logic
                 {
                     MailId = mailId,
                     ToEmail = mails,
-                    Data = mydata,
+                    Data = data,
                     MailCategory = "STAFF"
                 };
                 var response = await _mail.SendEmail(mailRequestModel);
@@ -109,7 +109,7 @@ namespace TALTETRA.Notify.Logic
         /// ignored. It returns false only if the lookup or the loop itself throws. An empty role
         /// sends nothing and returns true.
         /// </summary>
-        public async Task<bool> SendStaffNotification(int roleId, int mailId, object[] mydata)
+        public async Task<bool> SendStaffNotification(int roleId, int mailId, object[] data)
         {
             try
             {
@@ -117,7 +117,7 @@ namespace TALTETRA.Notify.Logic
                 foreach (var staff in staffs)
                 {
                     // Sends run one after another, so a slow mail service delays the whole batch.
-                    await SendEmail(staff, mailId, mydata);
+                    await SendEmail(staff, mailId, data);
                 }
             }
             catch (Exception)
