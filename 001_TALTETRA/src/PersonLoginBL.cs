@@ -37,16 +37,16 @@ namespace TALTETRA
             {
                 if (dRow.Read())
                 {
-                    PersonLogin dClient = GetRow(dRow);
-                    string myPassword = dClient.Password;
-                    string myPasswordSalt = dClient.PasswordSalt;
-                    string newlyEncryptedString = EncryptPassword(myPasswordSalt, obj.Password);
+                    PersonLogin storedLogin = GetRow(dRow);
+                    string storedPassword = storedLogin.Password;
+                    string storedSalt = storedLogin.PasswordSalt;
+                    string newlyEncryptedString = EncryptPassword(storedSalt, obj.Password);
 
-                    int passcode;
+                    int comparison;
 
-                    passcode = string.Compare(myPassword, newlyEncryptedString, false);
+                    comparison = string.Compare(storedPassword, newlyEncryptedString, false);
 
-                    return passcode != 0 ? new PersonLogin { PersonId = 0 } : dClient;
+                    return comparison != 0 ? new PersonLogin { PersonId = 0 } : storedLogin;
                 }
                 return new PersonLogin();
             }
@@ -54,12 +54,12 @@ namespace TALTETRA
 
         public async Task<bool> UpdatePassword(ChangePassword obj)
         {
-            PersonLogin dtLogin = await Authenticate(new PersonLogin { Password = obj.OldPassword, UserName = obj.UserName });
-            if (dtLogin.PersonId > 0)
+            PersonLogin currentLogin = await Authenticate(new PersonLogin { Password = obj.OldPassword, UserName = obj.UserName });
+            if (currentLogin.PersonId > 0)
             {
                 string passwordSalt = GenerateRandomString(config.Security.SaltSize);
                 string password = EncryptPassword(passwordSalt, obj.Password);
-                PersonLogin dtPass = new PersonLogin
+                PersonLogin newLogin = new PersonLogin
                 {
                     PersonId = obj.PersonId,
                     UserName = obj.UserName,
@@ -67,7 +67,7 @@ namespace TALTETRA
                     PasswordSalt = passwordSalt,
                     UpdatedBy = obj.UpdatedBy
                 };
-                return await dal.Set(dtPass) > 0;
+                return await dal.Set(newLogin) > 0;
             }
             return false;
         }
@@ -76,7 +76,7 @@ namespace TALTETRA
         {
             string passwordSalt = GenerateRandomString(config.Security.SaltSize);
             string password = EncryptPassword(passwordSalt, obj.Password);
-            PersonLogin dtPass = new PersonLogin
+            PersonLogin newLogin = new PersonLogin
             {
                 PersonId = obj.PersonId,
                 UserName = obj.UserName,
@@ -84,7 +84,7 @@ namespace TALTETRA
                 PasswordSalt = passwordSalt,
                 UpdatedBy = obj.UpdatedBy
             };
-            return await dal.Set(dtPass) > 0;
+            return await dal.Set(newLogin) > 0;
         }
 
         public async Task<bool> UpdateStatus(PersonLogin obj)
