@@ -15,8 +15,8 @@ public interface IPractitionerBL
     /// <summary>
     /// Overloaded with the string version. A long id and a string list select different lookups.
     /// </summary>
-    Task<List<Practitioner>> GetPractitionerList(long practionerId);
-    Task<Practitioner> GetPractioner(long practionerId);
+    Task<List<Practitioner>> GetPractitionerList(long practitionerId);
+    Task<Practitioner> GetPractioner(long practitionerId);
     /// <summary>
     /// Looks up the practitioner in charge of an institution by its int id.
     /// </summary>

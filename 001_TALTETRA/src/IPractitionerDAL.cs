@@ -14,7 +14,7 @@ public interface IPractitionerDAL
     /// be mapped by name.
     /// </summary>
     Task<IDataReader> GetAll(int pageNumber, int pageSize, string sortColumn, string sortOrder, string searchTerm);
-    Task<IDataReader> GetById(long practionerId);
+    Task<IDataReader> GetById(long practitionerId);
     /// <summary>
     /// Takes an institution id, not a practitioner id. The BL uses it to find the practitioner in
     /// charge.

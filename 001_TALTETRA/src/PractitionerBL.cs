@@ -24,9 +24,9 @@ namespace TALTETRA
         /// Reads only the first row; when no row matches, an empty Practitioner is returned rather
         /// than null.
         /// </summary>
-        public async Task<Practitioner> GetPractioner(long practionerId)
+        public async Task<Practitioner> GetPractioner(long practitionerId)
         {
-            using (IDataReader rdr = await dal.GetById(practionerId))
+            using (IDataReader rdr = await dal.GetById(practitionerId))
             {
                 return rdr.Read() ? GetRow(rdr) :new Practitioner();
             }
@@ -74,10 +74,10 @@ namespace TALTETRA
             }
         }
 
-        public async Task<List<Practitioner>> GetPractitionerList(long practionerId)
+        public async Task<List<Practitioner>> GetPractitionerList(long practitionerId)
         {
             List<Practitioner> dataList = ([]);
-            using (IDataReader rdr = await dal.GetById(practionerId))
+            using (IDataReader rdr = await dal.GetById(practitionerId))
             {
                 while (rdr.Read())
                 {

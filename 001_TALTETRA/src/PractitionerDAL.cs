@@ -21,10 +21,10 @@ namespace TALTETRA
              _logger = logger;
         }
 
-        public async Task<IDataReader> GetById(long practionerId)
+        public async Task<IDataReader> GetById(long practitionerId)
         {
             return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_Practitioner_GetById",
-                practionerId);
+                practitionerId);
         }
 
         public async Task<IDataReader> Get(int institutionId)
