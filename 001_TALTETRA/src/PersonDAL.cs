@@ -29,11 +29,11 @@ namespace TALTETRA
             return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_Person_GetById", parameters);
         }
 
-        public async Task<IDataReader> Get(string IdentityNumber)
+        public async Task<IDataReader> Get(string identityNumber)
         {
             object[] parameters =
             {
-                IdentityNumber
+                identityNumber
             };
 
             return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_Person_GetByIdentityNumber",
