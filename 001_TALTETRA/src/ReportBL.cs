@@ -22,7 +22,7 @@ namespace TALTETRA
 
         public async Task<System.Data.DataTable> GetFacilityList(int? year, int? provinceId, int? cityId, int? institutionTypeId, int? statusId)
         {
-            return await dal.FetchAll(institutionTypeId, year, provinceId, cityId, statusId);
+            return await dal.GetFacilityReport(institutionTypeId, year, provinceId, cityId, statusId);
         }
 
         public async Task<System.Data.DataTable> GetCertificates(int year)

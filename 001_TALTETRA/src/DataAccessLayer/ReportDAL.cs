@@ -21,7 +21,7 @@ namespace TALTETRA.DataAccessLayer
             return ds.Tables[0];
         }
 
-        public async Task<System.Data.DataTable> FetchAll(int? institutionTypeId, int? year, int? provinceId, int? cityId, int? statusId)
+        public async Task<System.Data.DataTable> GetFacilityReport(int? institutionTypeId, int? year, int? provinceId, int? cityId, int? statusId)
         {
             DataSet ds = await dal.ExecuteDataset(config.TALTETRAConnectionString, "Proc_Report_Institution_GetByTypeId", institutionTypeId, year, provinceId, cityId, statusId);
             return ds.Tables[0];
