@@ -3,7 +3,7 @@ namespace TALTETRA;
 public interface IRoleMenuDAL
 {
     Task<IDataReader> GetAll(int roleId);
-    Task<IDataReader> FetchAll(int roleId);
+    Task<IDataReader> GetSecurityMatrix(int roleId);
     Task<int> Remove(Guid roleMenuId);
     Task<int> Insert(RoleMenu obj);
     Task<int> InsertBulk(int roleId, string dataXml, string createdBy);

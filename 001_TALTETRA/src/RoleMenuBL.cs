@@ -30,14 +30,14 @@ public class RoleMenuBL(IRoleMenuDAL _dal) : IRoleMenuBL
     }
 
     /// <summary>
-    /// Same row mapping as GetMenuAccess, but reads through FetchAll, so the rows returned depend
+    /// Same row mapping as GetMenuAccess, but reads through GetSecurityMatrix, so the rows returned depend
     /// on that call rather than GetAll.
     /// </summary>
     public async Task<List<RoleMenu>> GetSecurityMatrix(int roleId)
     {
         var dataList = new List<RoleMenu>();
 
-        using (var rdr = await dal.FetchAll(roleId))
+        using (var rdr = await dal.GetSecurityMatrix(roleId))
         {
             while (rdr.Read())
             {

@@ -20,7 +20,7 @@ namespace TALTETRA.DataAccessLayer
             return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_RoleMenu_GetByRoleId", roleId);
         }
 
-        public async Task<IDataReader> FetchAll(int roleId)
+        public async Task<IDataReader> GetSecurityMatrix(int roleId)
         {
             return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_RoleMenu_GetRoleSecurityMatrix", roleId);
         }
