@@ -68,9 +68,8 @@ namespace TALTETRA
                 obj.CreatedBy!
             };
 
-            var scalar = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Person_Insert",
+            return await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Person_Insert",
                                                  parameters);
-            return scalar;
         }
 
         public async Task<int> Set(Person obj)

@@ -36,13 +36,12 @@ namespace TALTETRA
         /// </summary>
         private static PhoneType GetRow(IDataRecord rw)
         {
-            PhoneType obj = new PhoneType()
+            return new PhoneType()
             {
                 Active = (bool)rw["Active"],
                 PhoneTypeId = (int)rw["PhoneTypeId"],
                 PhoneTypeName = (string)rw["PhoneTypeName"],
             };
-            return obj;
         }
     }
 }

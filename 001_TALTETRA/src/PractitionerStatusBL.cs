@@ -66,12 +66,11 @@ namespace TALTETRA
         /// </summary>
         private static PractitionerStatus GetRow(IDataRecord rw)
         {
-            PractitionerStatus obj = new PractitionerStatus()
+            return new PractitionerStatus()
             {
                 StatusId = (int)rw["StatusId"],
                 StatusName = (string)rw["StatusName"],
             };
-            return obj;
         }
     }
 }

@@ -62,12 +62,11 @@ namespace TALTETRA
         /// </summary>
         private static Profession GetRow(IDataRecord rw)
         {
-            Profession obj = new Profession()
+            return new Profession()
             {
                 ProfessionId = (int)rw["ProfessionId"],
                 ProfessionName = (string)rw["ProfessionName"],
             };
-            return obj;
         }
     }
 }

@@ -85,7 +85,7 @@ namespace TALTETRA
 
             // The CountryId column fills both Province.CountryId and the nested Country, so the
             // two always agree.
-            var obj = new Province()
+            return new Province()
             {
                 CountryId = (int)rw["CountryId"],
                 ProvinceId = (int)rw["ProvinceId"],
@@ -99,8 +99,6 @@ namespace TALTETRA
                     TelephoneDialCode = rw["TelephoneDialCode"] != DBNull.Value ? (string)rw["TelephoneDialCode"] : string.Empty 
                 }
             };
-
-            return obj;
         }
     }
 }

@@ -37,14 +37,13 @@ namespace TALTETRA
         /// </summary>
         private static Race GetRow(IDataRecord rw)
         {
-            Race obj = new Race()
+            return new Race()
             {
                 Active = (bool)rw["Active"],
                 RaceId = (int)rw["RaceId"],
                 RaceName = (string)rw["RaceName"],
                 RaceCode = (string)rw["RaceCode"],
             };
-            return obj;
         }
     }
 }

@@ -67,12 +67,11 @@ namespace TALTETRA
         /// </summary>
         private static RegistrationStatus GetRow(IDataRecord rw)
         {
-            RegistrationStatus obj = new RegistrationStatus()
+            return new RegistrationStatus()
             {
                 StatusId = (int)rw["StatusId"],
                 StatusName = (string)rw["StatusName"]
             };
-            return obj;
         }
     }
 }

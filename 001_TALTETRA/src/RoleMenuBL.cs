@@ -78,7 +78,7 @@ public class RoleMenuBL(IRoleMenuDAL _dal) : IRoleMenuBL
     {
         // MenuId, MenuCaption and Position have no DBNull check, so a null in those columns throws
         // instead of defaulting.
-        var menu = new RoleMenu
+        return new RoleMenu
         {
             MenuId = (int)rw["MenuId"],
             RoleMenuId = rw["RoleMenuId"] == DBNull.Value ? null : (Guid)rw["RoleMenuId"],
@@ -101,7 +101,5 @@ public class RoleMenuBL(IRoleMenuDAL _dal) : IRoleMenuBL
                 Position = Convert.ToInt16(rw["Position"].ToString())
             }
         };
-
-        return menu;
     }
 }

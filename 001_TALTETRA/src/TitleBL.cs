@@ -63,13 +63,12 @@ namespace TALTETRA
         /// </summary>
         private static Title GetRow(IDataRecord rw)
         {
-            Title obj = new Title()
+            return new Title()
             {
                 TitleId = (int)rw["TitleId"],
                 TitleName = (string)rw["TitleName"],
                 TitleDescription = (string)rw["TitleDescription"],
             };
-            return obj;
         }
     }
 }

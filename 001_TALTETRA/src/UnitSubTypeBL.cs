@@ -64,12 +64,11 @@ namespace TALTETRA
         /// </summary>
         private static UnitSubType GetRow(IDataRecord rw)
         {
-            UnitSubType obj = new UnitSubType()
+            return new UnitSubType()
             {
                 UnitSubTypeId = (int)rw["UnitSubTypeId"],
                 UnitSubTypeName = (string)rw["UnitSubTypeName"],
             };
-            return obj;
         }
     }
 }
