@@ -631,7 +631,7 @@ namespace TALTETRA
                     if (practitionerLinkData != null)
                     {
                         practitionerLinkData.CreatedBy = changeRequest.ReviewedBy;
-                        return await practitionerInstitutionBL.SaveInstituionPractitioners(practitionerLinkData) > 0;
+                        return await practitionerInstitutionBL.SaveInstitutionPractitioners(practitionerLinkData) > 0;
                     }
                     return false;
 
@@ -667,7 +667,7 @@ namespace TALTETRA
                         // The result of saving the links is ignored, and each listed practitioner
                         // is then promoted one by one. This case returns true whenever the keys
                         // are present, whatever the individual calls returned.
-                        await practitionerInstitutionBL.SaveInstituionPractitioners(dto);
+                        await practitionerInstitutionBL.SaveInstitutionPractitioners(dto);
 
                         foreach (var practitionerId in dto.PractitionerList)
                         {

@@ -14,7 +14,7 @@ public interface IPractitionerInstitutionBL
     Task<bool> SaveBulk(PractitionerInstitution obj);
     Task<List<PractitionerInstitution>> GetInstitutions(long practitionerId);
     Task<bool> Delete(long practitionerInstitutionId);
-    Task<int> SaveInstituionPractitioners(InstitutionPractitionerDto obj);
+    Task<int> SaveInstitutionPractitioners(InstitutionPractitionerDto obj);
     /// <summary>
     /// Practitioner ids are int here, while they are long elsewhere.
     /// </summary>

@@ -58,7 +58,7 @@ namespace TALTETRA
         /// int or int.Parse throws and the remaining items are not inserted, while earlier inserts
         /// stay in place. The result is always 1 whatever the individual inserts return.
         /// </summary>
-        public async Task<int> SaveInstituionPractitioners(InstitutionPractitionerDto obj)
+        public async Task<int> SaveInstitutionPractitioners(InstitutionPractitionerDto obj)
         {
             foreach(string item in obj.PractitionerList)
             {
