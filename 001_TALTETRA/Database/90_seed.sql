@@ -1,5 +1,5 @@
 -- Part 1 seed rows: reference data with the ids appsettings.json names, the menus and role menus, and the first administrator
--- (admin@localhost / Admin#2026; Password = EncryptionBL.MD5Hash(salt, password), PBKDF2-HMAC-SHA256 of the password with the salt, 600000 rounds, as hex).
+-- (admin@localhost / Admin#2026; Password = EncryptionBL.HashPassword(salt, password), PBKDF2-HMAC-SHA256 of the password with the salt, 600000 rounds, as hex).
 INSERT INTO LoginStatus (StatusId, StatusName, StatusDescription, AllowLogin, CreatedBy) VALUES
 (1, 'Active', 'May sign in', true, 'system'), (2, 'Locked', 'Locked out', false, 'system'), (3, 'Deactivated', 'Account closed', false, 'system');
 INSERT INTO Role (RoleId, RoleName, RoleDescription, ReadWrite, CreatedBy) VALUES

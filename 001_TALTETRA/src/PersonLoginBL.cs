@@ -106,7 +106,7 @@ namespace TALTETRA
 
         public string EncryptPassword(string salt, string password)
         {
-            return enc.MD5Hash(salt, password);
+            return enc.HashPassword(salt, password);
         }
 
         public string GenerateRandomString(int size)

@@ -22,10 +22,10 @@ namespace Solrivel.Encryption
         }
 
         /// <summary>
-        /// Password hash for storage despite the name: PBKDF2 with HMAC-SHA256 over the UTF-8 bytes of
-        /// the password (null as empty, as the joined text had it) and salt, as upper-case hex.
+        /// Password hash for storage: PBKDF2 with HMAC-SHA256 over the UTF-8 bytes of
+        /// the password (null taken as empty) and salt, as upper-case hex.
         /// </summary>
-        public string MD5Hash(string salt,string password)
+        public string HashPassword(string salt,string password)
         {
             var hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(password ?? string.Empty), Encoding.UTF8.GetBytes(salt), 600000, HashAlgorithmName.SHA256, 32);
             return Convert.ToHexString(hash);
