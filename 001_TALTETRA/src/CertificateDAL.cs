@@ -41,20 +41,20 @@ public class CertificateDAL : ICertificateDAL
     {
         // Returns the raw scalar so the business layer can tell NULL apart from a number.
         // HasCompletedSurvey and dates are not sent.
-        return await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Certificate_Insert", obj.InstitutionId, obj.Conditions, obj.SerialNo, obj.CreatedBy);
+        return await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Certificate_Insert", obj.InstitutionId, obj.Conditions, obj.SerialNo, obj.CreatedBy);
     }
 
     // Mark survey as completed
     public async Task<int> MarkCompleteSurvey(int certificateId)
     {
-        object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Certificate_MarkSurveyCompleted", certificateId);
+        object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Certificate_MarkSurveyCompleted", certificateId);
         return result != DBNull.Value ? (int)result : 0;
     }
 
     // Reset survey status to Pending (for practitioners)
     public async Task<int> ResetSurveyStatus(int certificateId)
     {
-        object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Certificate_ResetSurveyPending", certificateId);
+        object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Certificate_ResetSurveyPending", certificateId);
         return result != DBNull.Value ? (int)result : 0;
     }
 
@@ -63,7 +63,7 @@ public class CertificateDAL : ICertificateDAL
     {
         // An institution id that is out of range for the procedure's parameter type would fail at
         // execution, not here.
-        object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Institution_UpdateStatusOnCertPrinted", institutionId, createdBy);
+        object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Institution_UpdateStatusOnCertPrinted", institutionId, createdBy);
         return result != DBNull.Value ? (int)result : 0;
     }
 
@@ -71,7 +71,7 @@ public class CertificateDAL : ICertificateDAL
     public async Task<int> GenerateSerialNo(long institutionId, string createdBy)
     {
         // Returns whatever int the procedure yields; 0 means it returned NULL.
-        object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Certificate_SerialNo_Gen", institutionId, createdBy);
+        object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Certificate_SerialNo_Gen", institutionId, createdBy);
         return result != DBNull.Value ? (int)result : 0;
     }
 

@@ -31,7 +31,7 @@ public class CertificateReprintDAL : ICertificateReprintDAL
     {
         // The scalar result is unboxed straight to int, so the procedure must return an int
         // column. A DBNull result maps to 0, which callers can treat as "nothing inserted".
-        object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_CertificateReprint_Insert", certificateId, authorisedBy);
+        object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_CertificateReprint_Insert", certificateId, authorisedBy);
         return result != DBNull.Value ? (int)result : 0;
     }
 
@@ -39,7 +39,7 @@ public class CertificateReprintDAL : ICertificateReprintDAL
     public async Task<int> PrintCertificate(int reprintId, string printedBy)
     {
         // Same contract as authorising: an int scalar, or 0 when the procedure returns NULL.
-        object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_CertificateReprint_Print", reprintId, printedBy);
+        object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_CertificateReprint_Print", reprintId, printedBy);
         return result != DBNull.Value ? (int)result : 0;
     }
 }

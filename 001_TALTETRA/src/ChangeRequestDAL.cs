@@ -22,7 +22,7 @@ public class ChangeRequestDAL : IChangeRequestDAL
 
     public async Task<long> Insert(ChangeRequest obj)
     {
-        object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ChangeRequest_Insert", 
+        object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ChangeRequest_Insert", 
             obj.EntityType, 
             obj.EntityId,
             obj.ChangeType,
@@ -41,7 +41,7 @@ public class ChangeRequestDAL : IChangeRequestDAL
 
     public async Task<int> Update(ChangeRequest obj)
     {
-        object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ChangeRequest_Update", 
+        object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ChangeRequest_Update", 
             obj.ChangeRequestId,
             obj.EntityType,
             obj.EntityId,
@@ -63,7 +63,7 @@ public class ChangeRequestDAL : IChangeRequestDAL
     {
         // Only the review fields and the status are sent, so the entity and payload data stay
         // unchanged.
-        object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ChangeRequest_UpdateStatus",
+        object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ChangeRequest_UpdateStatus",
             obj.ChangeRequestId,
             obj.Status,
             obj.ReviewDate,

@@ -19,7 +19,7 @@ public class CommentDAL : ICommentDAL {
 	public async Task<long> Insert(Comment obj) {
 		// The scalar from the insert procedure is unboxed as long, so the procedure must return a
 		// bigint id; any other numeric type throws an InvalidCastException here.
-		object res = await (Task<object>)dal.ExecuteScalar(
+		object res = await dal.ExecuteScalar(
 											 config.TALTETRAConnectionString,
 											 "Proc_Comment_Insert",
 											 obj.InstitutionId,

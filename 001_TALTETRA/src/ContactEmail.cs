@@ -27,7 +27,7 @@ public class ContactEmailDAL : IContactEmailDAL {
 	/// DBNull.Value.
 	/// </summary>
 	public async Task<object> Insert(ContactEmail obj) {
-		return await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString,
+		return await dal.ExecuteScalar(config.TALTETRAConnectionString,
 									   "Proc_ContactEmail_Insert",
 									   obj.EmailTypeId,
 									   obj.EmailAddress,
@@ -36,7 +36,7 @@ public class ContactEmailDAL : IContactEmailDAL {
 	}
 
 	public async Task<int> Set(ContactEmail obj) {
-		object res = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString,
+		object res = await dal.ExecuteScalar(config.TALTETRAConnectionString,
 											 "Proc_ContactEmail_Update",
 											 obj.EmailId,
 											 obj.EmailTypeId,
@@ -49,7 +49,7 @@ public class ContactEmailDAL : IContactEmailDAL {
 	}
 
 	public async Task<int> SetStatus(ContactEmail obj) {
-		object res = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString,
+		object res = await dal.ExecuteScalar(config.TALTETRAConnectionString,
 											 "Proc_Email_UpdateStatus",
 											 obj.EmailId,
 											 obj.Active,
@@ -63,7 +63,7 @@ public class ContactEmailDAL : IContactEmailDAL {
 	/// </summary>
 	public async Task<int> PractitionerEmailChangeInsertAsync(PractitionerEmailChangeInput obj) {
 
-		object res = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString,
+		object res = await dal.ExecuteScalar(config.TALTETRAConnectionString,
 											 "Proc_PractitionerEmailChange_Insert",
 											 obj.PersonId,
 											 obj.OldEmail,
@@ -80,7 +80,7 @@ public class ContactEmailDAL : IContactEmailDAL {
 	/// the token was not confirmed.
 	/// </summary>
 	public async Task<int> PractitionerEmailChangeConfirmAsync(Guid token, string updatedBy = null) {
-		object res = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString,
+		object res = await dal.ExecuteScalar(config.TALTETRAConnectionString,
 											 "Proc_PractitionerEmailChange_Confirm",
 											 token,
 											 updatedBy);

@@ -23,7 +23,7 @@ public class ContactPhoneDAL : IContactPhoneDAL {
 	/// Returns the raw scalar, the new phone id or DBNull.Value; the caller unboxes it.
 	/// </summary>
 	public async Task<object> Insert(ContactPhone obj) {
-		return await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString,
+		return await dal.ExecuteScalar(config.TALTETRAConnectionString,
 									   "Proc_ContactPhone_Insert",
 									   obj.PhoneTypeId,
 									   obj.CountryId,
@@ -32,7 +32,7 @@ public class ContactPhoneDAL : IContactPhoneDAL {
 									   obj.CreatedBy);
 	}
 	public async Task<int> Set(ContactPhone obj) {
-		object res = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString,
+		object res = await dal.ExecuteScalar(config.TALTETRAConnectionString,
 											 "Proc_ContactPhone_Update",
 											 obj.PhoneId,
 											 obj.PhoneTypeId,
@@ -47,7 +47,7 @@ public class ContactPhoneDAL : IContactPhoneDAL {
 	/// Activates or deactivates a phone; a NULL result maps to 0.
 	/// </summary>
 	public async Task<int> SetStatus(ContactPhone obj) {
-		object res = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString,
+		object res = await dal.ExecuteScalar(config.TALTETRAConnectionString,
 											 "Proc_ContactPhone_UpdateStatus",
 											 obj.PhoneId,
 											 obj.Active,
