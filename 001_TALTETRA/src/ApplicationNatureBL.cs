@@ -19,9 +19,9 @@ namespace TALTETRA
         /// When no row matches, this returns a new instance with ApplicationNatureId 0 rather than
         /// null.
         /// </summary>
-        public async Task<ApplicationNature> GetById(int institutionNatureId)
+        public async Task<ApplicationNature> GetById(int applicationNatureId)
         {
-            using (IDataReader rw = await dal.Get(institutionNatureId))
+            using (IDataReader rw = await dal.Get(applicationNatureId))
             {
                 return rw.Read() ? GetRow(rw) : new ApplicationNature();
             }

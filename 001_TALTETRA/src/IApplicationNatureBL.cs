@@ -9,9 +9,9 @@ public interface IApplicationNatureBL
     /// <summary>
     /// Retrieves an application nature by id
     /// </summary>
-    /// <param name="institutionNatureId"></param>
+    /// <param name="applicationNatureId"></param>
     /// <returns>Task<ApplicationNature></returns>
-    Task<ApplicationNature> GetById(int institutionNatureId);
+    Task<ApplicationNature> GetById(int applicationNatureId);
 
     /// <summary>
     /// Retrieves application natures by status
