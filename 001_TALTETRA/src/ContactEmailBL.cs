@@ -16,8 +16,8 @@ public class ContactEmailBL : IContactEmailBL {
 	/// When the id matches no row this returns an empty ContactEmail with EmailId Guid.Empty
 	/// instead of null, so callers must check the id.
 	/// </summary>
-	public async Task<ContactEmail> GetById(Guid phoneId) {
-		using (IDataReader reader = await dal.Get(phoneId)) {
+	public async Task<ContactEmail> GetById(Guid emailId) {
+		using (IDataReader reader = await dal.Get(emailId)) {
 			return reader.Read() ? GetRow(reader) : new ContactEmail();
 		}
 	}

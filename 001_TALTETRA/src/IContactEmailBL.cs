@@ -25,9 +25,9 @@ public interface IContactEmailBL
     /// <summary>
     /// Retrieves contact email details by email id
     /// </summary>
-    /// <param name="EmailId"></param>
+    /// <param name="emailId"></param>
     /// <returns>Task<ContactEmail></returns>
-    Task<ContactEmail> GetById(Guid EmailId);
+    Task<ContactEmail> GetById(Guid emailId);
 
     /// <summary>
     /// Converts row to ContactEmail object

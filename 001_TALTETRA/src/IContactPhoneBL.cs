@@ -24,9 +24,9 @@ public interface IContactPhoneBL
     /// <summary>
     /// Retrieves contact phone details by phone id
     /// </summary>
-    /// <param name="PhoneId"></param>
+    /// <param name="phoneId"></param>
     /// <returns>Task<ContactPhone></returns>
-    Task<ContactPhone> GetById(Guid PhoneId);
+    Task<ContactPhone> GetById(Guid phoneId);
 
     /// <summary>
     /// Converts row to ContactPhone object
