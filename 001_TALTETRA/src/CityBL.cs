@@ -59,12 +59,12 @@ namespace TALTETRA
         }
 
         /// <summary>
-        /// Uses the FecthAll overload of the data layer for the province filter.
+        /// Uses the FetchAll method of the data layer for the province filter.
         /// </summary>
         public async Task<List<City>> GetByProvince(int provinceId, bool active)
         {
             var dataList = new List<City>();
-            using (var rd = await dal.FecthAll(provinceId, active))
+            using (var rd = await dal.FetchAll(provinceId, active))
             {
                 while (rd.Read())
                 {

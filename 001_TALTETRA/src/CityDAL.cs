@@ -41,9 +41,9 @@ namespace TALTETRA
         }
 
         /// <summary>
-        /// Filters by province; CityBL.GetByProvince depends on this name as it is spelled.
+        /// Filters by province; called by CityBL.GetByProvince.
         /// </summary>
-        public async Task<IDataReader> FecthAll(int provinceId, bool active)
+        public async Task<IDataReader> FetchAll(int provinceId, bool active)
         {
             return (await dal.ExecuteReader(config.TALTETRAConnectionString, 
                 "Proc_City_GetByProvinceId", provinceId, active));

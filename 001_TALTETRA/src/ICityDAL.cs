@@ -37,7 +37,7 @@ public interface ICityDAL
     /// <param name="provinceId"></param>
     /// <param name="active"></param>
     /// <returns>Task<IDataReader></returns>
-    Task<IDataReader> FecthAll(int provinceId, bool active);
+    Task<IDataReader> FetchAll(int provinceId, bool active);
 
     /// <summary>
     /// inserts a new city
