@@ -52,8 +52,7 @@ namespace TALTETRA
         /// </summary>
         public async Task<object> Insert(Address obj)
         {
-            object val = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Address_Insert", obj.AddressTypeId, obj.CityId, obj.AddressLine1, obj.AddressLine2, obj.AddressLine3, obj.AddressLine4, obj.PostalCode, obj.GPSLongitude, obj.GPSLatitude, obj.CreatedBy);
-            return val;
+            return await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Address_Insert", obj.AddressTypeId, obj.CityId, obj.AddressLine1, obj.AddressLine2, obj.AddressLine3, obj.AddressLine4, obj.PostalCode, obj.GPSLongitude, obj.GPSLatitude, obj.CreatedBy);
         }
 
         /// <summary>
