@@ -1138,10 +1138,10 @@ namespace TALTETRA
         /// Filters by status, search text and a date range; the argument order matches the DAL
         /// call.
         /// </summary>
-        public async Task<List<ChangeRequest>> GetByStatusFiltered(string status, string search, DateTime startTime, DateTime endDate)
+        public async Task<List<ChangeRequest>> GetByStatusFiltered(string status, string search, DateTime startDate, DateTime endDate)
         {
             var dataList = new List<ChangeRequest>();
-            using (IDataReader dataReader = await dal.GetByStatusFiltered(status, search, startTime, endDate))
+            using (IDataReader dataReader = await dal.GetByStatusFiltered(status, search, startDate, endDate))
             {
                 while (dataReader.Read())
                 {

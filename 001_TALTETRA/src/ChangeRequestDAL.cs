@@ -94,9 +94,9 @@ public class ChangeRequestDAL : IChangeRequestDAL
         return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_ChangeRequest_GetByStatus", status);
     }
 
-    public async Task<IDataReader> GetByStatusFiltered(string status, string search, DateTime startTime, DateTime endDate)
+    public async Task<IDataReader> GetByStatusFiltered(string status, string search, DateTime startDate, DateTime endDate)
     {
         // This calls the WithFilters procedure, whose name differs from the method name.
-        return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_ChangeRequest_GetByStatusWithFilters", status, search, startTime, endDate);
+        return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_ChangeRequest_GetByStatusWithFilters", status, search, startDate, endDate);
     }
 }

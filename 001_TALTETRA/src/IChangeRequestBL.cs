@@ -28,6 +28,6 @@ namespace TALTETRA
         /// <summary>
         /// Filters the same way as the DAL overload.
         /// </summary>
-        Task<List<ChangeRequest>> GetByStatusFiltered(string status, string search, DateTime startTime, DateTime endDate);
+        Task<List<ChangeRequest>> GetByStatusFiltered(string status, string search, DateTime startDate, DateTime endDate);
     }
 }

@@ -20,9 +20,9 @@ namespace TALTETRA
         Task<IDataReader> GetByEntity(string entityType, long entityId);
         Task<IDataReader> GetByStatus(string status);
         /// <summary>
-        /// The range is given by startTime and endDate; the search text narrows rows within the
+        /// The range is given by startDate and endDate; the search text narrows rows within the
         /// status.
         /// </summary>
-        Task<IDataReader> GetByStatusFiltered(string status, string search, DateTime startTime, DateTime endDate);
+        Task<IDataReader> GetByStatusFiltered(string status, string search, DateTime startDate, DateTime endDate);
     }
 }
