@@ -45,9 +45,9 @@ namespace TALTETRA
         /// </summary>
         public async Task<int> Set(ApplicationNature obj)
         {
-            object updatedId = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ApplicationNature_Update",
+            object rowCount = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ApplicationNature_Update",
             obj.ApplicationNatureId, obj.NatureOfApplication, obj.UpdatedBy);
-            return updatedId != DBNull.Value? (int)updatedId : 0;
+            return rowCount != DBNull.Value? (int)rowCount : 0;
         }
 
         /// <summary>
@@ -55,9 +55,9 @@ namespace TALTETRA
         /// </summary>
         public async Task<int> SetStatus(ApplicationNature obj)
         {
-            object activeId = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ApplicationNature_UpdateStatus",
+            object rowCount = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_ApplicationNature_UpdateStatus",
             obj.ApplicationNatureId, obj.Active, obj.UpdatedBy);
-            return activeId != DBNull.Value? (int)activeId : 0;
+            return rowCount != DBNull.Value? (int)rowCount : 0;
         }
     }
 }
