@@ -81,7 +81,7 @@ namespace ALVINEX.Controllers
             catch (Exception ex)
             {
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 return View(input);
             }
         }
@@ -112,7 +112,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
             }
             return View("succesful", feedback);
         }
@@ -130,7 +130,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 return new MailResponse { ErrorMessage = ex.StackTrace, Success = false, Message = SystemMessages.Message.EmailNotSent };
             }
         }
@@ -178,7 +178,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -215,7 +215,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -373,7 +373,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return new ResponseFeedBack
                 {
@@ -479,7 +479,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -518,7 +518,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
 
                 var errorFeedback = new FeedBack
                 {

@@ -109,7 +109,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
                 return Json(new JsonFeedback
                 {
                     Message = SystemMessages.Message.ErrorMessage,
@@ -152,7 +152,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "CertificationController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "CertificationController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("certificationlist", "certification");
             }
@@ -565,7 +565,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "AccountController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "AccountController");
             }
 
             #endregion

@@ -50,7 +50,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(CountryController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(CountryController));
                 ViewBag.ErrorMessage = SystemMessages.Message.ErrorMessage;
                 return View(input);
             }
@@ -68,7 +68,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(CountryController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(CountryController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("countrylist", "country");
             }
@@ -85,7 +85,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(CountryController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(CountryController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View("edit", input);
             }
@@ -102,7 +102,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(CountryController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(CountryController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("countrylist", "country");
             }
@@ -119,7 +119,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(CountryController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(CountryController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

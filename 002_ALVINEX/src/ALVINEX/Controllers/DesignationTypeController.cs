@@ -50,7 +50,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -68,7 +68,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("designationlist", "designationtype");
             }
@@ -85,7 +85,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View("edit", input);
             }
@@ -102,7 +102,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("designationlist", "designationtype");
             }
@@ -120,7 +120,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

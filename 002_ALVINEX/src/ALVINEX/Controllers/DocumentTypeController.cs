@@ -46,7 +46,7 @@ public class DocumentTypeController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(DocumentTypeController));
+            _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentTypeController));
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return View(input);
         }
@@ -63,7 +63,7 @@ public class DocumentTypeController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(DocumentTypeController));
+            _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentTypeController));
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return RedirectToAction("documenttypelist", "documenttype");
         }
@@ -85,7 +85,7 @@ public class DocumentTypeController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(DocumentTypeController));
+            _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentTypeController));
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return View("edit", input);
         }
@@ -103,7 +103,7 @@ public class DocumentTypeController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(DocumentTypeController));
+            _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentTypeController));
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return RedirectToAction("documenttypelist", "documenttype");
         }
@@ -125,7 +125,7 @@ public class DocumentTypeController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(DocumentTypeController));
+            _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentTypeController));
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return View(input);
         }

@@ -75,7 +75,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
                 return Json(new { Success = false, Message = "Unexpected error deleting email." });
 
             }
@@ -95,7 +95,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("institutionlist", "institution");
             }
@@ -116,7 +116,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
                 return Json(new { isSuccess = false });
             }
         }
@@ -187,7 +187,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
 
                 if (Request.Headers["X-Requested-With"] == "XMLHttpRequest")
                 {
@@ -339,7 +339,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
                 return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
 
             }

@@ -108,7 +108,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return await ErrorView("add", input);
             }   
@@ -144,7 +144,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("feelist", "fee");
             }
@@ -168,7 +168,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return await ErrorView("edit", input);
             }
@@ -192,7 +192,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("feelist", "fee");
             }
@@ -218,7 +218,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

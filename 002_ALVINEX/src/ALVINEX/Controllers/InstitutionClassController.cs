@@ -68,7 +68,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -92,7 +92,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("classlist", "institutionclass");
             }
@@ -117,7 +117,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // On an exception the edit view is rendered again.
                 return View("edit", input);
@@ -142,7 +142,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("classlist", "institutionclass");
             }
@@ -168,7 +168,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

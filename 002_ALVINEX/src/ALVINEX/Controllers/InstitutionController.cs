@@ -395,7 +395,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return await ErrorView(input);
         }
@@ -459,7 +459,7 @@ public class InstitutionController : Controller
 		}
 		catch (Exception ex)
 		{
-			_logger.LogError(3000, ex, "InstitutionController");
+			_logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
 			ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
 			return RedirectToAction("institutionlist", "institution");
 		}
@@ -516,7 +516,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return View("add", input);
         }
@@ -543,7 +543,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             TempData["ErrorMessage"] = SystemMessages.Message.ErrorMessage;
             return RedirectToAction("edit", "institution", new { id = emailInput?.InstitutionId ?? 0, flag = 0 });
@@ -616,7 +616,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             
             // For AJAX requests, return JSON
             if (Request.Headers["X-Requested-With"] == "XMLHttpRequest")
@@ -646,7 +646,7 @@ public class InstitutionController : Controller
 		}
 		catch (Exception ex)
 		{
-			_logger.LogError(3000, ex, "InstitutionController");
+			_logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
 			ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
 			return RedirectToAction("institutionlist", "institution");
 		}
@@ -664,7 +664,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return View(input);
         }
@@ -743,7 +743,7 @@ public class InstitutionController : Controller
 		}
 		catch (Exception ex)
 		{
-			_logger.LogError(3000, ex, "InstitutionController");
+			_logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
 			return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
 		}
 	}
@@ -768,7 +768,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
         }
     }
@@ -788,7 +788,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
         }
     }
@@ -809,7 +809,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = "Missing Inspection report", Success = false });
         }
     }
@@ -830,7 +830,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = "Missing Inspection report", Success = false });
         }
     }
@@ -851,7 +851,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.UpdateFailed, Success = false });
         }
     }
@@ -872,7 +872,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.UpdateFailed, Success = false });
         }
 
@@ -893,7 +893,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.UpdateFailed, Success = false });
         }
     }
@@ -914,7 +914,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
         }
     }
@@ -995,7 +995,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
         }
     }
@@ -1059,7 +1059,7 @@ public class InstitutionController : Controller
 		}
 		catch (Exception ex)
 		{
-			_logger.LogError(3000, ex, "InstitutionController");
+			_logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
 			return StatusCode(500);
 		}
 	}
@@ -1079,7 +1079,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return StatusCode(500);
         }
     }

@@ -58,7 +58,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -82,7 +82,7 @@ namespace ALVINEX.Controllers
             catch (Exception ex)
             {
 
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // ModelState does not survive a redirect, so the error added above is never shown
                 // to the user.
@@ -105,7 +105,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // An exception during update re-renders the input in the edit form.
                 return View("edit", input);
@@ -123,7 +123,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("subtypelist", "institutionsubtype");
             }
@@ -154,7 +154,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

@@ -58,7 +58,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -81,7 +81,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // ModelState does not survive a redirect, so the error added above is never shown
                 // to the user.
@@ -104,7 +104,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // An exception during update re-renders the input in the edit form.
                 return View("edit", input);
@@ -123,7 +123,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("institutiontypelist", "institutiontype");
             }
@@ -154,7 +154,7 @@ namespace ALVINEX.Controllers
             catch (Exception ex)
             {
 
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

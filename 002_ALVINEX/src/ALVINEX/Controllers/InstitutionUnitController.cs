@@ -95,7 +95,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionUnitController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionUnitController));
                 return Json(new { success = false });
             }
         }
@@ -145,7 +145,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionUnitController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionUnitController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return Json(new { success = false });
             }
@@ -170,7 +170,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionUnitController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionUnitController));
                 return Json(new { success = false });
             }
         }
@@ -243,7 +243,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionUnitController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionUnitController));
                 return Json(new JsonFeedback {Message = SystemMessages.Message.ErrorMessage,Success=false });
             }
         }

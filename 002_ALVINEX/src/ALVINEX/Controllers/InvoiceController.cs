@@ -230,7 +230,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         this.ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
       }
 
@@ -334,7 +334,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         this.ModelState.AddModelError("", SystemMessages.Message.ErrorMessage + "Error Details: " + ex.Message);
       }
 
@@ -396,7 +396,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         return StatusCode(500);
       }
     }
@@ -455,7 +455,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         return StatusCode(500);
       }
     }
@@ -474,7 +474,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         return View("succesful", new FeedBack { Message = SystemMessages.Message.ErrorMessage });
       }
     }
@@ -537,7 +537,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "CouncilController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "CouncilController");
         this.ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
       }
 
@@ -608,7 +608,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "AccountController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "AccountController");
         return new MailResponse { ErrorMessage = ex.StackTrace, Success = false, Message = SystemMessages.Message.EmailNotSent };
       }
     }

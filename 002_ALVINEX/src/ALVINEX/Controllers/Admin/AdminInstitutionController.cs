@@ -112,7 +112,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 return RedirectToAction("Error", "Home");
             }
         }
@@ -162,7 +162,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 // Errors are returned as JSON with an error field, not as a redirect, because the
                 // caller is the grid's AJAX request.
                 return Json(new { error = "An error occurred while processing your request." });
@@ -230,7 +230,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("InstitutionList");
             }
@@ -299,7 +299,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("InstitutionList");
@@ -341,7 +341,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 return RedirectToAction("Error", "Home");
             }
         }
@@ -402,7 +402,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
             }
         }
@@ -488,7 +488,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("InstitutionList");
@@ -644,7 +644,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("InstitutionList");
@@ -699,7 +699,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("InstitutionList");

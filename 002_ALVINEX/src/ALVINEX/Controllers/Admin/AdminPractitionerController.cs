@@ -111,7 +111,7 @@ namespace ALVINEX.Controllers.Admin
             catch (System.Exception E)
             {
 
-                _logger.LogError(3000, E, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, E, nameof(AdminPractitionerController));
                 return RedirectToAction("Error", "Home");
             }
         }
@@ -155,7 +155,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (System.Exception E)
             {
-                _logger.LogError(3000, E, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, E, nameof(AdminPractitionerController));
                 // On failure the grid still gets a well-formed DataTables payload with zero
                 // records and an error field, so the table empties instead of hanging.
                 return Json(new
@@ -203,7 +203,7 @@ namespace ALVINEX.Controllers.Admin
             catch (Exception ex)
             {
 
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("PractitionerList");
             }
@@ -279,7 +279,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("PractitionerList");
@@ -434,7 +434,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("PractitionerList");
@@ -461,7 +461,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 return Json(new { success = false });
             }
         }
@@ -513,7 +513,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("PractitionerList");
@@ -566,7 +566,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("PractitionerList");
