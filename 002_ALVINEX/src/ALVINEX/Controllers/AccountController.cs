@@ -125,8 +125,7 @@ namespace ALVINEX.Controllers
                 int mailKeyId = _config.MailKey.ForgotPassword;
                 object[] data = new object[] { _config.MailSetting.DisplayName, user.UserName, newPassword };
                 var mailRequest = new MailRequest { MailId = mailKeyId, ToEmail = toEmail, Data = data };
-                var response = await _mail.SendEmail(mailRequest);
-                return response;
+                return await _mail.SendEmail(mailRequest);
             }
             catch (Exception ex)
             {
@@ -271,7 +270,7 @@ namespace ALVINEX.Controllers
                 // Create new file name etc
                 #region config
                 int kb = 1024; // kilo byte is 1024 bytes not 1000
-                int maxFileSize = (int)(16 * kb);
+                int maxFileSize = 16 * kb;
 
                 #endregion
                 if (input.PostedFile.Length > _config.Avatar.MaxFileSize)

@@ -124,9 +124,7 @@ namespace ALVINEX.Controllers
             var institutionId = int.Parse(id);
             var certificate = await _certification.GetById(institutionId);
             var practitioner = await _practitioner.GetPractionerInCharge(institutionId);
-            Address physicalAddress;
-            Address certaddress = await _certaddress.GetPhysicalAddress(institutionId);
-            physicalAddress = certaddress;
+            Address physicalAddress = await _certaddress.GetPhysicalAddress(institutionId);
 
             return View(new TALTETRA.Models.CertificateModel
             {
@@ -189,8 +187,7 @@ namespace ALVINEX.Controllers
         [HttpGet]
         public async Task<IActionResult> TestPrint(int id)
         {
-            var results = await this.Print(id, false);
-            return results;
+            return await this.Print(id, false);
         }
 
         [HttpPost]
@@ -205,7 +202,6 @@ namespace ALVINEX.Controllers
             GemBox.Document.ComponentInfo.SetLicense("FREE-LIMITED-KEY");
 
             var result = await _certification.GenerateSerialNumber(institutionId, LoggedInUser.EmailAddress);
-            var serial_id = result;
 
             var _certResult = await _certification.GetById(institutionId);
             var _addressResult = await _certaddress.GetPhysicalAddress(institutionId);
@@ -520,18 +516,15 @@ namespace ALVINEX.Controllers
             #region Notifications
 
             var expResult = await _certification.UpdateStatus(institutionId, LoggedInUser.EmailAddress);
-           
-            var updates = expResult;
 
             try
             {
                 if (sendNotification)
                 {
                     var practitioners = await _practitioner.GetAllByInstitutionId(institutionId);
-                    var pracInChr = practitioners;
 
                     var pracEmails = new List<MailCommunication.MailAddress>();
-                    foreach (var item in pracInChr)
+                    foreach (var item in practitioners)
                     {
                         if (!string.IsNullOrEmpty(item.PracEmail))
                         {
@@ -558,7 +551,7 @@ namespace ALVINEX.Controllers
                         Data = mydata
                     };
 
-                    var result1 = await _mail.SendEmail(mailRequest);
+                    await _mail.SendEmail(mailRequest);
 
                     await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, mydata);
                 }

@@ -103,8 +103,7 @@ namespace ALVINEX.Controllers;
         private async Task<Guid> CreateEmail(ContactEmail contactEmail)
         {
             contactEmail.CreatedBy = LoggedInUser.EmailAddress;
-            Guid emailId = await _email.Save(contactEmail);
-            return emailId;
+            return await _email.Save(contactEmail);
         }
         [HttpGet]
         public async Task<JsonResult> GetEmail(string emailId)

@@ -156,8 +156,7 @@ namespace ALVINEX.Controllers
         private async Task<long> CreateUnit(InstitutionUnit institutionUnit)
         {
             institutionUnit.CreatedBy = LoggedInUser.EmailAddress;
-            var output = await _unit.Save(institutionUnit);
-            return output;
+            return await _unit.Save(institutionUnit);
         }
         /// <summary>
         /// This action has no HTTP method attribute, so it answers to any verb.

@@ -603,8 +603,7 @@ public class InvoiceController : Controller
         {
           MailId = MailId, ToEmail = recipientList, Data = null
         };
-        var status = await _mail.SendEmail(request);
-        return status;
+        return await _mail.SendEmail(request);
       }
       catch (Exception ex)
       {

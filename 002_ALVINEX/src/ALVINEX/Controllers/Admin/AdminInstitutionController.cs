@@ -271,8 +271,7 @@ namespace ALVINEX.Controllers.Admin
                     changeRequest.SetProposedData(updatedInstitution);
 
                     // Save the change request
-                    var result = await _changeRequest.Save(changeRequest);
-                    var changeRequestId = result;
+                    var changeRequestId = await _changeRequest.Save(changeRequest);
 
 
                     // The audit entry is written only when Save returns a positive id. A failed
@@ -380,8 +379,7 @@ namespace ALVINEX.Controllers.Admin
                     changeRequest.SetProposedData(JsonConvert.SerializeObject(institution));
 
                     // Save the change request
-                    var result = await _changeRequest.Save(changeRequest);
-                    var changeRequestId = result; 
+                    var changeRequestId = await _changeRequest.Save(changeRequest);
 
                     if (changeRequestId > 0)
                     {
@@ -465,8 +463,7 @@ namespace ALVINEX.Controllers.Admin
 
                 changeRequest.SetOriginalData(institution);
 
-                var result = await _changeRequest.Save(changeRequest);
-                var changeRequestId = result;
+                var changeRequestId = await _changeRequest.Save(changeRequest);
                 _logger.LogInformation("Change request saved with ID: {ChangeRequestId}", changeRequestId);
                 
                 if (changeRequestId > 0)
