@@ -49,8 +49,8 @@ public class ApplicationController : Controller
     [HttpGet]
     public async Task<IActionResult> ApplicationList()
     {
-        var listObj = await _application.GetByStatus(true);
-        return View(listObj);
+        var applications = await _application.GetByStatus(true);
+        return View(applications);
     }
 
     #endregion

@@ -97,8 +97,8 @@ public class BankAccountController : Controller
     {
         try 
         {
-            var bankId = int.Parse(id);
-            var result = await _account.GetById(bankId);
+            var bankAccountId = int.Parse(id);
+            var result = await _account.GetById(bankAccountId);
             await SetViewBags(result.BankId, result.AccountTypeId);
             if(result.BankAccountId > 0)
             {
@@ -152,8 +152,8 @@ public class BankAccountController : Controller
     public async Task<IActionResult> Delete(string id,string orgId)
     {
         try {
-            var bankId = int.Parse(id);
-            var result = await _account.GetById(bankId);
+            var bankAccountId = int.Parse(id);
+            var result = await _account.GetById(bankAccountId);
             await SetViewBags(result.BankId, result.AccountTypeId);
             if(result.BankAccountId > 0)
             {

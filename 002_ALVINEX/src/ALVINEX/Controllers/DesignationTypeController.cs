@@ -114,8 +114,8 @@ namespace ALVINEX.Controllers
             try
             {
                 input.Active = false;
-                var installSigtype = SetAudit(input);
-                var res = await _desigtype.UpdateStatus(installSigtype);
+                var designationType = SetAudit(input);
+                var res = await _desigtype.UpdateStatus(designationType);
                 return !res ? View(input) : RedirectToAction("designationlist", "designationtype");
             }
             catch (Exception ex)

@@ -114,8 +114,8 @@ namespace ALVINEX.Controllers
             try
             {
                 input.Active = false;
-                var installSigtype = SetAudit(input);
-                var res = await _category.UpdateStatus(installSigtype);
+                var documentCategory = SetAudit(input);
+                var res = await _category.UpdateStatus(documentCategory);
                 return !res ? View(input) : RedirectToAction("documentcategorylist", "documentcategory");
             }
             catch (Exception ex)

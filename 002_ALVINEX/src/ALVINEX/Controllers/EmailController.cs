@@ -267,8 +267,8 @@ namespace ALVINEX.Controllers;
                 //list of recipants
                 var toRecipients = new List<MailAddress>() { new MailAddress() { EmailAddress = email.NewEmail, DisplayName = "Practitioner" } };
                 int templateId = _config.MailKey.EmailChangeRequest;
-                object[] d = { "Practitioner", email.OldEmail, email.NewEmail, verificationLink };
-                MailRequest mailData = new MailRequest() { MailId = templateId, ToEmail = toRecipients, Data = d };
+                object[] data = { "Practitioner", email.OldEmail, email.NewEmail, verificationLink };
+                MailRequest mailData = new MailRequest() { MailId = templateId, ToEmail = toRecipients, Data = data };
 
                 var response = await _mail.SendEmail(mailData);
                 if (!response.Success)

@@ -135,8 +135,8 @@ namespace ALVINEX.Controllers
             try
             {
                 // A missing or non-numeric id throws here and ends up in the redirect below.
-                int _id = int.Parse(id);
-                var vm = await _fee.GetById(_id);
+                int feeId = int.Parse(id);
+                var vm = await _fee.GetById(feeId);
                 await SetViewBags(vm.CategoryId, vm.CurrencyId, vm.InstitutionClassId, vm.InstitutionSubTypeId, vm.UnitSubTypeId);
                 // An id of zero or less from GetById counts as not found and goes back to the
                 // list.
@@ -184,8 +184,8 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int _id = int.Parse(id);
-                var vm = await _fee.GetById(_id);
+                int feeId = int.Parse(id);
+                var vm = await _fee.GetById(feeId);
                 // Unlike Edit, the unit subtype is left unselected here.
                 await SetViewBags(vm.CategoryId, vm.CurrencyId, vm.InstitutionClassId, vm.InstitutionSubTypeId, null);
                 return vm.FeeId > 0 ? View(vm) : RedirectToAction("feelist", "fee");

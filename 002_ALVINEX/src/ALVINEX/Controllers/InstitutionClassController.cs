@@ -85,8 +85,8 @@ namespace ALVINEX.Controllers
             try
             {
                 // A missing or non-numeric id throws here and ends up in the redirect below.
-                int _id = int.Parse(id);
-                var vm = await _instclass.GetById(_id);
+                int classId = int.Parse(id);
+                var vm = await _instclass.GetById(classId);
                 // An id of zero or less counts as not found and goes back to the list.
                 return vm.InstitutionClassId > 0 ? View(vm) : RedirectToAction("classlist", "institutionclass");
             }
@@ -134,8 +134,8 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int _id = int.Parse(id);
-                var vm = await _instclass.GetById(_id);
+                int classId = int.Parse(id);
+                var vm = await _instclass.GetById(classId);
                 // Unlike Edit, the result is not checked for a positive id, so an unknown id
                 // renders the delete view with whatever GetById returns.
                 return View( vm);

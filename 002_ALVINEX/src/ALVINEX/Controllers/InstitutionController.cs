@@ -320,7 +320,7 @@ public class InstitutionController : Controller
 		int? pracStatusId = null, 
 		int? classId = null, 
 		int? invoiceId = null, 
-		int? practionerId = null)
+		int? practitionerId = null)
 	{
         var institutionTypeList = await _institutionType.GetByStatus(true);
 		var institutionSubTypeList = await _institutionSubType.GetByStatus(true);
@@ -367,7 +367,7 @@ public class InstitutionController : Controller
 		ViewBag.TitleList = new SelectList(titleList, "TitleId", "TitleName", titleId);
 		ViewBag.GenderList = new SelectList(genderList, "GenderId", "GenderName", genderId);
 		ViewBag.InstitutionClassList = new SelectList(classList, "InstitutionClassId", "InstitutionClassName", classId);
-		ViewBag.PractitionerList = new SelectList(practitioners, "PractitionerId", "DisplayName", practionerId);
+		ViewBag.PractitionerList = new SelectList(practitioners, "PractitionerId", "DisplayName", practitionerId);
 		ViewBag.IsPrimary = isPrimaryList;
 	}
 	[HttpGet]

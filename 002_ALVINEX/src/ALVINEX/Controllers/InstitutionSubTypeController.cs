@@ -70,8 +70,8 @@ namespace ALVINEX.Controllers
             {
                 // A non-numeric or missing id throws here and is handled by the catch, which
                 // redirects back to the list.
-                var objid = int.Parse(id);
-                var output = await _subtype.GetById(objid);
+                var subTypeId = int.Parse(id);
+                var output = await _subtype.GetById(subTypeId);
                 // An id with no record comes back as an object with an id of zero or less, not as
                 // null, so it is sent back to the list.
                 if (output.InstitutionSubTypeId <= 0)
@@ -117,8 +117,8 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                var objid = int.Parse(id);
-                var output = await _subtype.GetById(objid);
+                var subTypeId = int.Parse(id);
+                var output = await _subtype.GetById(subTypeId);
                 return View(output);
             }
             catch (Exception ex)

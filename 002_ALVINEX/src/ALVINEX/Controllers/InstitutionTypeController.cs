@@ -70,8 +70,8 @@ namespace ALVINEX.Controllers
             {
                 // A non-numeric or missing id throws here and is handled by the catch, which
                 // redirects back to the list.
-                var objid = int.Parse(id);
-                var output = await _institutiontype.GetById(objid);
+                var institutionTypeId = int.Parse(id);
+                var output = await _institutiontype.GetById(institutionTypeId);
                 // An id with no record comes back as an object with an id of zero or less, not as
                 // null, so it is sent back to the list.
                 if (output.InstitutionTypeId <= 0)
@@ -117,8 +117,8 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                var objid = int.Parse(id);
-                var output = await _institutiontype.GetById(objid);
+                var institutionTypeId = int.Parse(id);
+                var output = await _institutiontype.GetById(institutionTypeId);
                 return View(output);
             }
             catch (Exception ex)

@@ -170,9 +170,9 @@ public class InvoiceController : Controller
     private async Task SetViewBags(int? feeId = null, List<int> instList = null)
     {
       var feeList = await _fee.GetByStatus(true);
-      var instutionList = await _institution.GetByStatus(true);
+      var institutionList = await _institution.GetByStatus(true);
       ViewBag.FeeList = new SelectList(feeList, "FeeId", "DisplayText", feeId);
-      ViewBag.InstitutionList = new SelectList(instutionList, "InstitutionId", "DisplayNames", instList);
+      ViewBag.InstitutionList = new SelectList(institutionList, "InstitutionId", "DisplayNames", instList);
     }
 
     private async Task SetPaymentTypeViewBag(bool paymentInForex)

@@ -108,10 +108,10 @@ namespace ALVINEX.Controllers.Admin
             {
                 return View("~/Views/Admin/Practitioner/PractitionerList.cshtml");
             }
-            catch (System.Exception E)
+            catch (System.Exception ex)
             {
 
-                _logger.LogError(AppLogging.ErrorTemplate, E, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 return RedirectToAction("Error", "Home");
             }
         }
@@ -153,9 +153,9 @@ namespace ALVINEX.Controllers.Admin
                     data = data
                 });
             }
-            catch (System.Exception E)
+            catch (System.Exception ex)
             {
-                _logger.LogError(AppLogging.ErrorTemplate, E, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 // On failure the grid still gets a well-formed DataTables payload with zero
                 // records and an error field, so the table empties instead of hanging.
                 return Json(new
