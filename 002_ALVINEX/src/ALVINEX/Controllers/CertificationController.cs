@@ -332,12 +332,12 @@ namespace ALVINEX.Controllers
                 var getConditions = _certResult?.Conditions?.Replace("\n", ",").Replace("\r", "");
                
                 var hasConditions = !string.IsNullOrWhiteSpace(getConditions);
-                var hasConditions1 = !string.IsNullOrEmpty(_certResult?.Conditions);
+                var hasRawConditions = !string.IsNullOrEmpty(_certResult?.Conditions);
                 if (hasConditions)
                 {
                     getConditions = Regex.Replace(getConditions, @",+", ",").Trim(new char[] { ',', ' ' });
                 }
-                else if (hasConditions1)
+                else if (hasRawConditions)
                 {
                     getConditions = _certResult.Conditions?.Trim();
                 }
@@ -484,11 +484,11 @@ namespace ALVINEX.Controllers
             var signatureYpos = page.CropBox.Top - 680 - signature.Size.Height;
             page.Content.DrawImage(signature, new PdfPoint(signatureXPos, signatureYpos));
 
-            var signFile1 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "assets", "logo.png");
-            var signature1 = PdfImage.Load(signFile1);
+            var logoFile = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "assets", "logo.png");
+            var logo = PdfImage.Load(logoFile);
             double logoXPos = 130;
             var logoYpos = page.CropBox.Top-120 - signature.Size.Height;
-            page.Content.DrawImage(signature1, new PdfPoint(logoXPos, logoYpos));
+            page.Content.DrawImage(logo, new PdfPoint(logoXPos, logoYpos));
             #endregion
 
 
@@ -501,9 +501,9 @@ namespace ALVINEX.Controllers
             var barcode = CreateBarcode(barcodeTI.ToTitleCase(qrContent).Replace(" ", string.Empty));
             using var stream = new System.IO.MemoryStream();
             barcode.FormatDrawing().Save(stream, GemBox.Document.SaveOptions.PdfDefault);
-            var barcodePrevAwardX = 350;
-            using var pdcAward = PdfDocument.Load(stream);
-            document.AppendPage(pdcAward, 0, 0, new PdfPoint(x + barcodePrevAwardX, y - barcode.Layout.Size.Height - 609.5));
+            var barcodeX = 350;
+            using var barcodePdf = PdfDocument.Load(stream);
+            document.AppendPage(barcodePdf, 0, 0, new PdfPoint(x + barcodeX, y - barcode.Layout.Size.Height - 609.5));
 
             #endregion
 
@@ -537,7 +537,7 @@ namespace ALVINEX.Controllers
                     }
                     var mailId = _config.MailKey.CertificateSaved;
 
-                    var mydata = new object[]
+                    var data = new object[]
                     {
                         _certResult.Institution.InstitutionName,
                         _certResult.Institution.InstitutionName,
@@ -548,12 +548,12 @@ namespace ALVINEX.Controllers
                     {
                         MailId = mailId,
                         ToEmail = pracEmails,
-                        Data = mydata
+                        Data = data
                     };
 
                     await _mail.SendEmail(mailRequest);
 
-                    await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, mydata);
+                    await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, data);
                 }
             }
             catch (Exception ex)
