@@ -530,7 +530,7 @@ public class InvoiceController : Controller
             var instName = input.Institution.InstitutionName;
             var data = new object[] { input.Institution.InstitutionName, $"{BaseUrl}/invoice/invoicedetail/{input.InvoiceId}" };
             var NotifyTypeId = _config.MailKey.StaffNotificationPaymentReceived;
-            await _staffNotify.SendStaffNotification(17, NotifyTypeId, data);
+            await _staffNotify.SendStaffNotification(_config.Security.Role.Finance, NotifyTypeId, data);
             return View("Succesful", new FeedBack { Message = SystemMessages.Message.UpdateSuccessful, Action = input.InvoiceNumber + " / Update Status", Caption = "Invoice Payment Update", Root = "Invoice" });
           }
         }

@@ -301,7 +301,7 @@ namespace ALVINEX.Controllers.Admin
                 }
 
                 // Find potential duplicates
-                var allPractitioners = await _practitioner.GetAllByStatus(1);
+                var allPractitioners = await _practitioner.GetAllByStatus((int)Status.Active);
                 var duplicates = new List<DuplicatePractitionerViewModel>();
 
                 // Match by name (case-insensitive contains)
