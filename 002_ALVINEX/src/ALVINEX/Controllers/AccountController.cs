@@ -81,7 +81,7 @@ namespace ALVINEX.Controllers
             catch (Exception ex)
             {
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 return View(input);
             }
         }
@@ -112,7 +112,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
             }
             return View("succesful", feedback);
         }
@@ -125,12 +125,11 @@ namespace ALVINEX.Controllers
                 int mailKeyId = _config.MailKey.ForgotPassword;
                 object[] data = new object[] { _config.MailSetting.DisplayName, user.UserName, newPassword };
                 var mailRequest = new MailRequest { MailId = mailKeyId, ToEmail = toEmail, Data = data };
-                var response = await _mail.SendEmail(mailRequest);
-                return response;
+                return await _mail.SendEmail(mailRequest);
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 return new MailResponse { ErrorMessage = ex.StackTrace, Success = false, Message = SystemMessages.Message.EmailNotSent };
             }
         }
@@ -178,7 +177,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -215,7 +214,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -271,7 +270,7 @@ namespace ALVINEX.Controllers
                 // Create new file name etc
                 #region config
                 int kb = 1024; // kilo byte is 1024 bytes not 1000
-                int maxFileSize = (int)(16 * kb);
+                int maxFileSize = 16 * kb;
 
                 #endregion
                 if (input.PostedFile.Length > _config.Avatar.MaxFileSize)
@@ -373,7 +372,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return new ResponseFeedBack
                 {
@@ -479,7 +478,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -518,7 +517,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AccountController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AccountController));
 
                 var errorFeedback = new FeedBack
                 {

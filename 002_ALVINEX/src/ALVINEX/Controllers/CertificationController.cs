@@ -109,7 +109,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
                 return Json(new JsonFeedback
                 {
                     Message = SystemMessages.Message.ErrorMessage,
@@ -124,9 +124,7 @@ namespace ALVINEX.Controllers
             var institutionId = int.Parse(id);
             var certificate = await _certification.GetById(institutionId);
             var practitioner = await _practitioner.GetPractionerInCharge(institutionId);
-            Address physicalAddress;
-            Address certaddress = await _certaddress.GetPhysicalAddress(institutionId);
-            physicalAddress = certaddress;
+            Address physicalAddress = await _certaddress.GetPhysicalAddress(institutionId);
 
             return View(new TALTETRA.Models.CertificateModel
             {
@@ -152,7 +150,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "CertificationController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "CertificationController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("certificationlist", "certification");
             }
@@ -189,8 +187,7 @@ namespace ALVINEX.Controllers
         [HttpGet]
         public async Task<IActionResult> TestPrint(int id)
         {
-            var results = await this.Print(id, false);
-            return results;
+            return await this.Print(id, false);
         }
 
         [HttpPost]
@@ -205,7 +202,6 @@ namespace ALVINEX.Controllers
             GemBox.Document.ComponentInfo.SetLicense("FREE-LIMITED-KEY");
 
             var result = await _certification.GenerateSerialNumber(institutionId, LoggedInUser.EmailAddress);
-            var serial_id = result;
 
             var _certResult = await _certification.GetById(institutionId);
             var _addressResult = await _certaddress.GetPhysicalAddress(institutionId);
@@ -336,12 +332,12 @@ namespace ALVINEX.Controllers
                 var getConditions = _certResult?.Conditions?.Replace("\n", ",").Replace("\r", "");
                
                 var hasConditions = !string.IsNullOrWhiteSpace(getConditions);
-                var hasConditions1 = !string.IsNullOrEmpty(_certResult?.Conditions);
+                var hasRawConditions = !string.IsNullOrEmpty(_certResult?.Conditions);
                 if (hasConditions)
                 {
                     getConditions = Regex.Replace(getConditions, @",+", ",").Trim(new char[] { ',', ' ' });
                 }
-                else if (hasConditions1)
+                else if (hasRawConditions)
                 {
                     getConditions = _certResult.Conditions?.Trim();
                 }
@@ -488,11 +484,11 @@ namespace ALVINEX.Controllers
             var signatureYpos = page.CropBox.Top - 680 - signature.Size.Height;
             page.Content.DrawImage(signature, new PdfPoint(signatureXPos, signatureYpos));
 
-            var signFile1 = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "assets", "logo.png");
-            var signature1 = PdfImage.Load(signFile1);
+            var logoFile = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "assets", "logo.png");
+            var logo = PdfImage.Load(logoFile);
             double logoXPos = 130;
             var logoYpos = page.CropBox.Top-120 - signature.Size.Height;
-            page.Content.DrawImage(signature1, new PdfPoint(logoXPos, logoYpos));
+            page.Content.DrawImage(logo, new PdfPoint(logoXPos, logoYpos));
             #endregion
 
 
@@ -505,9 +501,9 @@ namespace ALVINEX.Controllers
             var barcode = CreateBarcode(barcodeTI.ToTitleCase(qrContent).Replace(" ", string.Empty));
             using var stream = new System.IO.MemoryStream();
             barcode.FormatDrawing().Save(stream, GemBox.Document.SaveOptions.PdfDefault);
-            var barcodePrevAwardX = 350;
-            using var pdcAward = PdfDocument.Load(stream);
-            document.AppendPage(pdcAward, 0, 0, new PdfPoint(x + barcodePrevAwardX, y - barcode.Layout.Size.Height - 609.5));
+            var barcodeX = 350;
+            using var barcodePdf = PdfDocument.Load(stream);
+            document.AppendPage(barcodePdf, 0, 0, new PdfPoint(x + barcodeX, y - barcode.Layout.Size.Height - 609.5));
 
             #endregion
 
@@ -520,18 +516,15 @@ namespace ALVINEX.Controllers
             #region Notifications
 
             var expResult = await _certification.UpdateStatus(institutionId, LoggedInUser.EmailAddress);
-           
-            var updates = expResult;
 
             try
             {
                 if (sendNotification)
                 {
                     var practitioners = await _practitioner.GetAllByInstitutionId(institutionId);
-                    var pracInChr = practitioners;
 
                     var pracEmails = new List<MailCommunication.MailAddress>();
-                    foreach (var item in pracInChr)
+                    foreach (var item in practitioners)
                     {
                         if (!string.IsNullOrEmpty(item.PracEmail))
                         {
@@ -544,7 +537,7 @@ namespace ALVINEX.Controllers
                     }
                     var mailId = _config.MailKey.CertificateSaved;
 
-                    var mydata = new object[]
+                    var data = new object[]
                     {
                         _certResult.Institution.InstitutionName,
                         _certResult.Institution.InstitutionName,
@@ -555,17 +548,17 @@ namespace ALVINEX.Controllers
                     {
                         MailId = mailId,
                         ToEmail = pracEmails,
-                        Data = mydata
+                        Data = data
                     };
 
-                    var result1 = await _mail.SendEmail(mailRequest);
+                    await _mail.SendEmail(mailRequest);
 
-                    await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, mydata);
+                    await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, data);
                 }
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "AccountController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "AccountController");
             }
 
             #endregion

@@ -50,7 +50,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -68,7 +68,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("designationlist", "designationtype");
             }
@@ -85,7 +85,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View("edit", input);
             }
@@ -102,7 +102,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("designationlist", "designationtype");
             }
@@ -114,13 +114,13 @@ namespace ALVINEX.Controllers
             try
             {
                 input.Active = false;
-                var installSigtype = SetAudit(input);
-                var res = await _desigtype.UpdateStatus(installSigtype);
+                var designationType = SetAudit(input);
+                var res = await _desigtype.UpdateStatus(designationType);
                 return !res ? View(input) : RedirectToAction("designationlist", "designationtype");
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DesignationTypeController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DesignationTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

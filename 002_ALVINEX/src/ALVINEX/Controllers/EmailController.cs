@@ -75,7 +75,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
                 return Json(new { Success = false, Message = "Unexpected error deleting email." });
 
             }
@@ -95,7 +95,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("institutionlist", "institution");
             }
@@ -103,8 +103,7 @@ namespace ALVINEX.Controllers;
         private async Task<Guid> CreateEmail(ContactEmail contactEmail)
         {
             contactEmail.CreatedBy = LoggedInUser.EmailAddress;
-            Guid emailId = await _email.Save(contactEmail);
-            return emailId;
+            return await _email.Save(contactEmail);
         }
         [HttpGet]
         public async Task<JsonResult> GetEmail(string emailId)
@@ -116,7 +115,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
                 return Json(new { isSuccess = false });
             }
         }
@@ -187,7 +186,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
 
                 if (Request.Headers["X-Requested-With"] == "XMLHttpRequest")
                 {
@@ -268,8 +267,8 @@ namespace ALVINEX.Controllers;
                 //list of recipants
                 var toRecipients = new List<MailAddress>() { new MailAddress() { EmailAddress = email.NewEmail, DisplayName = "Practitioner" } };
                 int templateId = _config.MailKey.EmailChangeRequest;
-                object[] d = { "Practitioner", email.OldEmail, email.NewEmail, verificationLink };
-                MailRequest mailData = new MailRequest() { MailId = templateId, ToEmail = toRecipients, Data = d };
+                object[] data = { "Practitioner", email.OldEmail, email.NewEmail, verificationLink };
+                MailRequest mailData = new MailRequest() { MailId = templateId, ToEmail = toRecipients, Data = data };
 
                 var response = await _mail.SendEmail(mailData);
                 if (!response.Success)
@@ -339,7 +338,7 @@ namespace ALVINEX.Controllers;
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(EmailController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(EmailController));
                 return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
 
             }

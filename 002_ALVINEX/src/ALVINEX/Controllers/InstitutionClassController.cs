@@ -68,7 +68,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -85,14 +85,14 @@ namespace ALVINEX.Controllers
             try
             {
                 // A missing or non-numeric id throws here and ends up in the redirect below.
-                int _id = int.Parse(id);
-                var vm = await _instclass.GetById(_id);
+                int classId = int.Parse(id);
+                var vm = await _instclass.GetById(classId);
                 // An id of zero or less counts as not found and goes back to the list.
                 return vm.InstitutionClassId > 0 ? View(vm) : RedirectToAction("classlist", "institutionclass");
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("classlist", "institutionclass");
             }
@@ -117,7 +117,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // On an exception the edit view is rendered again.
                 return View("edit", input);
@@ -134,15 +134,15 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int _id = int.Parse(id);
-                var vm = await _instclass.GetById(_id);
+                int classId = int.Parse(id);
+                var vm = await _instclass.GetById(classId);
                 // Unlike Edit, the result is not checked for a positive id, so an unknown id
                 // renders the delete view with whatever GetById returns.
                 return View( vm);
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("classlist", "institutionclass");
             }
@@ -168,7 +168,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "InstitutionClassController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionClassController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

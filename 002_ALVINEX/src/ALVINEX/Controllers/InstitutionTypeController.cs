@@ -58,7 +58,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -70,8 +70,8 @@ namespace ALVINEX.Controllers
             {
                 // A non-numeric or missing id throws here and is handled by the catch, which
                 // redirects back to the list.
-                var objid = int.Parse(id);
-                var output = await _institutiontype.GetById(objid);
+                var institutionTypeId = int.Parse(id);
+                var output = await _institutiontype.GetById(institutionTypeId);
                 // An id with no record comes back as an object with an id of zero or less, not as
                 // null, so it is sent back to the list.
                 if (output.InstitutionTypeId <= 0)
@@ -81,7 +81,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // ModelState does not survive a redirect, so the error added above is never shown
                 // to the user.
@@ -104,7 +104,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // An exception during update re-renders the input in the edit form.
                 return View("edit", input);
@@ -117,13 +117,13 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                var objid = int.Parse(id);
-                var output = await _institutiontype.GetById(objid);
+                var institutionTypeId = int.Parse(id);
+                var output = await _institutiontype.GetById(institutionTypeId);
                 return View(output);
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("institutiontypelist", "institutiontype");
             }
@@ -154,7 +154,7 @@ namespace ALVINEX.Controllers
             catch (Exception ex)
             {
 
-                _logger.LogError(3000, ex, nameof(InstitutionTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

@@ -95,7 +95,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionUnitController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionUnitController));
                 return Json(new { success = false });
             }
         }
@@ -145,7 +145,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionUnitController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionUnitController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return Json(new { success = false });
             }
@@ -156,8 +156,7 @@ namespace ALVINEX.Controllers
         private async Task<long> CreateUnit(InstitutionUnit institutionUnit)
         {
             institutionUnit.CreatedBy = LoggedInUser.EmailAddress;
-            var output = await _unit.Save(institutionUnit);
-            return output;
+            return await _unit.Save(institutionUnit);
         }
         /// <summary>
         /// This action has no HTTP method attribute, so it answers to any verb.
@@ -170,7 +169,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionUnitController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionUnitController));
                 return Json(new { success = false });
             }
         }
@@ -243,7 +242,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionUnitController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionUnitController));
                 return Json(new JsonFeedback {Message = SystemMessages.Message.ErrorMessage,Success=false });
             }
         }
