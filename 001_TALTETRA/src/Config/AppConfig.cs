@@ -1,172 +1,77 @@
+using Microsoft.Extensions.Configuration;
+
 namespace TALTETRA.Config
 {
+
     /// <summary>
-    /// Typed view of application settings. Each read goes back to configuration, so changes to
-    /// reloaded settings show up.
+    /// Reads settings on every property access. Nothing is cached, so callers should keep the
+    /// returned object if they use it repeatedly.
     /// </summary>
-    public interface IAppConfig
+    public class AppConfig : IAppConfig
     {
-        int CacheTimeoutMinutes { get; }
-        DataRepository? AppData { get; }
-        AddressArea? AddressArea { get; }
+        private readonly IConfiguration _config;
+
+        public AppConfig(IConfiguration config)
+        {
+            _config = config;
+        }
+
         /// <summary>
-        /// Controller names read from one comma-separated setting.
+        /// A missing key yields 0 instead of an error.
         /// </summary>
-        string[] MultiAreaControllerList { get; }
-        Avatar? Avatar { get; }
-        int BaseCurrencyId { get; }
-        int DefaultCountryId { get; }
-        InvoiceState? InvoiceState { get; }
+        public int DefaultCountryId => _config.GetValue<int>("DefaultCountryId");
+
+        public int BaseCurrencyId => _config.GetValue<int>("BaseCurrencyId");
+
+        public int OrganisationId => _config.GetValue<int>("OrganisationId");
+
+        public int CategoryId => _config.GetValue<int>("CategoryId");
+
+        public int CacheTimeoutMinutes => _config.GetValue<int>("CacheTimeoutMinutes");
+
+        public string[] MultiAreaControllerList
+        {
+            get
+            {
+                // Throws a null reference if MultiAreaController is absent. An input of "A,B"
+                // yields ["A", "B"], with no trimming of spaces.
+                return _config.GetValue<string>("MultiAreaController").Split(',');
+            }
+        }
+        public string RegistrationLineItem => _config.GetValue<string>("RegistrationLineItem");
         /// <summary>
-        /// Template ids used as MailId when sending mail.
+        /// Reads the ConStr entry under ConnectionStrings.
         /// </summary>
-        MailTemplateKey? MailKey { get; }
-        MailSetting? MailSetting { get; }
-        int OrganisationId { get; }
-        int CategoryId { get; }
-        PaymentChannel? PaymentType { get; }
-        PayNowIntegration? PayNowIntegration { get; }
-        PaymentStatus? PaymentState { get; }
-        SecuritySetting? Security { get; }
-        SoftwareLicence? SoftwareLicence { get; }
-        string? TALTETRAConnectionString { get; }
+        public string? TALTETRAConnectionString => _config.GetConnectionString("ConStr");
+
         /// <summary>
-        /// Name of the invoice line item used for registration fees.
+        /// A missing section binds to null, so callers must handle null.
         /// </summary>
-        string RegistrationLineItem { get; }
+        public Avatar? Avatar => _config.GetSection("Avatar").Get<Avatar>();
+
+        public MailSetting? MailSetting => _config.GetSection("MailConfiguration").Get<MailSetting>();
+
+        public SecuritySetting? Security => _config.GetSection("Security").Get<SecuritySetting>();
+
+        public DataRepository? AppData => _config.GetSection("ApplicationData").Get<DataRepository>();
+
+        public MailTemplateKey? MailKey => _config.GetSection("MailTemplateKey").Get<MailTemplateKey>();
+        public AddressArea? AddressArea => _config.GetSection("AddressArea").Get<AddressArea>();
+
+        /// <summary>
+        /// This property is not part of IAppConfig.
+        /// </summary>
+        public PaymentStatus? PaymentState => _config.GetSection("PaymentStatus").Get<PaymentStatus>();
+
+        public PayNowIntegration? PayNowIntegration => _config.GetSection("PayNowIntegration").Get<PayNowIntegration>();
+
+        public SoftwareLicence? SoftwareLicence => _config.GetSection("SoftwareLicence").Get<SoftwareLicence>();
+        public InvoiceState? InvoiceState => _config.GetSection("InvoiceState").Get<InvoiceState>();
+
+        /// <summary>
+        /// Bound from the PaymentTypeChannel section, not a section named PaymentType.
+        /// </summary>
+        public PaymentChannel? PaymentType => _config.GetSection("PaymentTypeChannel").Get<PaymentChannel>();
     }
 
-    /// <summary>
-    /// Profile image settings. MaxFileSize is a byte count, and Width and Height are pixel sizes.
-    /// </summary>
-    public class Avatar
-    {
-        public string? AvatarVirtualRootUrl { get; set; }
-        public string? AvatarFolder { get; set; }
-        public long MaxFileSize { get; set; }
-        public int Width { get; set; }
-        public int Height { get; set; }
-    }
-
-    /// <summary>
-    /// Area ids that separate institution addresses from person addresses.
-    /// </summary>
-    public class AddressArea
-    {
-        public int InstitutionAreaId { get; set; }
-        public int PersonAreaId { get; set; }
-    }
-
-    public class Cookie
-    {
-        public string? Name { get; set; }
-        public int ExpirationMinutes { get; set; }
-    }
-
-    public class DataRepository
-    {
-        public string? RootPath { get; set; }
-        public string? ReportFolder { get; set; }
-        public string? CertificateFolder { get; set; }
-        public string? GlobalRootFolder { get; set; }
-    }
-
-    /// <summary>
-    /// Status ids stored on invoices.
-    /// </summary>
-    public class InvoiceState
-    {
-        public int Paid { get; set; }
-        public int OutStanding { get; set; }
-    }
-
-    /// <summary>
-    /// Status ids stored on logins.
-    /// </summary>
-    public class StatusOfLogin
-    {
-        public int Active { get; set; }
-        public int Locked { get; set; }
-        public int Deactivated { get; set; }
-    }
-
-    /// <summary>
-    /// Each value is a template id that must exist in the mail store. An unset key binds to 0.
-    /// </summary>
-    public class MailTemplateKey
-    {
-        public int ForgotPassword { get; set; }
-        public int Registration { get; set; }
-        public int NewInvoice { get; set; }
-        public int CertificateSaved {get;set;}
-        public int StaffNotification { get; set; }
-        public int InstitutionRegistration {get; set; }
-        public int StaffNotificationDocumentUploaded { get; set; }
-        public int StaffNotificationPaymentReceived { get; set; }
-        public int NewInstitutionComment { get; set; }
-        public int EmailChangeRequest {get;set;}
-        public int EmailChangeConfirmation {get;set;}
-        
-    }
-
-    /// <summary>
-    /// Id values for payment types.
-    /// </summary>
-    public class PaymentChannel
-    {
-        public int EFT { get; set; }
-        public int PayNow { get; set; }
-        public int EcoCash { get; set; }
-    }
-
-    public class PayNowIntegration
-    {
-        public string? ResultUrl { get; set; }
-        public string? ReturnUrl { get; set; }
-        public string? AuthenticationEmail { get; set; }
-        public IntegrationConfig? Forex { get; set; }
-        public IntegrationConfig? Local { get; set; }
-    }
-
-    /// <summary>
-    /// Credentials for one payment integration, kept separately for forex and local currency.
-    /// </summary>
-    public class IntegrationConfig
-    {
-        public string IntegrationId { get; set; }
-        public string IntegrationKey { get; set; }
-    }
-
-    /// <summary>
-    /// SaltSize and MinimumPasswordSize are lengths, and SessionExpiryMinutes is in minutes.
-    /// </summary>
-    public class SecuritySetting
-    {
-        public int SaltSize { get; set; }
-        public int MinimumPasswordSize { get; set; }
-        public int SessionExpiryMinutes { get; set; }
-        public StatusOfLogin LoginStatus { get; set; }
-        public Cookie Cookie { get; set; }
-        public SystemRole Role { get; set; }
-    }
-
-    public class SoftwareLicence
-    {
-        public string GemboxLicensePdf { get; set; }
-        public string GemboxLicenseDocument { get; set; }
-        public string GemboxLicenseSpreadSheet { get; set; }
-    }
-
-    /// <summary>
-    /// Role ids that match Login.RoleId, as used by GetByRoleId.
-    /// </summary>
-    public class SystemRole
-    {
-        public int Administrator { get; set; }
-        public int Practitioner { get; set; }
-        public int Finance { get; set; }
-        public int Councils { get; set; }
-        public int SecretaryGeneral { get; set; }
-        public int DeputySecretaryGeneral { get; set; }
-    }
 }
