@@ -19,9 +19,9 @@ namespace TALTETRA
         /// When no row matches, this returns a new instance with InstitutionClassId 0 rather than
         /// null.
         /// </summary>
-        public async Task<InstitutionClass> GetById(int categoryId)
+        public async Task<InstitutionClass> GetById(int institutionClassId)
         {
-            using (IDataReader rw = await dal.Get(categoryId))
+            using (IDataReader rw = await dal.Get(institutionClassId))
             {
                 return rw.Read() ? GetRow(rw) : new InstitutionClass();
             }
