@@ -11,5 +11,5 @@ public interface IInstitutionRenewalBL
     /// <summary>
     /// Filters by practitioner, not by institution, and takes a long id.
     /// </summary>
-    Task<List<InstitutionRenewal>> GetRenewals(long practionerId);
+    Task<List<InstitutionRenewal>> GetRenewals(long practitionerId);
 }

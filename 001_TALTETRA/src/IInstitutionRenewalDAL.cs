@@ -11,5 +11,5 @@ public interface IInstitutionRenewalDAL
     /// <summary>
     /// Takes a long practitioner id. Readers must be disposed by the caller.
     /// </summary>
-    Task<IDataReader> GetAll(long practionerId);
+    Task<IDataReader> GetAll(long practitionerId);
 }

@@ -28,10 +28,10 @@ namespace TALTETRA
             }
         }
 
-        public async Task<List<InstitutionRenewal>> GetRenewals(long practionerId)
+        public async Task<List<InstitutionRenewal>> GetRenewals(long practitionerId)
         {
             List<InstitutionRenewal> dataList = new List<InstitutionRenewal>();
-            using (IDataReader dRow = await dal.GetAll(practionerId))
+            using (IDataReader dRow = await dal.GetAll(practitionerId))
             {
                 while (dRow.Read())
                 {

@@ -27,9 +27,9 @@ namespace TALTETRA
         /// Renewals are filtered by the practitioner id. The stored procedure name is spelled
         /// "Practioner" and must match the database exactly.
         /// </summary>
-        public async Task<IDataReader> GetAll(long practionerId)
+        public async Task<IDataReader> GetAll(long practitionerId)
         {
-            return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_InstitutionRenewal_GetByPractionerId", practionerId);
+            return await dal.ExecuteReader(config.TALTETRAConnectionString, "Proc_InstitutionRenewal_GetByPractionerId", practitionerId);
         }
     }
 }
