@@ -24,7 +24,7 @@ public interface IInstitutionBL
     /// <summary>
     /// Takes a long practitioner id, so callers should not narrow it to int.
     /// </summary>
-    Task<List<Institution>> GetByPractioner(long practitionerId, bool active);
+    Task<List<Institution>> GetByPractitioner(long practitionerId, bool active);
     /// <summary>
     /// The nullable result lets Save report that no id came back. Other writes return plain ints.
     /// </summary>

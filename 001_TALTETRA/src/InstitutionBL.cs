@@ -28,7 +28,7 @@ namespace TALTETRA
                 return r.Read() ? GetRow(r) : new Institution();
             }
         }
-        public async Task<List<Institution>> GetByPractioner(long practitionerId,bool active)
+        public async Task<List<Institution>> GetByPractitioner(long practitionerId,bool active)
         {
             var dataList = new List<Institution>();
             using (IDataReader r = await dal.GetAll(practitionerId,active))

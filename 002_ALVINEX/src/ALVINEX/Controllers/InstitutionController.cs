@@ -120,7 +120,7 @@ public class InstitutionController : Controller
         if (LoggedInUser.RoleId == _config.Security.Role.Practitioner)
         {
             // Get all institutions for this practitioner (no pagination)
-            var practInstitutions = await _institution.GetByPractioner(LoggedInUser.PersonId, true);
+            var practInstitutions = await _institution.GetByPractitioner(LoggedInUser.PersonId, true);
 
             var filteredCount = practInstitutions.Count;
 
