@@ -29,7 +29,7 @@ public class InstitutionEmailDAL : IInstitutionEmailDAL {
 	public async Task<int> Insert(InstitutionEmail obj) {
 		// Argument order is institution id then e-mail id, and it must match the procedure's
 		// parameter order.
-		object idObj = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_InstitutionEmail_Insert",
+		object idObj = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_InstitutionEmail_Insert",
 											  obj.InstitutionId, obj.EmailId);
 
 		return idObj != DBNull.Value ? (int)idObj : 0;
@@ -53,7 +53,7 @@ public class InstitutionPhoneDAL : IInstitutionPhoneDAL {
 									   institutionId);
 	}
 	public async Task<int> Insert(InstitutionPhone obj) {
-		object idObj = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_InstitutionPhone_Insert",
+		object idObj = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_InstitutionPhone_Insert",
 											  obj.PhoneId, obj.InstitutionId);
 
 		return idObj != DBNull.Value ? (int)idObj : 0;

@@ -95,8 +95,8 @@ namespace TALTETRA
                     // TotalCount 42 the counts are read once, on the first row.
                     if (totalCount == 0)
                     {
-                        totalCount = ((IDataRecord)rdr)["TotalCount"] != DBNull.Value ? (int)((IDataRecord)rdr)["TotalCount"] : 0;
-                        filteredCount = ((IDataRecord)rdr)["FilteredCount"] != DBNull.Value ? (int)((IDataRecord)rdr)["FilteredCount"] : 0;
+                        totalCount = rdr["TotalCount"] != DBNull.Value ? (int)rdr["TotalCount"] : 0;
+                        filteredCount = rdr["FilteredCount"] != DBNull.Value ? (int)rdr["FilteredCount"] : 0;
                     }
                 }
                 return (dataList, totalCount, filteredCount);
@@ -117,8 +117,8 @@ namespace TALTETRA
                     dataList.Add(GetRow(rdr));
                     if (totalCount == 0)
                     {
-                        totalCount = ((IDataRecord)rdr)["TotalCount"] != DBNull.Value ? (int)((IDataRecord)rdr)["TotalCount"] : 0;
-                        filteredCount = ((IDataRecord)rdr)["FilteredCount"] != DBNull.Value ? (int)((IDataRecord)rdr)["FilteredCount"] : 0;
+                        totalCount = rdr["TotalCount"] != DBNull.Value ? (int)rdr["TotalCount"] : 0;
+                        filteredCount = rdr["FilteredCount"] != DBNull.Value ? (int)rdr["FilteredCount"] : 0;
                     }
                 }
                 return (dataList, totalCount, filteredCount);

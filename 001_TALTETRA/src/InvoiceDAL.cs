@@ -29,10 +29,8 @@ namespace TALTETRA
             {
                 obj.OrganisationId, obj.FeeIds, obj.ItemDescriptions, obj.DataXml, obj.CreatedBy
             });
-            // The helper's return value is cast to Task<object>, so ExecuteScalar must hand back
-            // that exact task type at runtime. Values are passed by position and must follow the
-            // procedure's parameter order.
-            object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Invoice_InsertWithLineItems", new object[] { obj.OrganisationId, obj.FeeIds, obj.ItemDescriptions, obj.DataXml, obj.CreatedBy });
+            // Values are passed by position and must follow the procedure's parameter order.
+            object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Invoice_InsertWithLineItems", new object[] { obj.OrganisationId, obj.FeeIds, obj.ItemDescriptions, obj.DataXml, obj.CreatedBy });
             // Unboxing with (int) requires the procedure to return an SQL int. A bigint or decimal
             // scalar would throw here rather than convert.
             return result != DBNull.Value ? (int)result : 0;
@@ -44,7 +42,7 @@ namespace TALTETRA
         /// </summary>
         public async Task<long> Insert(int organisationId, int institutionId, int categoryId, string lineItemDescription, string createdBy)
         {
-            object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Invoice_Insert", new object[] { organisationId, institutionId, categoryId, lineItemDescription, createdBy });
+            object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Invoice_Insert", new object[] { organisationId, institutionId, categoryId, lineItemDescription, createdBy });
             // Unlike the overload above, this one needs a bigint scalar, because (long) unboxing
             // does not widen from int.
             return result != DBNull.Value ? (long)result : 0L;
@@ -56,7 +54,7 @@ namespace TALTETRA
         /// </summary>
         public async Task<int> SetPaymentStatus(Invoice obj)
         {
-            object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Invoice_UpdatePaymentStatus", new object[] { obj.InvoiceId, obj.ExchangeRate, obj.StatusId, obj.UpdatedBy });
+            object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Invoice_UpdatePaymentStatus", new object[] { obj.InvoiceId, obj.ExchangeRate, obj.StatusId, obj.UpdatedBy });
             return result != System.DBNull.Value ? (int)result : 0;
         }
 
@@ -66,7 +64,7 @@ namespace TALTETRA
         /// </summary>
         public async Task<int> SetStatus(Invoice obj)
         {
-            object result = await (Task<object>)dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Invoice_UpdateStatus", new object[] { obj.InvoiceId, obj.StatusId, obj.UpdatedBy });
+            object result = await dal.ExecuteScalar(config.TALTETRAConnectionString, "Proc_Invoice_UpdateStatus", new object[] { obj.InvoiceId, obj.StatusId, obj.UpdatedBy });
             return result != System.DBNull.Value ? (int)result : 0;
         }
 
