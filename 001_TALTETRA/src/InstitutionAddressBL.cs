@@ -43,9 +43,7 @@ namespace TALTETRA
         /// </summary>
         public async Task<bool> Save(InstitutionAddress obj)
         {
-            int val = await dal.Insert(obj);
-
-            return val > 0;
+            return await dal.Insert(obj) > 0;
         }
     }
 }
