@@ -16,8 +16,8 @@ namespace TALTETRA
             dal = _dal;
         }
         /// <summary>
-        /// When no row matches, this returns a new instance with DesignationTypeDesignationTypeId 0
-        /// rather than null. Callers must check the id to detect a miss.
+        /// When no row matches, this returns a new instance with DesignationTypeId 0 rather than
+        /// null. Callers must check the id to detect a miss.
         /// </summary>
         public async Task<DesignationType> GetById(int designationTypeId)
         {

@@ -4,7 +4,7 @@ using Data.Access;
 namespace TALTETRA
 {
     /// <summary>
-    /// The identity type procedure behind IIdentityTypeDAL, which had no class.
+    /// The identity type procedure behind IIdentityTypeDAL.
     /// </summary>
     public class IdentityTypeDAL : IIdentityTypeDAL
     {
