@@ -58,9 +58,6 @@ namespace TALTETRA.Config
         public MailTemplateKey? MailKey => _config.GetSection("MailTemplateKey").Get<MailTemplateKey>();
         public AddressArea? AddressArea => _config.GetSection("AddressArea").Get<AddressArea>();
 
-        /// <summary>
-        /// This property is not part of IAppConfig.
-        /// </summary>
         public PaymentStatus? PaymentState => _config.GetSection("PaymentStatus").Get<PaymentStatus>();
 
         public PayNowIntegration? PayNowIntegration => _config.GetSection("PayNowIntegration").Get<PayNowIntegration>();
