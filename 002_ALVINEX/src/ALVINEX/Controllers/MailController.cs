@@ -81,7 +81,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 await SetViewBags();
                 return View(input);
@@ -108,7 +108,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("maillist", "mail");
             }
@@ -134,7 +134,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 await SetViewBags(input.TemplateId);
                 // An exception here renders the edit view again, still holding the submitted
@@ -153,7 +153,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("maillist", "mail");
             }
@@ -176,7 +176,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

@@ -59,7 +59,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "NatureOfInstitutionController");
+                _logger.LogError(Startup.EventId, error, "NatureOfInstitutionController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -79,7 +79,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "NatureOfInstitutionController");
+                _logger.LogError(Startup.EventId, ex, "NatureOfInstitutionController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("naturelist", "natureofinstitution");
             }
@@ -99,7 +99,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "NatureOfInstitutionController");
+                _logger.LogError(Startup.EventId, error, "NatureOfInstitutionController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // An exception renders the edit view again with the submitted input.
                 return View("edit", input);
@@ -118,7 +118,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "NatureOfInstitutionController");
+                _logger.LogError(Startup.EventId, ex, "NatureOfInstitutionController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("naturelist", "natureofinstitution");
             }
@@ -139,7 +139,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "NatureOfInstitutionController");
+                _logger.LogError(Startup.EventId, ex, "NatureOfInstitutionController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

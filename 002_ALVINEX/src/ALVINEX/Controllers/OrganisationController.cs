@@ -118,7 +118,7 @@ public class OrganisationController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(OrganisationController));
+            _logger.LogError(Startup.EventId, ex, nameof(OrganisationController));
             ModelState.AddModelError("", Message.ErrorMessage);
             await SetViewBags(input.CityId, input.AddressTypeId);
             return View(input);
@@ -167,7 +167,7 @@ public class OrganisationController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(OrganisationController));
+            _logger.LogError(Startup.EventId, ex, nameof(OrganisationController));
             ModelState.AddModelError("", Message.ErrorMessage);
             await SetViewBags(input.CityId, input.AddressTypeId);
             return View(input);
@@ -193,7 +193,7 @@ public class OrganisationController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(OrganisationController));
+            _logger.LogError(Startup.EventId, ex, nameof(OrganisationController));
             ModelState.AddModelError("", Message.ErrorMessage);
             return View(input);
         }
@@ -211,7 +211,7 @@ public class OrganisationController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(OrganisationController));
+            _logger.LogError(Startup.EventId, ex, nameof(OrganisationController));
             ModelState.AddModelError("", Message.ErrorMessage);
             return RedirectToAction("orglist", "organisation");
         }
@@ -229,7 +229,7 @@ public class OrganisationController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(OrganisationController));
+            _logger.LogError(Startup.EventId, ex, nameof(OrganisationController));
             ModelState.AddModelError("", Message.ErrorMessage);
             return View(input);
         }

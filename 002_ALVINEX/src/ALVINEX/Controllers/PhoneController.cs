@@ -62,7 +62,7 @@ public class PhoneController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(PhoneController));
+            _logger.LogError(Startup.EventId, ex, nameof(PhoneController));
             return PartialView("_contactphone", new List<ContactPhone>());
         }
     }
@@ -137,7 +137,7 @@ public class PhoneController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(PhoneController));
+            _logger.LogError(Startup.EventId, ex, nameof(PhoneController));
             return Json(new JsonFeedback { Message = Message.ErrorMessage, Success = false });
         }
     }
@@ -171,7 +171,7 @@ public class PhoneController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(PhoneController));
+            _logger.LogError(Startup.EventId, ex, nameof(PhoneController));
             return Json(new { Success = false });
         }
     }
@@ -220,7 +220,7 @@ public class PhoneController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(PhoneController));
+            _logger.LogError(Startup.EventId, ex, nameof(PhoneController));
             return Json(new JsonFeedback { Message = Message.ErrorMessage, Success = false });
         }
     }

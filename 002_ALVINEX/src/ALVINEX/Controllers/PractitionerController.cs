@@ -243,7 +243,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(PractitionerController));
+                _logger.LogError(Startup.EventId, ex, nameof(PractitionerController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return await FailedForm(input);
             }
@@ -291,7 +291,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(PractitionerController));
+                _logger.LogError(Startup.EventId, ex, nameof(PractitionerController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("practitionerlist", "practitioner");
             }
@@ -368,7 +368,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(PractitionerController));
+                _logger.LogError(Startup.EventId, ex, nameof(PractitionerController));
                 return Json(new JsonFeedback
                 {
                     Message = Message.ErrorMessage,
@@ -425,7 +425,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(PractitionerController));
+                _logger.LogError(Startup.EventId, ex, nameof(PractitionerController));
                 return Json(new JsonFeedback
                 {
                     Message = Message.ErrorMessage,
@@ -445,7 +445,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(PractitionerController));
+                _logger.LogError(Startup.EventId, ex, nameof(PractitionerController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("practitionerlist", "practitioner");
             }
@@ -467,7 +467,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(PractitionerController));
+                _logger.LogError(Startup.EventId, ex, nameof(PractitionerController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

@@ -124,7 +124,7 @@ namespace ALVINEX.Controllers
             catch (Exception e)
             {
                 // Event id 3000 is the error id used by every catch block in these controllers.
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = "An error occurred while processing your request" });
             }
         }
@@ -263,7 +263,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }
@@ -357,7 +357,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }
@@ -413,7 +413,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }
@@ -490,7 +490,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }
@@ -585,7 +585,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }

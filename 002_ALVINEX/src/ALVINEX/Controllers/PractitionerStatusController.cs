@@ -72,7 +72,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -93,7 +93,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("statelist", "practitionerstatus");
             }
@@ -117,7 +117,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // If an exception is thrown, the input is shown again in the edit view.
                 return View("edit", input);
@@ -137,7 +137,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("statelist", "practitionerstatus");
             }
@@ -160,7 +160,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

@@ -47,7 +47,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProfessionController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProfessionController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -63,7 +63,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProfessionController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProfessionController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("professionlist", "profession");
             }
@@ -80,7 +80,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProfessionController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProfessionController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View("add", input);
             }
@@ -97,7 +97,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProfessionController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProfessionController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("professionlist", "profession");
             }
@@ -114,7 +114,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProfessionController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProfessionController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

@@ -78,7 +78,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProfileController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProfileController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);               
                 return await ErrorView(input, false);
             }
@@ -95,7 +95,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProfileController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProfileController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("userlist", "profile");
             }
@@ -118,7 +118,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProfileController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProfileController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return await ErrorView(input, true);
             }

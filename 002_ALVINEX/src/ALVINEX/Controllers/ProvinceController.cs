@@ -69,7 +69,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProvinceController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProvinceController));
                 ViewBag.ErrorMessage = SystemMessages.Message.ErrorMessage;
                 await SetViewBag(input.CountryId);
                 return View(input);
@@ -93,7 +93,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProvinceController), id);
+                _logger.LogError(Startup.EventId, ex, nameof(ProvinceController), id);
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("provincelist", "province");
             }
@@ -113,7 +113,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProvinceController), input);
+                _logger.LogError(Startup.EventId, ex, nameof(ProvinceController), input);
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 await SetViewBag(input.CountryId);
                 return View("edit", input);
@@ -132,7 +132,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProvinceController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProvinceController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("provincelist", "province");
             }
@@ -149,7 +149,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(ProvinceController));
+                _logger.LogError(Startup.EventId, ex, nameof(ProvinceController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

@@ -155,7 +155,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                this._logger.LogError(3000, ex, "PractitionerController");
+                this._logger.LogError(Startup.EventId, ex, "PractitionerController");
                 ModelState.AddModelError("", Message.ErrorMessage);
                 IActionResult response = await FailedRegister(input);
                 return response;

@@ -69,7 +69,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -96,7 +96,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("statuslist", "registrationstatus");
             }
@@ -128,7 +128,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View("edit", input);
             }
@@ -150,7 +150,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("statuslist", "registrationstatus");
             }
@@ -181,7 +181,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

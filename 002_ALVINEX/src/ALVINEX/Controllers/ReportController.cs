@@ -106,7 +106,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(
                  new JsonFeedback
                  {
@@ -144,7 +144,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(
                  new JsonFeedback
                  {
@@ -183,7 +183,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(
                  new JsonFeedback
                  {
@@ -227,7 +227,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(
                  new JsonFeedback
                  {
@@ -313,7 +313,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(new JsonFeedback
                 {
                     Message = SystemMessages.Message.ErrorMessage,
@@ -373,7 +373,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(new JsonFeedback
                 {
                     Message = SystemMessages.Message.ErrorMessage,

@@ -274,7 +274,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "CityController");
+                _logger.LogError(Startup.EventId, error, "CityController");
                 ViewBag.ErrorMessage = SystemMessages.Message.ErrorMessage;
                 await SetViewBags();
                 return View(input);
@@ -337,7 +337,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "AddressController");
+                _logger.LogError(Startup.EventId, error, "AddressController");
 
                 return Json(new
                 {
@@ -366,7 +366,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "UploadController");
+                _logger.LogError(Startup.EventId, e, "UploadController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("documentlist", "upload");
             }
@@ -405,7 +405,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "CityController");
+                _logger.LogError(Startup.EventId, error, "CityController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -425,7 +425,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "UploadController");
+                _logger.LogError(Startup.EventId, error, "UploadController");
 
 
                 return Json(new
@@ -447,7 +447,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "UploadController");
+                _logger.LogError(Startup.EventId, error, "UploadController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("documentlist", "upload");
             }
@@ -471,7 +471,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "InstitutionController");
+                _logger.LogError(Startup.EventId, e, "InstitutionController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View("add", input);
             }
@@ -549,7 +549,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "UploadController");
+                _logger.LogError(Startup.EventId, error, "UploadController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
