@@ -231,9 +231,9 @@ namespace ALVINEX.Controllers
                             $"{BaseUrl}/documentlist/{input.InstitutionId}"
                         ];
                         var mailId = _config.MailKey.StaffNotificationDocumentUploaded;
-                        await _staffNotify.SendStaffNotification(9, mailId, mailData);
-                        await _staffNotify.SendStaffNotification(11, mailId, mailData);
-                        await _staffNotify.SendStaffNotification(17,mailId,mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.DeputySecretaryGeneral, mailId, mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.Finance,mailId,mailData);
                         await auditDocument(input.InstitutionId.ToString(), "UPLOAD", input);
                     }else if (input.ApplicationId > 0)
                     {
@@ -245,9 +245,9 @@ namespace ALVINEX.Controllers
                             $"{BaseUrl}/applicationdocumentlist/{input.ApplicationId}"
                         ];
                         var mailId = _config.MailKey.StaffNotificationDocumentUploaded;
-                        await _staffNotify.SendStaffNotification(9, mailId, mailData);
-                        await _staffNotify.SendStaffNotification(11, mailId, mailData);
-                        await _staffNotify.SendStaffNotification(17,mailId,mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.DeputySecretaryGeneral, mailId, mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.Finance,mailId,mailData);
                         await auditDocument(input.ApplicationId.ToString(), "UPLOAD", input);
                     }
                     await SetViewBags(input.DocumentTypeId, input.CategoryId);
@@ -534,9 +534,9 @@ namespace ALVINEX.Controllers
                                 $"{BaseUrl}/documentlist/{input.InstitutionId}"
                     ];
                     var mailId = _config.MailKey.StaffNotificationDocumentUploaded;
-                    await _staffNotify.SendStaffNotification(9, mailId, mailData);
-                    await _staffNotify.SendStaffNotification(11, mailId, mailData);
-                    await _staffNotify.SendStaffNotification(17,mailId,mailData);
+                    await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, mailData);
+                    await _staffNotify.SendStaffNotification(_config.Security.Role.DeputySecretaryGeneral, mailId, mailData);
+                    await _staffNotify.SendStaffNotification(_config.Security.Role.Finance,mailId,mailData);
                     
                     ModelState.AddModelError("", SystemMessages.Message.SaveSuccessful);
 
