@@ -433,25 +433,25 @@ namespace ALVINEX.Controllers
                 var dbPractitioner = await _practitioner.GetPractioner(practitionerId);
 
                 // Create change request data
-                var changeRequestData = "PromoteToPrimaryContact";
+                var changeType = "PromoteToPrimaryContact";
                 // The ChangeType string tells the approver which direction the change goes. The
                 // description and audit action below must follow the same flag.
                 if (isPrimaryContact == false)
                 {
-                    changeRequestData = "DemoteFromPrimaryContact";
+                    changeType = "DemoteFromPrimaryContact";
                 }
 
 
-                var action = isPrimaryContact ? $"Promote practitioner {dbPractitioner.FirstName} {dbPractitioner.LastName} ({dbPractitioner.PracticeNumber}) to primary contact for institution {dbInstitution.InstitutionName} ({dbInstitution.RegistrationNumber})" : $"Demote practitioner {dbPractitioner.FirstName} {dbPractitioner.LastName} ({dbPractitioner.PracticeNumber}) from primary contact for institution {dbInstitution.InstitutionName} ({dbInstitution.RegistrationNumber})";
+                var description = isPrimaryContact ? $"Promote practitioner {dbPractitioner.FirstName} {dbPractitioner.LastName} ({dbPractitioner.PracticeNumber}) to primary contact for institution {dbInstitution.InstitutionName} ({dbInstitution.RegistrationNumber})" : $"Demote practitioner {dbPractitioner.FirstName} {dbPractitioner.LastName} ({dbPractitioner.PracticeNumber}) from primary contact for institution {dbInstitution.InstitutionName} ({dbInstitution.RegistrationNumber})";
 
                 var changeRequest = new ChangeRequest
                 {
                     EntityType = "PractitionersInCharge",
                     EntityId = institutionId,
-                    ChangeType = changeRequestData,
+                    ChangeType = changeType,
                     SubmittedBy = LoggedInUser.EmailAddress,
                     CreatedBy = LoggedInUser.EmailAddress,
-                    ChangeDescription = action
+                    ChangeDescription = description
                 };
                 // Original and proposed data differ only in IsPrimaryContact, so the approver sees
                 // a single-field change.

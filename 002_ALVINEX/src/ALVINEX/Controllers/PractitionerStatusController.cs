@@ -83,9 +83,9 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int Id = int.Parse(id);
+                int statusId = int.Parse(id);
 
-                var model = await _status.GetById(Id);
+                var model = await _status.GetById(statusId);
 
                 // An unknown id is expected to come back as a model with StatusId 0 or less, which
                 // redirects to the list. An id that does not parse is caught and also redirects.
@@ -129,9 +129,9 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int Id = int.Parse(id);
+                int statusId = int.Parse(id);
 
-                var model = await _status.GetById(Id);
+                var model = await _status.GetById(statusId);
 
                 return View(model);
             }

@@ -67,8 +67,8 @@ namespace ALVINEX.Controllers
             try
             {
                 input = SetAudit(input);
-                long? check = await _person.Save(input);              
-                if (check > 0)
+                long? personId = await _person.Save(input);              
+                if (personId > 0)
                 {
                     return RedirectToAction("userlist", "profile");
                 }

@@ -81,8 +81,8 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int roleId = int.Parse(id);
-                Province result = await _province.GetById(roleId);
+                int provinceId = int.Parse(id);
+                Province result = await _province.GetById(provinceId);
                 if (result.ProvinceId > 0)
                 {
                     //load any nesscary domain info
@@ -125,8 +125,8 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int roleId = int.Parse(id);
-                Province result = await _province.GetById(roleId);
+                int provinceId = int.Parse(id);
+                Province result = await _province.GetById(provinceId);
                 await SetViewBag(result.CountryId);
                 return View(result);
             }

@@ -47,11 +47,11 @@ namespace ALVINEX.Controllers
 
             // The administrator and secretary-general roles see every renewal. Any other user sees
             // only the renewals fetched for their own PersonId.
-            var students = IsAdministrator||IsSG ? await this._renewal.GetAllRenewals() : await this._renewal.GetRenewals(currentuser);
+            var renewals = IsAdministrator||IsSG ? await this._renewal.GetAllRenewals() : await this._renewal.GetRenewals(currentuser);
             // Only the administrator flag reaches the view. For the secretary-general role it is
             // false, even though that role also sees all rows.
             ViewBag.IsAdmin = IsAdministrator;
-            return View(students);
+            return View(renewals);
         }
 
 

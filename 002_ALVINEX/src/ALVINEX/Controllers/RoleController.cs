@@ -21,7 +21,7 @@ namespace ALVINEX.Controllers
         private readonly IHttpContextAccessor _httpContext;
         private readonly ILogger<RoleController> _logger;
         public RoleController(
-            IRoleBL position, 
+            IRoleBL role, 
             ILoginSessionBL user, 
             IRoleMenuBL roleMenu, 
             IMapper mapper,
@@ -29,7 +29,7 @@ namespace ALVINEX.Controllers
             ILogger<RoleController> logger)
         {
             _user = user;
-            _role = position;
+            _role = role;
             _logger = logger;
             _mapper = mapper;
             _roleMenu = roleMenu;
@@ -174,7 +174,7 @@ namespace ALVINEX.Controllers
             int roleId = int.Parse(id);
 
             List<RoleMenu> roleMenuList = await _roleMenu.GetSecurityMatrix(roleId);
-            List<MenuModel> checkedIds = roleMenuList.Where(l => l.Menu.ParentId == null).OrderBy(l => l.Menu.Position).Select(l => new MenuModel
+            List<MenuModel> menus = roleMenuList.Where(l => l.Menu.ParentId == null).OrderBy(l => l.Menu.Position).Select(l => new MenuModel
             {
                 id = l.MenuId,
                 text = l.Menu.MenuCaption,
@@ -182,7 +182,7 @@ namespace ALVINEX.Controllers
                 children = GetChildren(roleMenuList, l.MenuId),
             }).ToList();
 
-            return Json(checkedIds);
+            return Json(menus);
         }
         [HttpPost, ValidateAntiForgeryToken]
         public async Task<JsonResult> SaveRoleAccess(int roleId, List<int> checkedIds)
@@ -222,14 +222,14 @@ namespace ALVINEX.Controllers
             sb.Append(string.Format("</{0}>", data));
             return sb.ToString();
         }
-        private List<MenuModel> GetChildren(List<RoleMenu> locations, int parentId)
+        private List<MenuModel> GetChildren(List<RoleMenu> roleMenus, int parentId)
         {
-            return locations.Where(l => l.Menu.ParentId == parentId).OrderBy(l => l.Menu.Position).Select(l => new MenuModel
+            return roleMenus.Where(l => l.Menu.ParentId == parentId).OrderBy(l => l.Menu.Position).Select(l => new MenuModel
             {
                 id = l.MenuId,
                 text = l.Menu.MenuCaption,
                 @checked = l.AccessAllowed,
-                children = GetChildren(locations, l.MenuId)
+                children = GetChildren(roleMenus, l.MenuId)
             }).ToList();
         }
         #endregion

@@ -307,7 +307,7 @@ namespace ALVINEX.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> SetStatus(string input)
         {
-            List<Document> comments = new List<Document>();
+            List<Document> documents = new List<Document>();
             try
             {
                 int institutionId = 0;
@@ -331,9 +331,9 @@ namespace ALVINEX.Controllers
                     await auditDocument(institutionId.ToString(), "DELETE", document);
                 }
 
-                comments = await _document.GetInstitutionDocuments(institutionId);
+                documents = await _document.GetInstitutionDocuments(institutionId);
                 
-                return PartialView("_document", comments);
+                return PartialView("_document", documents);
             }
             catch (Exception error)
             {
@@ -349,9 +349,9 @@ namespace ALVINEX.Controllers
         private async Task<IActionResult> GetDocuments(string institutionId)
         {
               
-            List<Document> comments = await _document.GetInstitutionDocuments(int.Parse(institutionId));
+            List<Document> documents = await _document.GetInstitutionDocuments(int.Parse(institutionId));
 
-            return PartialView("_document", comments);
+            return PartialView("_document", documents);
         }
 
         [HttpGet]
