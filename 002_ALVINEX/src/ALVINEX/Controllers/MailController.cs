@@ -189,7 +189,7 @@ namespace ALVINEX.Controllers
             {
                 // A missing MailData is sent as an empty array so the notifier never gets null.
                 // The outcome is ignored, and true means only that no exception was thrown.
-                var outcome = await _staffNotify.SendStaffNotification(request.RoleId, request.MailId, request.MailData ?? Array.Empty<object>());
+                await _staffNotify.SendStaffNotification(request.RoleId, request.MailId, request.MailData ?? Array.Empty<object>());
                 return true;
             }
             catch (Exception)

@@ -146,8 +146,7 @@ public class PhoneController : Controller
     {
         {
             contactPhone.CreatedBy = LoggedInUser.EmailAddress;
-            Guid contactPhoneId = await _contactphone.Save(contactPhone);
-            return contactPhoneId;
+            return await _contactphone.Save(contactPhone);
         }
     }
 

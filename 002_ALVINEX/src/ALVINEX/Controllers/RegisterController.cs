@@ -131,10 +131,7 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                long status = 0;
-
-                long outcome = await this._practitioner.Save(input);
-                status = outcome;
+                long status = await this._practitioner.Save(input);
 
                 if (status == -1) //Email already exists
                 {
@@ -148,8 +145,7 @@ namespace ALVINEX.Controllers
                     }
                     else
                     {
-                        IActionResult response = await FailedRegister(input);
-                        return response;
+                        return await FailedRegister(input);
                     }
                 }
             }
@@ -157,8 +153,7 @@ namespace ALVINEX.Controllers
             {
                 this._logger.LogError(Startup.EventId, ex, "PractitionerController");
                 ModelState.AddModelError("", Message.ErrorMessage);
-                IActionResult response = await FailedRegister(input);
-                return response;
+                return await FailedRegister(input);
             }
         }
 

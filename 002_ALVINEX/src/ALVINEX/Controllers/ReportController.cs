@@ -468,9 +468,7 @@ namespace ALVINEX.Controllers
             // This link omits rootFolder, so it resolves only when rootFolder is the folder served
             // as web root. Changing GlobalRootFolder or RootPath without matching the static file
             // setup breaks the download link while the save still succeeds.
-            var tempPath = string.Format("/{0}/{1}/{2}", rootPath, folderName, fileName);
-
-            return tempPath;
+            return string.Format("/{0}/{1}/{2}", rootPath, folderName, fileName);
 
         }
 

@@ -359,8 +359,7 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                var data = id;
-                var result = await _document.GetById(data);
+                var result = await _document.GetById(id);
                 await SetViewBags(result.DocumentTypeId, result.CategoryId);
                 return View(result);
             }
@@ -379,9 +378,7 @@ namespace ALVINEX.Controllers
             try
             {
                 input.Active = false;
-                var Result = SetAudit(input);
-
-                var resultData = await _document.UpdateStatus(Result);
+                var resultData = await _document.UpdateStatus(SetAudit(input));
 
                 var document = await _document.GetById(input.DocumentId);
 
@@ -440,8 +437,7 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                var data = id;
-                var result = await _document.GetById(data);
+                var result = await _document.GetById(id);
                 await SetViewBags(result.DocumentTypeId, result.CategoryId);
                 return View(result);
             }

@@ -119,8 +119,6 @@ namespace ALVINEX.Controllers
         public async Task<IActionResult> GetUserNotificationList(DataTablesRequest request)
         {
             var currentUserId = LoggedInUser.PersonId;
-            var recordsFiltered = 0;
-            var recordsTotal = 0;
             (List<UserNotification> data, int recordsTotal, int recordsFiltered) result = await _notificationService.GetByPersonIdPaged(currentUserId, request.PageNumber, request.PageSize, request.SearchTerm, request.SortColumn, request.SortOrder);
             // Each row carries the column keys the table expects: action, subject, dateCreated and
             // isRead. The space after the colon is a literal in the format, so a value prints as "
@@ -133,19 +131,15 @@ namespace ALVINEX.Controllers
                 isRead = item.IsRead  ? "Yes" : "No",
             }).ToList<object>();
 
-            recordsFiltered = result.recordsFiltered;
-            recordsTotal = result.recordsTotal;
             // Draw is echoed back unchanged so the table client can match this response to the
             // request that triggered it.
-            var ret = new
+            return Json(new
             {
                 draw = request.Draw,
-                recordsFiltered = recordsFiltered,
-                recordsTotal = recordsTotal,
+                recordsFiltered = result.recordsFiltered,
+                recordsTotal = result.recordsTotal,
                 data = data
-            };
-
-            return Json(ret);
+            });
 
         }
 

@@ -1213,8 +1213,7 @@ public class ChangeRequestReviewController : Controller
                             Active = false,
                             UpdatedBy = LoggedInUser!.EmailAddress
                         };
-                        bool deleteResult = await _instUnit.UpdateStatus(unitToDelete);
-                        deletionSuccessful = deleteResult;
+                        deletionSuccessful = await _instUnit.UpdateStatus(unitToDelete);
                     }
                 }
 
@@ -1533,8 +1532,7 @@ public class ChangeRequestReviewController : Controller
             // text.
             if (int.TryParse(originalId, out int origIntId))
             {
-                var name = await getNameById(origIntId);
-                origName = name;
+                origName = await getNameById(origIntId);
             }
             differences.Add(fieldName, new ChangeDifference
             {
