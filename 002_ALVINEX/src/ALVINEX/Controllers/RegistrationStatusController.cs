@@ -69,7 +69,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, "RegistrationStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -96,7 +96,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, "RegistrationStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("statuslist", "registrationstatus");
             }
@@ -111,7 +111,7 @@ namespace ALVINEX.Controllers
                
                 // A false result means the update clashed with an existing record, so the form is
                 // shown again with the message.
-                bool result = await this._status.Update((SetAudit(input)));
+                bool result = await this._status.Update(SetAudit(input));
 
              
                 ModelState.AddModelError("", result ? string.Empty : SystemMessages.Message.UpdateAlreadyExist);
@@ -128,7 +128,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, "RegistrationStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View("edit", input);
             }
@@ -150,7 +150,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, "RegistrationStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("statuslist", "registrationstatus");
             }
@@ -181,7 +181,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(Startup.EventId, ex, ""+ "RegistrationStatusController" + "");
+                _logger.LogError(Startup.EventId, ex, "RegistrationStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
