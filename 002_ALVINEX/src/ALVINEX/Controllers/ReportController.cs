@@ -246,7 +246,6 @@ namespace ALVINEX.Controllers
         }
 
         [HttpPost]
-        [HttpPost]
         public async Task<IActionResult> Documents(
     int? institutionTypeId,
     DateTime? startDate,
