@@ -114,7 +114,7 @@ namespace ALVINEX.Controllers
                 int institutionId = string.IsNullOrEmpty(id) ? 0 : int.Parse(id);
                 await SetViewBags(null, categoryId, institutionId);
                 
-                var Institution = await _institution.GetById(institutionId);
+                var institution = await _institution.GetById(institutionId);
                 var complianceInstitution = await _document.GetDocumentComplianceStatus(institutionId, 0, categoryId??0);
 
                 ViewBag.Compliance = complianceInstitution;
@@ -132,7 +132,7 @@ namespace ALVINEX.Controllers
                 var applicationId = string.IsNullOrEmpty(id) ? 0 : int.Parse(id);
                 await SetViewBags(null,categoryId);
 
-                var Application = await _application.GetById(applicationId);
+                var application = await _application.GetById(applicationId);
                 var compliance = await _document.GetDocumentComplianceStatus(applicationId, 0,categoryId??0);
                 ViewBag.Compliance = compliance;
                 ViewBag.SelectedCategoryId = categoryId;
@@ -319,7 +319,7 @@ namespace ALVINEX.Controllers
                 {
                      institutionId = doc.InstitutionId;
                     
-                     bool UpdateResult = await _document.UpdateStatus(new Document()
+                     bool updated = await _document.UpdateStatus(new Document()
                     {
                         Active = false,
                         DocumentId = doc.DocumentId,
