@@ -265,7 +265,7 @@ namespace ALVINEX.Controllers
             try
             {
                 if (IsPractitioner && (pracId != LoggedInUser.PersonId || pId != LoggedInUser.PersonId)) return RedirectToAction("practitionerlist", "practitioner");
-                Practitioner practioner = await _practitioner.GetPractioner(pracId);
+                Practitioner practitioner = await _practitioner.GetPractioner(pracId);
                 List<Address> address = await _address.GetAddress(pId);
                 List<ContactEmail> email = await _email.GetContactEmails(pId);
                 List<ContactPhone> phone = await _phone.GetContactPhones(pId);
@@ -275,17 +275,17 @@ namespace ALVINEX.Controllers
                     Address = address,
                     Phone = phone,
                     Email = email,
-                    Practitioner = practioner,
+                    Practitioner = practitioner,
                     PracInst = practInst
                 };
 
-                var genderId = practioner.GenderId;
-                var titleId = practioner.TitleId;
-                var professionId = practioner.ProfessionId;
-                var statusId = practioner.StatusId;
+                var genderId = practitioner.GenderId;
+                var titleId = practitioner.TitleId;
+                var professionId = practitioner.ProfessionId;
+                var statusId = practitioner.StatusId;
                 await SetViewBags(_config.DefaultCountryId, null, statusId, null, null, professionId, titleId, genderId);
                 SetViewBag();
-                if (practioner.PractitionerId <= 0) return RedirectToAction("practitionerlist", "practitioner");
+                if (practitioner.PractitionerId <= 0) return RedirectToAction("practitionerlist", "practitioner");
 
                 return View("edit", model);
             }
@@ -382,11 +382,11 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                Practitioner? practioner = JsonConvert.DeserializeObject<Practitioner>(input);
-                if (practioner != null)
+                Practitioner? practitioner = JsonConvert.DeserializeObject<Practitioner>(input);
+                if (practitioner != null)
                 {
                     var email = await _personemail.GetAllContactEmails();
-                    var emailExists = email.Any(e => e.EmailAddress == practioner.Email.EmailAddress);
+                    var emailExists = email.Any(e => e.EmailAddress == practitioner.Email.EmailAddress);
                     if (emailExists)
                     {
                         return Json(new JsonFeedback
@@ -396,18 +396,18 @@ namespace ALVINEX.Controllers
                         });
                     }
 
-                    var instList = string.Join(",", practioner.InstitutionList);
+                    var instList = string.Join(",", practitioner.InstitutionList);
                     int passwordSize = _config.Security.MinimumPasswordSize;
-                    practioner.Login.RoleId = _config.Security.Role.Practitioner;
-                    practioner.Login.Password = _login.GenerateRandomString(passwordSize);
-                    practioner.CreatedBy = LoggedInUser.EmailAddress;
-                    practioner.UpdatedBy = LoggedInUser.EmailAddress;
-                    practioner.InstitutionId = instList;
-                    var result = await _practitioner.Save(practioner);
+                    practitioner.Login.RoleId = _config.Security.Role.Practitioner;
+                    practitioner.Login.Password = _login.GenerateRandomString(passwordSize);
+                    practitioner.CreatedBy = LoggedInUser.EmailAddress;
+                    practitioner.UpdatedBy = LoggedInUser.EmailAddress;
+                    practitioner.InstitutionId = instList;
+                    var result = await _practitioner.Save(practitioner);
 
                     // Log practitioner creation
-                    practioner.PractitionerId = result;
-                    await auditPractitioner(practioner.PractitionerId.ToString(), "CREATE", practioner);
+                    practitioner.PractitionerId = result;
+                    await auditPractitioner(practitioner.PractitionerId.ToString(), "CREATE", practitioner);
 
                     return Json(new JsonFeedback
                     {
