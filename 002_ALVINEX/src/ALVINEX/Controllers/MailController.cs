@@ -81,7 +81,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 await SetViewBags();
                 return View(input);
@@ -108,7 +108,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("maillist", "mail");
             }
@@ -134,7 +134,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 await SetViewBags(input.TemplateId);
                 // An exception here renders the edit view again, still holding the submitted
@@ -153,7 +153,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("maillist", "mail");
             }
@@ -176,7 +176,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "MailController");
+                _logger.LogError(Startup.EventId, ex, "MailController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -189,7 +189,7 @@ namespace ALVINEX.Controllers
             {
                 // A missing MailData is sent as an empty array so the notifier never gets null.
                 // The outcome is ignored, and true means only that no exception was thrown.
-                var outcome = await _staffNotify.SendStaffNotification(request.RoleId, request.MailId, request.MailData ?? Array.Empty<object>());
+                await _staffNotify.SendStaffNotification(request.RoleId, request.MailId, request.MailData ?? Array.Empty<object>());
                 return true;
             }
             catch (Exception)

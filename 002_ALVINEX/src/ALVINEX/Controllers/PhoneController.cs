@@ -62,7 +62,7 @@ public class PhoneController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(PhoneController));
+            _logger.LogError(Startup.EventId, ex, nameof(PhoneController));
             return PartialView("_contactphone", new List<ContactPhone>());
         }
     }
@@ -137,7 +137,7 @@ public class PhoneController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(PhoneController));
+            _logger.LogError(Startup.EventId, ex, nameof(PhoneController));
             return Json(new JsonFeedback { Message = Message.ErrorMessage, Success = false });
         }
     }
@@ -146,8 +146,7 @@ public class PhoneController : Controller
     {
         {
             contactPhone.CreatedBy = LoggedInUser.EmailAddress;
-            Guid contactPhoneId = await _contactphone.Save(contactPhone);
-            return contactPhoneId;
+            return await _contactphone.Save(contactPhone);
         }
     }
 
@@ -171,7 +170,7 @@ public class PhoneController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(PhoneController));
+            _logger.LogError(Startup.EventId, ex, nameof(PhoneController));
             return Json(new { Success = false });
         }
     }
@@ -220,7 +219,7 @@ public class PhoneController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, nameof(PhoneController));
+            _logger.LogError(Startup.EventId, ex, nameof(PhoneController));
             return Json(new JsonFeedback { Message = Message.ErrorMessage, Success = false });
         }
     }

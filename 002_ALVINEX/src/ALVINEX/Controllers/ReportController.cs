@@ -106,7 +106,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(
                  new JsonFeedback
                  {
@@ -144,7 +144,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(
                  new JsonFeedback
                  {
@@ -183,7 +183,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(
                  new JsonFeedback
                  {
@@ -227,7 +227,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(
                  new JsonFeedback
                  {
@@ -245,7 +245,6 @@ namespace ALVINEX.Controllers
             return View();
         }
 
-        [HttpPost]
         [HttpPost]
         public async Task<IActionResult> Documents(
     int? institutionTypeId,
@@ -313,7 +312,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(new JsonFeedback
                 {
                     Message = SystemMessages.Message.ErrorMessage,
@@ -373,7 +372,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "ReportController");
+                _logger.LogError(Startup.EventId, ex, "ReportController");
                 return Json(new JsonFeedback
                 {
                     Message = SystemMessages.Message.ErrorMessage,
@@ -468,9 +467,7 @@ namespace ALVINEX.Controllers
             // This link omits rootFolder, so it resolves only when rootFolder is the folder served
             // as web root. Changing GlobalRootFolder or RootPath without matching the static file
             // setup breaks the download link while the save still succeeds.
-            var tempPath = string.Format("/{0}/{1}/{2}", rootPath, folderName, fileName);
-
-            return tempPath;
+            return string.Format("/{0}/{1}/{2}", rootPath, folderName, fileName);
 
         }
 

@@ -114,7 +114,7 @@ namespace ALVINEX.Controllers
                 int institutionId = string.IsNullOrEmpty(id) ? 0 : int.Parse(id);
                 await SetViewBags(null, categoryId, institutionId);
                 
-                var Institution = await _institution.GetById(institutionId);
+                var institution = await _institution.GetById(institutionId);
                 var complianceInstitution = await _document.GetDocumentComplianceStatus(institutionId, 0, categoryId??0);
 
                 ViewBag.Compliance = complianceInstitution;
@@ -132,7 +132,7 @@ namespace ALVINEX.Controllers
                 var applicationId = string.IsNullOrEmpty(id) ? 0 : int.Parse(id);
                 await SetViewBags(null,categoryId);
 
-                var Application = await _application.GetById(applicationId);
+                var application = await _application.GetById(applicationId);
                 var compliance = await _document.GetDocumentComplianceStatus(applicationId, 0,categoryId??0);
                 ViewBag.Compliance = compliance;
                 ViewBag.SelectedCategoryId = categoryId;
@@ -231,9 +231,9 @@ namespace ALVINEX.Controllers
                             $"{BaseUrl}/documentlist/{input.InstitutionId}"
                         ];
                         var mailId = _config.MailKey.StaffNotificationDocumentUploaded;
-                        await _staffNotify.SendStaffNotification(9, mailId, mailData);
-                        await _staffNotify.SendStaffNotification(11, mailId, mailData);
-                        await _staffNotify.SendStaffNotification(17,mailId,mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.DeputySecretaryGeneral, mailId, mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.Finance,mailId,mailData);
                         await auditDocument(input.InstitutionId.ToString(), "UPLOAD", input);
                     }else if (input.ApplicationId > 0)
                     {
@@ -245,9 +245,9 @@ namespace ALVINEX.Controllers
                             $"{BaseUrl}/applicationdocumentlist/{input.ApplicationId}"
                         ];
                         var mailId = _config.MailKey.StaffNotificationDocumentUploaded;
-                        await _staffNotify.SendStaffNotification(9, mailId, mailData);
-                        await _staffNotify.SendStaffNotification(11, mailId, mailData);
-                        await _staffNotify.SendStaffNotification(17,mailId,mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.DeputySecretaryGeneral, mailId, mailData);
+                        await _staffNotify.SendStaffNotification(_config.Security.Role.Finance,mailId,mailData);
                         await auditDocument(input.ApplicationId.ToString(), "UPLOAD", input);
                     }
                     await SetViewBags(input.DocumentTypeId, input.CategoryId);
@@ -274,7 +274,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "CityController");
+                _logger.LogError(Startup.EventId, error, "CityController");
                 ViewBag.ErrorMessage = SystemMessages.Message.ErrorMessage;
                 await SetViewBags();
                 return View(input);
@@ -307,7 +307,7 @@ namespace ALVINEX.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> SetStatus(string input)
         {
-            List<Document> comments = new List<Document>();
+            List<Document> documents = new List<Document>();
             try
             {
                 int institutionId = 0;
@@ -319,7 +319,7 @@ namespace ALVINEX.Controllers
                 {
                      institutionId = doc.InstitutionId;
                     
-                     bool UpdateResult = await _document.UpdateStatus(new Document()
+                     bool updated = await _document.UpdateStatus(new Document()
                     {
                         Active = false,
                         DocumentId = doc.DocumentId,
@@ -331,13 +331,13 @@ namespace ALVINEX.Controllers
                     await auditDocument(institutionId.ToString(), "DELETE", document);
                 }
 
-                comments = await _document.GetInstitutionDocuments(institutionId);
+                documents = await _document.GetInstitutionDocuments(institutionId);
                 
-                return PartialView("_document", comments);
+                return PartialView("_document", documents);
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "AddressController");
+                _logger.LogError(Startup.EventId, error, "AddressController");
 
                 return Json(new
                 {
@@ -349,9 +349,9 @@ namespace ALVINEX.Controllers
         private async Task<IActionResult> GetDocuments(string institutionId)
         {
               
-            List<Document> comments = await _document.GetInstitutionDocuments(int.Parse(institutionId));
+            List<Document> documents = await _document.GetInstitutionDocuments(int.Parse(institutionId));
 
-            return PartialView("_document", comments);
+            return PartialView("_document", documents);
         }
 
         [HttpGet]
@@ -359,14 +359,13 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                var data = id;
-                var result = await _document.GetById(data);
+                var result = await _document.GetById(id);
                 await SetViewBags(result.DocumentTypeId, result.CategoryId);
                 return View(result);
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "UploadController");
+                _logger.LogError(Startup.EventId, e, "UploadController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("documentlist", "upload");
             }
@@ -379,9 +378,7 @@ namespace ALVINEX.Controllers
             try
             {
                 input.Active = false;
-                var Result = SetAudit(input);
-
-                var resultData = await _document.UpdateStatus(Result);
+                var resultData = await _document.UpdateStatus(SetAudit(input));
 
                 var document = await _document.GetById(input.DocumentId);
 
@@ -405,7 +402,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "CityController");
+                _logger.LogError(Startup.EventId, error, "CityController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -425,7 +422,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "UploadController");
+                _logger.LogError(Startup.EventId, error, "UploadController");
 
 
                 return Json(new
@@ -440,14 +437,13 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                var data = id;
-                var result = await _document.GetById(data);
+                var result = await _document.GetById(id);
                 await SetViewBags(result.DocumentTypeId, result.CategoryId);
                 return View(result);
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "UploadController");
+                _logger.LogError(Startup.EventId, error, "UploadController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("documentlist", "upload");
             }
@@ -471,7 +467,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "InstitutionController");
+                _logger.LogError(Startup.EventId, e, "InstitutionController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View("add", input);
             }
@@ -534,9 +530,9 @@ namespace ALVINEX.Controllers
                                 $"{BaseUrl}/documentlist/{input.InstitutionId}"
                     ];
                     var mailId = _config.MailKey.StaffNotificationDocumentUploaded;
-                    await _staffNotify.SendStaffNotification(9, mailId, mailData);
-                    await _staffNotify.SendStaffNotification(11, mailId, mailData);
-                    await _staffNotify.SendStaffNotification(17,mailId,mailData);
+                    await _staffNotify.SendStaffNotification(_config.Security.Role.SecretaryGeneral, mailId, mailData);
+                    await _staffNotify.SendStaffNotification(_config.Security.Role.DeputySecretaryGeneral, mailId, mailData);
+                    await _staffNotify.SendStaffNotification(_config.Security.Role.Finance,mailId,mailData);
                     
                     ModelState.AddModelError("", SystemMessages.Message.SaveSuccessful);
 
@@ -549,7 +545,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception error)
             {
-                _logger.LogError(3000, error, "UploadController");
+                _logger.LogError(Startup.EventId, error, "UploadController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
