@@ -114,7 +114,7 @@ namespace ALVINEX
 
     public static class Startup
     {
-        public const int EventId = 3000;
+        public const int EventId = AppLogging.ErrorTemplate;
     }
 
     public static class AppLogging
