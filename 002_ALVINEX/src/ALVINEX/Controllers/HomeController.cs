@@ -2,7 +2,7 @@ using System.Diagnostics;
 
 using Microsoft.AspNetCore.Mvc;
 
-using alvinex.Models;
+using ALVINEX.Models;
 using Microsoft.AspNetCore.Authorization;
 
 namespace ALVINEX.Controllers

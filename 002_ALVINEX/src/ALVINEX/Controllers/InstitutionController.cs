@@ -10,7 +10,7 @@ using TALTETRA.Config;
 using TALTETRA.Dto;
 using TALTETRA.Models;
 using TALTETRA.Security;
-using alvinex.Models;
+using ALVINEX.Models;
 namespace ALVINEX.Controllers;
 
 [Authorize]

@@ -100,7 +100,7 @@ public class InvoiceController : Controller
     }
 
     [HttpGet]
-    public async Task<IActionResult> GetInvoiceList(alvinex.Models.DataTablesRequest request)
+    public async Task<IActionResult> GetInvoiceList(ALVINEX.Models.DataTablesRequest request)
     {
       var userId = LoggedInUser.PersonId;
 

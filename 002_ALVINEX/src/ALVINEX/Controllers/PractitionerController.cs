@@ -1,4 +1,4 @@
-using alvinex.Models;
+using ALVINEX.Models;
 using TALTETRA;
 using TALTETRA.Common;
 using TALTETRA.Config;

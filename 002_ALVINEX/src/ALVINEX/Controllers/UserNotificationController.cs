@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using alvinex.Models;
+using ALVINEX.Models;
 using TALTETRA;
 using TALTETRA.Notify.Entities;
 using TALTETRA.Security;

@@ -1,6 +1,6 @@
 using TALTETRA;
 
-namespace alvinex.Models
+namespace ALVINEX.Models
 {
     /// <summary>
     /// What a server-side grid posts: the page asked for, the search text and the sort.

@@ -18,7 +18,7 @@ using Newtonsoft.Json;
 using MailCommunication;
 using TALTETRA.Dto;
 using SystemMessages;
-using alvinex.Models;
+using ALVINEX.Models;
 
 namespace ALVINEX.Controllers.Admin
 {

@@ -8,7 +8,7 @@ using TALTETRA.Dto;
 using TALTETRA.Models;
 using TALTETRA.Security;
 using ALVINEX;
-using alvinex.Models;
+using ALVINEX.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

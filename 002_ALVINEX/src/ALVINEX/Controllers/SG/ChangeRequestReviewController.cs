@@ -1,7 +1,7 @@
 using System.Security.Claims;
 using AutoMapper;
 using TALTETRA;
-using alvinex.Models;
+using ALVINEX.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -1,6 +1,6 @@
 using TALTETRA;
 using TALTETRA.Dto;
-using alvinex.Models;
+using ALVINEX.Models;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
