@@ -50,7 +50,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DocumentCategoryController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentCategoryController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -68,7 +68,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DocumentCategoryController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentCategoryController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("documentcategorylist", "documentcategory");
             }
@@ -85,7 +85,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DocumentCategoryController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentCategoryController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View("edit", input);
             }
@@ -102,7 +102,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DocumentCategoryController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentCategoryController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("documentcategorylist", "documentcategory");
             }
@@ -114,13 +114,13 @@ namespace ALVINEX.Controllers
             try
             {
                 input.Active = false;
-                var installSigtype = SetAudit(input);
-                var res = await _category.UpdateStatus(installSigtype);
+                var documentCategory = SetAudit(input);
+                var res = await _category.UpdateStatus(documentCategory);
                 return !res ? View(input) : RedirectToAction("documentcategorylist", "documentcategory");
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(DocumentCategoryController), Array.Empty<object>());
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(DocumentCategoryController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

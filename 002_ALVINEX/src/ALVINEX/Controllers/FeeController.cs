@@ -108,7 +108,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return await ErrorView("add", input);
             }   
@@ -135,8 +135,8 @@ namespace ALVINEX.Controllers
             try
             {
                 // A missing or non-numeric id throws here and ends up in the redirect below.
-                int _id = int.Parse(id);
-                var vm = await _fee.GetById(_id);
+                int feeId = int.Parse(id);
+                var vm = await _fee.GetById(feeId);
                 await SetViewBags(vm.CategoryId, vm.CurrencyId, vm.InstitutionClassId, vm.InstitutionSubTypeId, vm.UnitSubTypeId);
                 // An id of zero or less from GetById counts as not found and goes back to the
                 // list.
@@ -144,7 +144,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("feelist", "fee");
             }
@@ -168,7 +168,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return await ErrorView("edit", input);
             }
@@ -184,15 +184,15 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int _id = int.Parse(id);
-                var vm = await _fee.GetById(_id);
+                int feeId = int.Parse(id);
+                var vm = await _fee.GetById(feeId);
                 // Unlike Edit, the unit subtype is left unselected here.
                 await SetViewBags(vm.CategoryId, vm.CurrencyId, vm.InstitutionClassId, vm.InstitutionSubTypeId, null);
                 return vm.FeeId > 0 ? View(vm) : RedirectToAction("feelist", "fee");
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("feelist", "fee");
             }
@@ -218,7 +218,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, "FeeController");
+                _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

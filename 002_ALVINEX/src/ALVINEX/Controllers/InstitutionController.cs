@@ -10,7 +10,7 @@ using TALTETRA.Config;
 using TALTETRA.Dto;
 using TALTETRA.Models;
 using TALTETRA.Security;
-using alvinex.Models;
+using ALVINEX.Models;
 namespace ALVINEX.Controllers;
 
 [Authorize]
@@ -120,7 +120,7 @@ public class InstitutionController : Controller
         if (LoggedInUser.RoleId == _config.Security.Role.Practitioner)
         {
             // Get all institutions for this practitioner (no pagination)
-            var practInstitutions = await _institution.GetByPractioner(LoggedInUser.PersonId, true);
+            var practInstitutions = await _institution.GetByPractitioner(LoggedInUser.PersonId, true);
 
             var filteredCount = practInstitutions.Count;
 
@@ -320,7 +320,7 @@ public class InstitutionController : Controller
 		int? pracStatusId = null, 
 		int? classId = null, 
 		int? invoiceId = null, 
-		int? practionerId = null)
+		int? practitionerId = null)
 	{
         var institutionTypeList = await _institutionType.GetByStatus(true);
 		var institutionSubTypeList = await _institutionSubType.GetByStatus(true);
@@ -367,7 +367,7 @@ public class InstitutionController : Controller
 		ViewBag.TitleList = new SelectList(titleList, "TitleId", "TitleName", titleId);
 		ViewBag.GenderList = new SelectList(genderList, "GenderId", "GenderName", genderId);
 		ViewBag.InstitutionClassList = new SelectList(classList, "InstitutionClassId", "InstitutionClassName", classId);
-		ViewBag.PractitionerList = new SelectList(practitioners, "PractitionerId", "DisplayName", practionerId);
+		ViewBag.PractitionerList = new SelectList(practitioners, "PractitionerId", "DisplayName", practitionerId);
 		ViewBag.IsPrimary = isPrimaryList;
 	}
 	[HttpGet]
@@ -395,7 +395,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return await ErrorView(input);
         }
@@ -459,7 +459,7 @@ public class InstitutionController : Controller
 		}
 		catch (Exception ex)
 		{
-			_logger.LogError(3000, ex, "InstitutionController");
+			_logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
 			ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
 			return RedirectToAction("institutionlist", "institution");
 		}
@@ -516,7 +516,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return View("add", input);
         }
@@ -543,7 +543,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             TempData["ErrorMessage"] = SystemMessages.Message.ErrorMessage;
             return RedirectToAction("edit", "institution", new { id = emailInput?.InstitutionId ?? 0, flag = 0 });
@@ -616,7 +616,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             
             // For AJAX requests, return JSON
             if (Request.Headers["X-Requested-With"] == "XMLHttpRequest")
@@ -646,7 +646,7 @@ public class InstitutionController : Controller
 		}
 		catch (Exception ex)
 		{
-			_logger.LogError(3000, ex, "InstitutionController");
+			_logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
 			ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
 			return RedirectToAction("institutionlist", "institution");
 		}
@@ -664,7 +664,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
             return View(input);
         }
@@ -743,7 +743,7 @@ public class InstitutionController : Controller
 		}
 		catch (Exception ex)
 		{
-			_logger.LogError(3000, ex, "InstitutionController");
+			_logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
 			return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
 		}
 	}
@@ -768,7 +768,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
         }
     }
@@ -788,7 +788,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
         }
     }
@@ -809,7 +809,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = "Missing Inspection report", Success = false });
         }
     }
@@ -830,7 +830,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = "Missing Inspection report", Success = false });
         }
     }
@@ -851,7 +851,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.UpdateFailed, Success = false });
         }
     }
@@ -872,7 +872,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.UpdateFailed, Success = false });
         }
 
@@ -893,7 +893,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.UpdateFailed, Success = false });
         }
     }
@@ -914,7 +914,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
         }
     }
@@ -995,7 +995,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
         }
     }
@@ -1059,7 +1059,7 @@ public class InstitutionController : Controller
 		}
 		catch (Exception ex)
 		{
-			_logger.LogError(3000, ex, "InstitutionController");
+			_logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
 			return StatusCode(500);
 		}
 	}
@@ -1079,7 +1079,7 @@ public class InstitutionController : Controller
         }
         catch (Exception ex)
         {
-            _logger.LogError(3000, ex, "InstitutionController");
+            _logger.LogError(AppLogging.ErrorTemplate, ex, "InstitutionController");
             return StatusCode(500);
         }
     }

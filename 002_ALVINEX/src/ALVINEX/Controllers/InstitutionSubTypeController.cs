@@ -58,7 +58,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -70,8 +70,8 @@ namespace ALVINEX.Controllers
             {
                 // A non-numeric or missing id throws here and is handled by the catch, which
                 // redirects back to the list.
-                var objid = int.Parse(id);
-                var output = await _subtype.GetById(objid);
+                var subTypeId = int.Parse(id);
+                var output = await _subtype.GetById(subTypeId);
                 // An id with no record comes back as an object with an id of zero or less, not as
                 // null, so it is sent back to the list.
                 if (output.InstitutionSubTypeId <= 0)
@@ -82,7 +82,7 @@ namespace ALVINEX.Controllers
             catch (Exception ex)
             {
 
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // ModelState does not survive a redirect, so the error added above is never shown
                 // to the user.
@@ -105,7 +105,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // An exception during update re-renders the input in the edit form.
                 return View("edit", input);
@@ -117,13 +117,13 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                var objid = int.Parse(id);
-                var output = await _subtype.GetById(objid);
+                var subTypeId = int.Parse(id);
+                var output = await _subtype.GetById(subTypeId);
                 return View(output);
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("subtypelist", "institutionsubtype");
             }
@@ -154,7 +154,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(InstitutionSubTypeController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(InstitutionSubTypeController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

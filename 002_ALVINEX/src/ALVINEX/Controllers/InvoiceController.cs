@@ -100,7 +100,7 @@ public class InvoiceController : Controller
     }
 
     [HttpGet]
-    public async Task<IActionResult> GetInvoiceList(alvinex.Models.DataTablesRequest request)
+    public async Task<IActionResult> GetInvoiceList(ALVINEX.Models.DataTablesRequest request)
     {
       var userId = LoggedInUser.PersonId;
 
@@ -170,9 +170,9 @@ public class InvoiceController : Controller
     private async Task SetViewBags(int? feeId = null, List<int> instList = null)
     {
       var feeList = await _fee.GetByStatus(true);
-      var instutionList = await _institution.GetByStatus(true);
+      var institutionList = await _institution.GetByStatus(true);
       ViewBag.FeeList = new SelectList(feeList, "FeeId", "DisplayText", feeId);
-      ViewBag.InstitutionList = new SelectList(instutionList, "InstitutionId", "DisplayNames", instList);
+      ViewBag.InstitutionList = new SelectList(institutionList, "InstitutionId", "DisplayNames", instList);
     }
 
     private async Task SetPaymentTypeViewBag(bool paymentInForex)
@@ -230,7 +230,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         this.ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
       }
 
@@ -334,7 +334,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         this.ModelState.AddModelError("", SystemMessages.Message.ErrorMessage + "Error Details: " + ex.Message);
       }
 
@@ -396,7 +396,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         return StatusCode(500);
       }
     }
@@ -455,7 +455,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         return StatusCode(500);
       }
     }
@@ -474,7 +474,7 @@ public class InvoiceController : Controller
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "FeeController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "FeeController");
         return View("succesful", new FeedBack { Message = SystemMessages.Message.ErrorMessage });
       }
     }
@@ -530,14 +530,14 @@ public class InvoiceController : Controller
             var instName = input.Institution.InstitutionName;
             var data = new object[] { input.Institution.InstitutionName, $"{BaseUrl}/invoice/invoicedetail/{input.InvoiceId}" };
             var NotifyTypeId = _config.MailKey.StaffNotificationPaymentReceived;
-            await _staffNotify.SendStaffNotification(17, NotifyTypeId, data);
+            await _staffNotify.SendStaffNotification(_config.Security.Role.Finance, NotifyTypeId, data);
             return View("Succesful", new FeedBack { Message = SystemMessages.Message.UpdateSuccessful, Action = input.InvoiceNumber + " / Update Status", Caption = "Invoice Payment Update", Root = "Invoice" });
           }
         }
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "CouncilController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "CouncilController");
         this.ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
       }
 
@@ -603,12 +603,11 @@ public class InvoiceController : Controller
         {
           MailId = MailId, ToEmail = recipientList, Data = null
         };
-        var status = await _mail.SendEmail(request);
-        return status;
+        return await _mail.SendEmail(request);
       }
       catch (Exception ex)
       {
-        _logger.LogError(3000, ex, "AccountController");
+        _logger.LogError(AppLogging.ErrorTemplate, ex, "AccountController");
         return new MailResponse { ErrorMessage = ex.StackTrace, Success = false, Message = SystemMessages.Message.EmailNotSent };
       }
     }

@@ -124,7 +124,7 @@ namespace ALVINEX.Controllers
             catch (Exception e)
             {
                 // Event id 3000 is the error id used by every catch block in these controllers.
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = "An error occurred while processing your request" });
             }
         }
@@ -263,7 +263,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }
@@ -357,7 +357,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }
@@ -413,7 +413,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }
@@ -433,25 +433,25 @@ namespace ALVINEX.Controllers
                 var dbPractitioner = await _practitioner.GetPractioner(practitionerId);
 
                 // Create change request data
-                var changeRequestData = "PromoteToPrimaryContact";
+                var changeType = "PromoteToPrimaryContact";
                 // The ChangeType string tells the approver which direction the change goes. The
                 // description and audit action below must follow the same flag.
                 if (isPrimaryContact == false)
                 {
-                    changeRequestData = "DemoteFromPrimaryContact";
+                    changeType = "DemoteFromPrimaryContact";
                 }
 
 
-                var action = isPrimaryContact ? $"Promote practitioner {dbPractitioner.FirstName} {dbPractitioner.LastName} ({dbPractitioner.PracticeNumber}) to primary contact for institution {dbInstitution.InstitutionName} ({dbInstitution.RegistrationNumber})" : $"Demote practitioner {dbPractitioner.FirstName} {dbPractitioner.LastName} ({dbPractitioner.PracticeNumber}) from primary contact for institution {dbInstitution.InstitutionName} ({dbInstitution.RegistrationNumber})";
+                var description = isPrimaryContact ? $"Promote practitioner {dbPractitioner.FirstName} {dbPractitioner.LastName} ({dbPractitioner.PracticeNumber}) to primary contact for institution {dbInstitution.InstitutionName} ({dbInstitution.RegistrationNumber})" : $"Demote practitioner {dbPractitioner.FirstName} {dbPractitioner.LastName} ({dbPractitioner.PracticeNumber}) from primary contact for institution {dbInstitution.InstitutionName} ({dbInstitution.RegistrationNumber})";
 
                 var changeRequest = new ChangeRequest
                 {
                     EntityType = "PractitionersInCharge",
                     EntityId = institutionId,
-                    ChangeType = changeRequestData,
+                    ChangeType = changeType,
                     SubmittedBy = LoggedInUser.EmailAddress,
                     CreatedBy = LoggedInUser.EmailAddress,
-                    ChangeDescription = action
+                    ChangeDescription = description
                 };
                 // Original and proposed data differ only in IsPrimaryContact, so the approver sees
                 // a single-field change.
@@ -490,7 +490,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }
@@ -585,7 +585,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerInstitutionController");
+                _logger.LogError(Startup.EventId, e, "PractitionerInstitutionController");
                 return Json(new { success = false, message = SystemMessages.Message.ErrorMessage });
             }
         }

@@ -72,7 +72,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }
@@ -83,9 +83,9 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int Id = int.Parse(id);
+                int statusId = int.Parse(id);
 
-                var model = await _status.GetById(Id);
+                var model = await _status.GetById(statusId);
 
                 // An unknown id is expected to come back as a model with StatusId 0 or less, which
                 // redirects to the list. An id that does not parse is caught and also redirects.
@@ -93,7 +93,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("statelist", "practitionerstatus");
             }
@@ -117,7 +117,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 // If an exception is thrown, the input is shown again in the edit view.
                 return View("edit", input);
@@ -129,15 +129,15 @@ namespace ALVINEX.Controllers
         {
             try
             {
-                int Id = int.Parse(id);
+                int statusId = int.Parse(id);
 
-                var model = await _status.GetById(Id);
+                var model = await _status.GetById(statusId);
 
                 return View(model);
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("statelist", "practitionerstatus");
             }
@@ -160,7 +160,7 @@ namespace ALVINEX.Controllers
             }
             catch (Exception e)
             {
-                _logger.LogError(3000, e, "PractitionerStatusController");
+                _logger.LogError(Startup.EventId, e, "PractitionerStatusController");
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return View(input);
             }

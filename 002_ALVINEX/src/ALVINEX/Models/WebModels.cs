@@ -1,6 +1,6 @@
 using TALTETRA;
 
-namespace alvinex.Models
+namespace ALVINEX.Models
 {
     /// <summary>
     /// What a server-side grid posts: the page asked for, the search text and the sort.
@@ -114,7 +114,7 @@ namespace ALVINEX
 
     public static class Startup
     {
-        public const int EventId = 3000;
+        public const int EventId = AppLogging.ErrorTemplate;
     }
 
     public static class AppLogging

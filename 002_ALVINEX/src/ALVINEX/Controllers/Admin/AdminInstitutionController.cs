@@ -18,7 +18,7 @@ using Newtonsoft.Json;
 using MailCommunication;
 using TALTETRA.Dto;
 using SystemMessages;
-using alvinex.Models;
+using ALVINEX.Models;
 
 namespace ALVINEX.Controllers.Admin
 {
@@ -112,7 +112,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 return RedirectToAction("Error", "Home");
             }
         }
@@ -162,7 +162,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 // Errors are returned as JSON with an error field, not as a redirect, because the
                 // caller is the grid's AJAX request.
                 return Json(new { error = "An error occurred while processing your request." });
@@ -230,7 +230,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("InstitutionList");
             }
@@ -271,8 +271,7 @@ namespace ALVINEX.Controllers.Admin
                     changeRequest.SetProposedData(updatedInstitution);
 
                     // Save the change request
-                    var result = await _changeRequest.Save(changeRequest);
-                    var changeRequestId = result;
+                    var changeRequestId = await _changeRequest.Save(changeRequest);
 
 
                     // The audit entry is written only when Save returns a positive id. A failed
@@ -299,7 +298,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("InstitutionList");
@@ -341,7 +340,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 return RedirectToAction("Error", "Home");
             }
         }
@@ -380,8 +379,7 @@ namespace ALVINEX.Controllers.Admin
                     changeRequest.SetProposedData(JsonConvert.SerializeObject(institution));
 
                     // Save the change request
-                    var result = await _changeRequest.Save(changeRequest);
-                    var changeRequestId = result; 
+                    var changeRequestId = await _changeRequest.Save(changeRequest);
 
                     if (changeRequestId > 0)
                     {
@@ -402,7 +400,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 return Json(new JsonFeedback { Message = SystemMessages.Message.ErrorMessage, Success = false });
             }
         }
@@ -465,8 +463,7 @@ namespace ALVINEX.Controllers.Admin
 
                 changeRequest.SetOriginalData(institution);
 
-                var result = await _changeRequest.Save(changeRequest);
-                var changeRequestId = result;
+                var changeRequestId = await _changeRequest.Save(changeRequest);
                 _logger.LogInformation("Change request saved with ID: {ChangeRequestId}", changeRequestId);
                 
                 if (changeRequestId > 0)
@@ -488,7 +485,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("InstitutionList");
@@ -644,7 +641,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("InstitutionList");
@@ -699,7 +696,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminInstitutionController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminInstitutionController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("InstitutionList");

@@ -8,7 +8,7 @@ using TALTETRA.Dto;
 using TALTETRA.Models;
 using TALTETRA.Security;
 using ALVINEX;
-using alvinex.Models;
+using ALVINEX.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -108,10 +108,10 @@ namespace ALVINEX.Controllers.Admin
             {
                 return View("~/Views/Admin/Practitioner/PractitionerList.cshtml");
             }
-            catch (System.Exception E)
+            catch (System.Exception ex)
             {
 
-                _logger.LogError(3000, E, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 return RedirectToAction("Error", "Home");
             }
         }
@@ -153,9 +153,9 @@ namespace ALVINEX.Controllers.Admin
                     data = data
                 });
             }
-            catch (System.Exception E)
+            catch (System.Exception ex)
             {
-                _logger.LogError(3000, E, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 // On failure the grid still gets a well-formed DataTables payload with zero
                 // records and an error field, so the table empties instead of hanging.
                 return Json(new
@@ -203,7 +203,7 @@ namespace ALVINEX.Controllers.Admin
             catch (Exception ex)
             {
 
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 ModelState.AddModelError("", SystemMessages.Message.ErrorMessage);
                 return RedirectToAction("PractitionerList");
             }
@@ -279,7 +279,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("PractitionerList");
@@ -301,7 +301,7 @@ namespace ALVINEX.Controllers.Admin
                 }
 
                 // Find potential duplicates
-                var allPractitioners = await _practitioner.GetAllByStatus(1);
+                var allPractitioners = await _practitioner.GetAllByStatus((int)Status.Active);
                 var duplicates = new List<DuplicatePractitionerViewModel>();
 
                 // Match by name (case-insensitive contains)
@@ -434,7 +434,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("PractitionerList");
@@ -461,7 +461,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 return Json(new { success = false });
             }
         }
@@ -513,7 +513,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("PractitionerList");
@@ -566,7 +566,7 @@ namespace ALVINEX.Controllers.Admin
             }
             catch (Exception ex)
             {
-                _logger.LogError(3000, ex, nameof(AdminPractitionerController));
+                _logger.LogError(AppLogging.ErrorTemplate, ex, nameof(AdminPractitionerController));
                 TempData["Message"] = SystemMessages.Message.ErrorMessage;
                 TempData["MessageType"] = "error";
                 return RedirectToAction("PractitionerList");

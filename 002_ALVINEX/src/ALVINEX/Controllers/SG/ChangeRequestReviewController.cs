@@ -1,7 +1,7 @@
 using System.Security.Claims;
 using AutoMapper;
 using TALTETRA;
-using alvinex.Models;
+using ALVINEX.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -1213,8 +1213,7 @@ public class ChangeRequestReviewController : Controller
                             Active = false,
                             UpdatedBy = LoggedInUser!.EmailAddress
                         };
-                        bool deleteResult = await _instUnit.UpdateStatus(unitToDelete);
-                        deletionSuccessful = deleteResult;
+                        deletionSuccessful = await _instUnit.UpdateStatus(unitToDelete);
                     }
                 }
 
@@ -1533,8 +1532,7 @@ public class ChangeRequestReviewController : Controller
             // text.
             if (int.TryParse(originalId, out int origIntId))
             {
-                var name = await getNameById(origIntId);
-                origName = name;
+                origName = await getNameById(origIntId);
             }
             differences.Add(fieldName, new ChangeDifference
             {
