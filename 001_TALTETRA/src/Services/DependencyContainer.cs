@@ -150,7 +150,7 @@ namespace TALTETRA.Services
             services.AddScoped<IPersonEmailBL, PersonEmailBL>();
             services.AddScoped<IPersonBL, PersonBL>();
             services.AddScoped<IPersonLoginBL, PersonLoginBL>();
-            // Fully qualified because the session service lives in the web project's Security
+            // Fully qualified because the session service lives in the TALTETRA.Security
             // namespace, which this file does not import.
             services.AddScoped<TALTETRA.Security.ILoginSessionBL, TALTETRA.Security.LoginSessionBL>();
             services.AddScoped<ILoginStatusBL, LoginStatusBL>();
