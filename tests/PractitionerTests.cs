@@ -82,7 +82,7 @@ public class PractitionerTests(AppFixture app)
         var client = await app.SignIn();
         var s = Unique();
         var id = await NewPractitioner(client, s);
-        Assert.Equal("L" + s, (await app.Service<IPractitionerBL>().GetPractioner(id)).LastName);
+        Assert.Equal("L" + s, (await app.Service<IPractitionerBL>().GetPractitioner(id)).LastName);
         Assert.Contains("L" + s, (string)(await CertificateTests.Sql("SELECT Data FROM AuditLog WHERE TableName = 'Practitioner' AND PrimaryKeyValues = $1", $"{id}"))[0]);
         var login = await app.Service<IPersonLoginBL>().GetByUsername(new PersonLogin { UserName = s + "@prac.test" });
         Assert.Equal(2, login.Role.RoleId);
@@ -104,7 +104,7 @@ public class PractitionerTests(AppFixture app)
         Assert.Equal(("Update", "Pending"), (request.ChangeType, request.Status));
         Assert.Contains("Name changed.", request.ChangeDescription);
         Assert.Contains("L" + s, await client.GetStringAsync("/admin/practitioner/pending-changes"));
-        Assert.Equal("Tariro", (await app.Service<IPractitionerBL>().GetPractioner(id)).FirstName);
+        Assert.Equal("Tariro", (await app.Service<IPractitionerBL>().GetPractitioner(id)).FirstName);
         var sg = await app.SignIn(await AccountJobsTests.AddUser(app, 9), AccountJobsTests.Password);
         Assert.Contains("<tr><td>Status</td><td>Active</td><td>Suspended</td></tr>", await sg.GetStringAsync($"/sg/change-request/details/{request.ChangeRequestId}"));
     }
@@ -154,7 +154,7 @@ public class PractitionerTests(AppFixture app)
             ["PractitionerId"] = $"{id}", ["PersonId"] = $"{id}", ["FirstName"] = "Tariro", ["LastName"] = "L" + s, ["ProfessionId"] = "1", ["PracticeNumber"] = "P" + s, ["StatusId"] = "3"
         };
         Assert.Equal(HttpStatusCode.Redirect, (await AppFixture.PostForm(client, "/Practitioner/Delete", fields, $"/Practitioner/Delete/{id}")).StatusCode);
-        Assert.Equal(3, (await app.Service<IPractitionerBL>().GetPractioner(id)).StatusId);
+        Assert.Equal(3, (await app.Service<IPractitionerBL>().GetPractitioner(id)).StatusId);
     }
 
     [Fact]

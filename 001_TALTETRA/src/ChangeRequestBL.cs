@@ -701,7 +701,7 @@ namespace TALTETRA
                         
                         // The practitioner is fetched only to confirm it exists; the e-mail row is
                         // addressed by the EmailId in the proposed data, not by EntityId.
-                        var practitioner = await practitionerBL.GetPractioner(changeRequest.EntityId);
+                        var practitioner = await practitionerBL.GetPractitioner(changeRequest.EntityId);
                         if (practitioner == null)
                         {
                             Console.WriteLine($"Practitioner not found with ID: {changeRequest.EntityId}");

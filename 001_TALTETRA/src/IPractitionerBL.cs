@@ -16,11 +16,11 @@ public interface IPractitionerBL
     /// Overloaded with the string version. A long id and a string list select different lookups.
     /// </summary>
     Task<List<Practitioner>> GetPractitionerList(long practitionerId);
-    Task<Practitioner> GetPractioner(long practitionerId);
+    Task<Practitioner> GetPractitioner(long practitionerId);
     /// <summary>
     /// Looks up the practitioner in charge of an institution by its int id.
     /// </summary>
-    Task<Practitioner> GetPractionerInCharge(int institutionId);
+    Task<Practitioner> GetPractitionerInCharge(int institutionId);
     Task<List<Practitioner>> GetAllByInstitutionId(int institutionId);
     /// <summary>
     /// The status here is an int code, not an active flag.

@@ -24,7 +24,7 @@ namespace TALTETRA
         /// Reads only the first row; when no row matches, an empty Practitioner is returned rather
         /// than null.
         /// </summary>
-        public async Task<Practitioner> GetPractioner(long practitionerId)
+        public async Task<Practitioner> GetPractitioner(long practitionerId)
         {
             using (IDataReader rdr = await dal.GetById(practitionerId))
             {
@@ -36,7 +36,7 @@ namespace TALTETRA
         /// First row only, mapped with GetPracRow so FullName and PracEmail are filled; no match
         /// gives an empty Practitioner.
         /// </summary>
-        public async Task<Practitioner>GetPractionerInCharge(int institutionId)
+        public async Task<Practitioner>GetPractitionerInCharge(int institutionId)
         {
             using (IDataReader rdr = await dal.Get(institutionId))
             {

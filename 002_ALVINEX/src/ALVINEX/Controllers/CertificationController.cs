@@ -123,7 +123,7 @@ namespace ALVINEX.Controllers
         {
             var institutionId = int.Parse(id);
             var certificate = await _certification.GetById(institutionId);
-            var practitioner = await _practitioner.GetPractionerInCharge(institutionId);
+            var practitioner = await _practitioner.GetPractitionerInCharge(institutionId);
             Address physicalAddress = await _certaddress.GetPhysicalAddress(institutionId);
 
             return View(new TALTETRA.Models.CertificateModel
@@ -205,7 +205,7 @@ namespace ALVINEX.Controllers
 
             var _certResult = await _certification.GetById(institutionId);
             var _addressResult = await _certaddress.GetPhysicalAddress(institutionId);
-            var _practitionerResult = await _practitioner.GetPractionerInCharge(institutionId);
+            var _practitionerResult = await _practitioner.GetPractitionerInCharge(institutionId);
             var _text = "";
 
             using var document = new GemBox.Pdf.PdfDocument();

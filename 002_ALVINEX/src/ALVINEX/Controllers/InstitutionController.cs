@@ -422,7 +422,7 @@ public class InstitutionController : Controller
 			var contactPhone = await _contactPhone.GetContactPhones(institutionId);
 			var contactEmail = await _contactEmail.GetContactEmails(institutionId);
 			var institutionUnit = await _unit.GetInstitutionUnits(institutionId);
-			var practitioner = await _practitioner.GetPractionerInCharge(institutionId);
+			var practitioner = await _practitioner.GetPractitionerInCharge(institutionId);
 			var practitioners = await _practitioner.GetAllByInstitutionId(institutionId);
 			var comments = await _comment.GetComments(institutionId, _user.GetUser(_httpContext.HttpContext).RoleId);
 			var certificates = await _certificate.GetAllByInstitutionId(institutionId);

@@ -265,7 +265,7 @@ namespace ALVINEX.Controllers
             try
             {
                 if (IsPractitioner && (pracId != LoggedInUser.PersonId || pId != LoggedInUser.PersonId)) return RedirectToAction("practitionerlist", "practitioner");
-                Practitioner practitioner = await _practitioner.GetPractioner(pracId);
+                Practitioner practitioner = await _practitioner.GetPractitioner(pracId);
                 List<Address> address = await _address.GetAddress(pId);
                 List<ContactEmail> email = await _email.GetContactEmails(pId);
                 List<ContactPhone> phone = await _phone.GetContactPhones(pId);
@@ -306,7 +306,7 @@ namespace ALVINEX.Controllers
                 if (practitioner != null && (!IsPractitioner || practitioner.PractitionerId == LoggedInUser.PersonId))
                 {
                     // Fetch original data before creating change request
-                    var original = await _practitioner.GetPractioner(practitioner.PractitionerId);
+                    var original = await _practitioner.GetPractitioner(practitioner.PractitionerId);
 
                     // Build a description of what changed
                     var changedFields = new StringBuilder();
@@ -440,7 +440,7 @@ namespace ALVINEX.Controllers
             try
             {
                 var practId = int.Parse(id);
-                var practModel = await _practitioner.GetPractioner(practId);
+                var practModel = await _practitioner.GetPractitioner(practId);
                 return View(practModel);
             }
             catch (Exception ex)
@@ -485,7 +485,7 @@ namespace ALVINEX.Controllers
         /// </summary>
         private async Task auditPractitioner(string primaryKey, string action, Practitioner practitioner)
         {
-            var practitionerData = await _practitioner.GetPractioner(practitioner.PractitionerId);
+            var practitionerData = await _practitioner.GetPractitioner(practitioner.PractitionerId);
             if (practitionerData != null)
             {
                 var primitiveData = new

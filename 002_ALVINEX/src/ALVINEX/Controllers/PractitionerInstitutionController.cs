@@ -70,7 +70,7 @@ namespace ALVINEX.Controllers
 
                 // If either lookup returns null, the ChangeDescription below throws and the catch
                 // block reports a generic error with no change request saved.
-                var dbPractitioner = await _practitioner.GetPractioner(practitionerId);
+                var dbPractitioner = await _practitioner.GetPractitioner(practitionerId);
 
                 // Create a change request for de-linking the practitioner from the institution
                 var changeRequest = new ChangeRequest
@@ -179,7 +179,7 @@ namespace ALVINEX.Controllers
                     practInst.CreatedBy = LoggedInUser.EmailAddress;
 
                     //Get practitioner
-                    var dbPractitioner = await _practitioner.GetPractioner(practInst.PractitionerId);
+                    var dbPractitioner = await _practitioner.GetPractitioner(practInst.PractitionerId);
 
                     // Track change request IDs
                     List<long> changeRequestIds = new List<long>();
@@ -291,7 +291,7 @@ namespace ALVINEX.Controllers
                     {
                         if (!string.IsNullOrEmpty(id))
                         {
-                            var dbPractitioner = await _practitioner.GetPractioner(int.Parse(id));
+                            var dbPractitioner = await _practitioner.GetPractitioner(int.Parse(id));
                             if (dbPractitioner != null && dbPractitioner.PractitionerId != 0)
                             {
                                 // Each readable name becomes one element of the joined list in
@@ -340,7 +340,7 @@ namespace ALVINEX.Controllers
                         {
                             if (!string.IsNullOrEmpty(id))
                             {
-                                var dbPractitioner = await _practitioner.GetPractioner(int.Parse(id));
+                                var dbPractitioner = await _practitioner.GetPractitioner(int.Parse(id));
                                 // Each audit entry uses the institution id as its key and holds
                                 // one practitioner's details.
                                 await auditInstitutionPractitioner(practInst.InstitutionId.ToString(), "REQUEST-LINK", dbPractitioner);
@@ -377,7 +377,7 @@ namespace ALVINEX.Controllers
 
                 // A missing institution or practitioner makes the description throw, and the catch
                 // block returns the generic error without saving anything.
-                var dbPractitioner = await _practitioner.GetPractioner(practitionerId);
+                var dbPractitioner = await _practitioner.GetPractitioner(practitionerId);
 
                 // Create change request data
                 var changeRequest = new ChangeRequest
@@ -430,7 +430,7 @@ namespace ALVINEX.Controllers
                 //Get institution and practitioners 
                 var dbInstitution = await _institution.GetById(institutionId);
 
-                var dbPractitioner = await _practitioner.GetPractioner(practitionerId);
+                var dbPractitioner = await _practitioner.GetPractitioner(practitionerId);
 
                 // Create change request data
                 var changeType = "PromoteToPrimaryContact";
@@ -519,7 +519,7 @@ namespace ALVINEX.Controllers
                     {
                         if (!string.IsNullOrEmpty(id))
                         {
-                            var practitioner = await _practitioner.GetPractioner(int.Parse(id));
+                            var practitioner = await _practitioner.GetPractitioner(int.Parse(id));
                             if (practitioner != null && practitioner.PractitionerId != 0)
                             {
                                 practitionerNames.Add($"{practitioner.FirstName} {practitioner.LastName} ({practitioner.PracticeNumber})");
@@ -567,7 +567,7 @@ namespace ALVINEX.Controllers
                         {
                             if (!string.IsNullOrEmpty(id))
                             {
-                                var practitioner = await _practitioner.GetPractioner(int.Parse(id));
+                                var practitioner = await _practitioner.GetPractitioner(int.Parse(id));
                                 // If a practitioner lookup returns null here, the audit helper
                                 // throws. The request is already saved, yet the caller gets the
                                 // generic error.

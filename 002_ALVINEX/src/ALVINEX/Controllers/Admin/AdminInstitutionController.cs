@@ -198,7 +198,7 @@ namespace ALVINEX.Controllers.Admin
                 var contactPhone = await _contactPhone.GetContactPhones(institutionId);
                 var contactEmail = await _contactEmail.GetContactEmails(institutionId);
                 var institutionUnit = await _unit.GetInstitutionUnits(institutionId);
-                var practitioner = await _practitioner.GetPractionerInCharge(institutionId);
+                var practitioner = await _practitioner.GetPractitionerInCharge(institutionId);
                 var practitioners = await _practitioner.GetAllByInstitutionId(institutionId);
 
 

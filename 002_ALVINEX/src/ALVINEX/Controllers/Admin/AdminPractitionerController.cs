@@ -189,7 +189,7 @@ namespace ALVINEX.Controllers.Admin
                     return RedirectToAction("PractitionerList");
                 }
 
-                var practitioner = await _practitioner.GetPractioner(practitionerId);
+                var practitioner = await _practitioner.GetPractitioner(practitionerId);
                 // E-mails are looked up by the practitioner's PersonId, not by PractitionerId.
                 var emails = await _email.GetContactEmails(practitioner.PersonId);
                 var model = new PractitionerModel
@@ -214,7 +214,7 @@ namespace ALVINEX.Controllers.Admin
         {
             try
             {
-                var practitioner = await _practitioner.GetPractioner(practitionerId);
+                var practitioner = await _practitioner.GetPractitioner(practitionerId);
                 if (practitioner == null || practitioner.PractitionerId == 0)
                 {
                     TempData["Message"] = "Practitioner not found.";
@@ -291,7 +291,7 @@ namespace ALVINEX.Controllers.Admin
             try
             {
                 long practitionerId = long.Parse(id);
-                var sourcePractitioner = await _practitioner.GetPractioner(practitionerId);
+                var sourcePractitioner = await _practitioner.GetPractitioner(practitionerId);
 
                 if (sourcePractitioner == null)
                 {
@@ -488,7 +488,7 @@ namespace ALVINEX.Controllers.Admin
                         foreach (var request in deletionRequests)
                         {
                             // Get practitioner name for display
-                            var practitioner = await _practitioner.GetPractioner(request.EntityId);
+                            var practitioner = await _practitioner.GetPractitioner(request.EntityId);
                             string entityName = practitioner != null
                                 ? $"{practitioner.FirstName} {practitioner.MiddleName} {practitioner.LastName}".Trim().Replace("  ", " ")
                                 : "Unknown Practitioner";
@@ -541,7 +541,7 @@ namespace ALVINEX.Controllers.Admin
                         foreach (var request in practitionerChanges)
                         {
                             // Get practitioner name for display
-                            var practitioner = await _practitioner.GetPractioner(request.EntityId);
+                            var practitioner = await _practitioner.GetPractitioner(request.EntityId);
                             string entityName = practitioner != null
                                 ? $"{practitioner.FirstName} {practitioner.MiddleName} {practitioner.LastName}".Trim().Replace("  ", " ")
                                 : "Unknown Practitioner";

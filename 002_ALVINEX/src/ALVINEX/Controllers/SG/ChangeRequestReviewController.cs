@@ -160,7 +160,7 @@ public class ChangeRequestReviewController : Controller
             switch (request.EntityType)
             {
                 case "Practitioner":
-                    var practitioner = await _practitioner.GetPractioner(request.EntityId);
+                    var practitioner = await _practitioner.GetPractitioner(request.EntityId);
                     entityName = $"{practitioner.FirstName} {practitioner.LastName}";
                     break;
                 case "Institution":
@@ -178,7 +178,7 @@ public class ChangeRequestReviewController : Controller
                     entityName = $"Unit for {institutionForUnit.InstitutionName}";
                     break;
                 case "PractitionerEmail":
-                    var practitionerForEmail = await _practitioner.GetPractioner(request.EntityId);
+                    var practitionerForEmail = await _practitioner.GetPractitioner(request.EntityId);
                     entityName = practitionerForEmail != null ? $"Email Change for {practitionerForEmail.FirstName} {practitionerForEmail.LastName}" : $"Email Change for Practitioner #{request.EntityId}";
                     isReadOnly = true;
                     break;
@@ -242,7 +242,7 @@ public class ChangeRequestReviewController : Controller
             if (changeRequest.EntityType == "PractitionerEmail")
             {
                 viewModel.IsReadOnly = true;
-                var practitioner = await _practitioner.GetPractioner(changeRequest.EntityId);
+                var practitioner = await _practitioner.GetPractitioner(changeRequest.EntityId);
                 if (practitioner != null)
                 {
                     viewModel.EntityName = $"{practitioner.FirstName} {practitioner.LastName}";
@@ -831,7 +831,7 @@ public class ChangeRequestReviewController : Controller
                 switch (request.EntityType)
                 {
                     case "Practitioner":
-                        var practitioner = await _practitioner.GetPractioner(request.EntityId);
+                        var practitioner = await _practitioner.GetPractitioner(request.EntityId);
                         entityName = practitioner != null ? $"{practitioner.FirstName} {practitioner.LastName}" : $"Practitioner #{request.EntityId}";
                         break;
                     case "Institution":
@@ -857,7 +857,7 @@ public class ChangeRequestReviewController : Controller
                         entityName = institutionForUnit != null ? $"Unit for {institutionForUnit.InstitutionName}{unitSuffix}" : $"Unit for Institution #{request.EntityId}{unitSuffix}";
                         break;
                     case "PractitionerEmail":
-                        var practitionerForEmail = await _practitioner.GetPractioner(request.EntityId);
+                        var practitionerForEmail = await _practitioner.GetPractitioner(request.EntityId);
                         entityName = practitionerForEmail != null ? $"Email for {practitionerForEmail.FirstName} {practitionerForEmail.LastName}" : $"Email for Practitioner #{request.EntityId}";
                         break;
                 }
@@ -884,7 +884,7 @@ public class ChangeRequestReviewController : Controller
                 switch (request.EntityType)
                 {
                     case "Practitioner":
-                        var practitioner = await _practitioner.GetPractioner(request.EntityId);
+                        var practitioner = await _practitioner.GetPractitioner(request.EntityId);
                         entityName = practitioner != null ? $"{practitioner.FirstName} {practitioner.LastName}" : $"Practitioner #{request.EntityId}";
                         break;
                     case "Institution":
@@ -908,7 +908,7 @@ public class ChangeRequestReviewController : Controller
                         entityName = institutionForUnit != null ? $"Unit for {institutionForUnit.InstitutionName}{unitSuffix}" : $"Unit for Institution #{request.EntityId}{unitSuffix}";
                         break;
                     case "PractitionerEmail":
-                        var practitionerForEmail = await _practitioner.GetPractioner(request.EntityId);
+                        var practitionerForEmail = await _practitioner.GetPractitioner(request.EntityId);
                         entityName = practitionerForEmail != null ? $"Email for {practitionerForEmail.FirstName} {practitionerForEmail.LastName}" : $"Email for Practitioner #{request.EntityId}";
                         break;
                 }
@@ -972,7 +972,7 @@ public class ChangeRequestReviewController : Controller
                             entityName = $"{practitioner.FirstName} {practitioner.LastName}";
                         else
                         {
-                            var practitionerEntity = await _practitioner.GetPractioner(request.EntityId);
+                            var practitionerEntity = await _practitioner.GetPractitioner(request.EntityId);
                             entityName = practitionerEntity != null ? $"{practitionerEntity.FirstName} {practitionerEntity.LastName}" : $"Practitioner #{request.EntityId}";
                         }
                         break;
@@ -1076,7 +1076,7 @@ public class ChangeRequestReviewController : Controller
             // on the page.
             if (changeRequest.EntityType == "Practitioner")
             {
-                var practitioner = await _practitioner.GetPractioner(changeRequest.EntityId);
+                var practitioner = await _practitioner.GetPractitioner(changeRequest.EntityId);
                 if (practitioner != null)
                 {
                     viewModel.Practitioner = practitioner;
@@ -1183,7 +1183,7 @@ public class ChangeRequestReviewController : Controller
                 // Handle deletion based on entity type
                 if (changeRequest.EntityType == "Practitioner")
                 {
-                    var practitioner = await _practitioner.GetPractioner(changeRequest.EntityId);
+                    var practitioner = await _practitioner.GetPractitioner(changeRequest.EntityId);
                     if (practitioner != null)
                     {
                         int deleteResult = await _practitioner.DeleteByPractitionerId(practitioner.PractitionerId, LoggedInUser!.EmailAddress);
@@ -1359,7 +1359,7 @@ public class ChangeRequestReviewController : Controller
                             entityName = $"{practitioner.FirstName} {practitioner.LastName}";
                         else
                         {
-                            var practitionerEntity = await _practitioner.GetPractioner(request.EntityId);
+                            var practitionerEntity = await _practitioner.GetPractitioner(request.EntityId);
                             entityName = practitionerEntity != null ? $"{practitionerEntity.FirstName} {practitionerEntity.LastName}" : $"Practitioner #{request.EntityId}";
                         }
                         break;
@@ -1418,7 +1418,7 @@ public class ChangeRequestReviewController : Controller
                             entityName = $"{practitioner.FirstName} {practitioner.LastName}";
                         else
                         {
-                            var practitionerEntity = await _practitioner.GetPractioner(request.EntityId);
+                            var practitionerEntity = await _practitioner.GetPractitioner(request.EntityId);
                             entityName = practitionerEntity != null ? $"{practitionerEntity.FirstName} {practitionerEntity.LastName}" : $"Practitioner #{request.EntityId}";
                         }
                         break;

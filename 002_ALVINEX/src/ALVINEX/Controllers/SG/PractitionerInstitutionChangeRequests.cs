@@ -46,7 +46,7 @@ namespace ALVINEX.Controllers.SG
                             var practId = practIdElement.GetInt64();
                             var instId = instIdElement.GetInt32();
 
-                            var practitioner = await practitionerBL.GetPractioner(practId);
+                            var practitioner = await practitionerBL.GetPractitioner(practId);
                             var institution = await institutionBL.GetById(instId);
 
                             // The practitioner row and the institution row both display text that
@@ -76,7 +76,7 @@ namespace ALVINEX.Controllers.SG
                             var practId = removePracIdElement.GetInt32();
                             var instId = removeInstIdElement.GetInt32();
 
-                            var practitioner = await practitionerBL.GetPractioner(practId);
+                            var practitioner = await practitionerBL.GetPractitioner(practId);
                             var institution = await institutionBL.GetById(instId);
 
                             CompareAndAddDifference(viewModel.Differences,
@@ -103,7 +103,7 @@ namespace ALVINEX.Controllers.SG
                             var practId = promoteIdElement.GetInt32();
                             var instId = promoteInstIdElement.GetInt32();
 
-                            var practitioner = await practitionerBL.GetPractioner(practId);
+                            var practitioner = await practitionerBL.GetPractitioner(practId);
                             var institution = await institutionBL.GetById(instId);
 
                             CompareAndAddDifference(viewModel.Differences,
@@ -130,7 +130,7 @@ namespace ALVINEX.Controllers.SG
                             var practId = demoteIdElement.GetInt32();
                             var instId = demoteInstIdElement.GetInt32();
 
-                            var practitioner = await practitionerBL.GetPractioner(practId);
+                            var practitioner = await practitionerBL.GetPractitioner(practId);
                             var institution = await institutionBL.GetById(instId);
 
                             CompareAndAddDifference(viewModel.Differences,
@@ -151,7 +151,7 @@ namespace ALVINEX.Controllers.SG
                     if (linkInstitutionsData != null)
                     {
                         viewModel.ProposedData = linkInstitutionsData;
-                        var practitioner = await practitionerBL.GetPractioner(linkInstitutionsData.PractitionerId);
+                        var practitioner = await practitionerBL.GetPractitioner(linkInstitutionsData.PractitionerId);
                         // The practitioner row is added before the institution is fetched, so a
                         // failing institution lookup leaves a partial difference list behind.
                         CompareAndAddDifference(viewModel.Differences, "PractitionerName", "Practitioner", $"{practitioner.FirstName} {practitioner.LastName} ({practitioner.PracticeNumber})", "Will have institutions linked");
@@ -182,7 +182,7 @@ namespace ALVINEX.Controllers.SG
                         {
                             if (!string.IsNullOrEmpty(practId))
                             {
-                                var practitioner = await practitionerBL.GetPractioner(int.Parse(practId));
+                                var practitioner = await practitionerBL.GetPractitioner(int.Parse(practId));
                                 practitionerNames.Add($"{practitioner.FirstName} {practitioner.LastName} ({practitioner.PracticeNumber})");
                             }
                         }
@@ -222,7 +222,7 @@ namespace ALVINEX.Controllers.SG
                                 // skipped along with empty ones.
                                 if (!string.IsNullOrEmpty(practitionerIdStr))
                                 {
-                                    var practitioner = await practitionerBL.GetPractioner(int.Parse(practitionerIdStr));
+                                    var practitioner = await practitionerBL.GetPractitioner(int.Parse(practitionerIdStr));
                                     practitionerNames.Add($"{practitioner.FirstName} {practitioner.LastName} ({practitioner.PracticeNumber})");
                                 }
                             }
